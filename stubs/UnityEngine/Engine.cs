@@ -1,12 +1,13 @@
 // Stand-in for the rest of the Unity engine (UnityEngine) that the game calls: cameras, physics, rendering,
 // animation and audio as plain data holders, plus the little the jobs rest on (raycasts against sphere and box
 // colliders, rigidbodies moving by their velocity, agents walking straight, camera point conversion),
-// Resources reading the game's Resources folder, and WWW doing real requests in the background.
+// Resources reading the game's Resources folder, PlayerPrefs kept in a file, and WWW doing real requests in the background.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -19,10 +20,43 @@ namespace UnityEngine
 		public static string loadedLevelName = "";
 		public static string dataPath = AppContext.BaseDirectory;
 		public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Yowie");
 
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
+		}
+	}
+
+	public static class PlayerPrefs
+	{
+		static string file
+		{
+			get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+		}
+
+		static Dictionary<string, string> values
+		{
+			get { return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>(); }
+		}
+
+		public static bool HasKey(string key)
+		{
+			return values.ContainsKey(key);
+		}
+
+		public static string GetString(string key)
+		{
+			string value;
+			return values.TryGetValue(key, out value) ? value : "";
+		}
+
+		public static void SetString(string key, string value)
+		{
+			Dictionary<string, string> all = values;
+			all[key] = value;
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(file, JsonSerializer.Serialize(all));
 		}
 	}
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TrackingFacade : MonoBehaviour
+{
+	public void LogMetric(string metric, string value, bool isTimed)
+	{
+		Debug.Log("Tracking: " + metric + " [" + value + "]");
+	}
+}
