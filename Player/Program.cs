@@ -1,4 +1,6 @@
-// The host's part of the start, which Unity plays in the game: creates what the first scene holds, then runs frames.
+// The host's part of the start, which Unity plays in the game: loads the first scene, then runs frames and
+// prints the texts on screen.
+using System.Linq;
 using Highwire.FlowSystem;
 using UnityEngine;
 
@@ -6,9 +8,14 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		new GameObject("Bootstrap").AddComponent<Bootstrap>();
+		Scene.Build();
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 50;
 		PlayerLoop.RunFrames(frames);
-		Debug.Log("Player: at [" + FlowFacade.Instance.CurrentLocation + "] after " + frames + " frames");
+		GUILayoutFacade gui = Facades<GUILayoutFacade>.Instance;
+		Debug.Log("Player: at [" + Facades<FlowFacade>.Instance.CurrentLocation + "] after " + frames + " frames, on screen:");
+		foreach (GUIEd_Object obj in gui.layout.GetComponentsInChildren<GUIEd_Object>().Where(o => o.isActuallyActive && o.guiText != ""))
+		{
+			Debug.Log("  " + obj.screen.name + "/" + obj.name + ": " + obj.guiText);
+		}
 	}
 }

@@ -346,6 +346,11 @@ namespace UnityEngine
 			return go.GetComponentsInChildren<T>();
 		}
 
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return go.GetComponentsInChildren<T>(includeInactive);
+		}
+
 		public void SendMessage(string methodName)
 		{
 			go.SendMessage(methodName, null);

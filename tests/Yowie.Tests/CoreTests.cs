@@ -1,19 +1,11 @@
 using System.Collections.Generic;
-using System.IO;
 using Highwire.FlowSystem;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class CoreTests
+public class CoreTests : GameTest
 {
-	public CoreTests()
-	{
-		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "yowie-tests-" + Path.GetRandomFileName());
-		new GameObject("Bootstrap").AddComponent<Bootstrap>();
-	}
-
 	class Handler : ILocationHandler
 	{
 		public List<string> calls;
@@ -26,40 +18,44 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void TheStartReachesTheFlowsFirstLocation()
+	public void TheStartRunsTheQueueThenFollowsTheFirstLinks()
 	{
-		PlayerLoop.RunFrames(2);
-		Assert.Equal("IntroScreen", FlowFacade.Instance.CurrentLocation);
+		Frames(2);
+		Assert.Equal("LoadingScreen", Location);
+		Frames(2);
+		Assert.Equal("Parents", Location);
+		Assert.Contains("OperationQueue: starting GUILoader", log.ToString());
 	}
 
 	[Fact]
 	public void LinksMoveToTheirLocationAndTellEachHandlerInPriorityOrder()
 	{
+		Frames(4);
 		var calls = new List<string>();
 		FlowFacade flow = Facades<FlowFacade>.Instance;
-		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -1 });
-		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -6 });
-		PlayerLoop.RunFrames(2);
-		flow.FollowLink("Play");
-		Assert.Equal("LoginScreen", flow.CurrentLocation);
-		Assert.Equal(new[] { "-6:>IntroScreen:IntroScreen", "-1:>IntroScreen:IntroScreen", "-6:IntroScreen>LoginScreen:LoginScreen", "-1:IntroScreen>LoginScreen:LoginScreen" }, calls);
+		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -3 });
+		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -10 });
+		flow.FollowLink("Back");
+		Assert.Equal("ChooseSkin", flow.CurrentLocation);
+		Assert.Equal(new[] { "-10:Parents>ChooseSkin:ChooseSkinScreen", "-3:Parents>ChooseSkin:ChooseSkinScreen" }, calls);
 		flow.FollowLink("Nowhere");
-		Assert.Equal("LoginScreen", flow.CurrentLocation);
-		Assert.Equal(4, calls.Count);
+		Assert.Equal("ChooseSkin", flow.CurrentLocation);
+		Assert.Equal(2, calls.Count);
+		Assert.Contains("no link [Nowhere]", log.ToString());
 	}
 
 	[Fact]
 	public void ProgressComesBackAfterARestart()
 	{
-		PlayerLoop.RunFrame();
+		Frames();
 		Ranger.Instance.UpdateXP(1500, "test");
 		Ranger.Instance.UpdateGameData("FruitFlinger", 3);
 		Assert.Equal(3, Ranger.Instance.level);
-		PlayerLoop.RunFrame();
-		Object.DestroyImmediate(GameObject.FindObjectsOfType<Bootstrap>()[0].gameObject);
-		new GameObject("Bootstrap").AddComponent<Bootstrap>();
+		Frames();
+		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+		Scene.Build();
 		Assert.Equal(0, Ranger.Instance.xp);
-		PlayerLoop.RunFrame();
+		Frames();
 		Assert.Equal(1500, Ranger.Instance.xp);
 		Assert.Equal(3, Ranger.Instance.level);
 		Assert.Equal(3, Ranger.Instance.GetGameData("FruitFlinger"));
@@ -71,10 +67,10 @@ public class CoreTests
 		string encrypted = null, decrypted = null;
 		SaveDataFacade save = Facades<SaveDataFacade>.Instance;
 		save.Encrypt(MirevexEncryption.XOR, "&command=login&e=1", "webservice", s => encrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
-		PlayerLoop.RunFrame();
+		Frames();
 		Assert.NotEqual("&command=login&e=1", encrypted);
 		save.Decrypt(MirevexEncryption.XOR, encrypted, "webservice", s => decrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
-		PlayerLoop.RunFrame();
+		Frames();
 		Assert.Equal("&command=login&e=1", decrypted);
 	}
 

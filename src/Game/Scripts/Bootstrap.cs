@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The start, on the first scene's first object: creates the facades, runs the queued operations
-/// in order, then follows the flow's first link.
+/// The start, on the first scene's first object: creates the facades and the GUI layout, runs the queued
+/// operations in order (the scene's GUI loaders among them), then follows the flow's first link.
 /// </summary>
 public class Bootstrap : MonoBehaviour
 {
@@ -21,6 +21,12 @@ public class Bootstrap : MonoBehaviour
 		Facades<AudioFacade>.Register(gameObject.AddComponent<AudioFacade>());
 		Facades<TrackingFacade>.Register(gameObject.AddComponent<TrackingFacade>());
 		Facades<FlowFacade>.Register(gameObject.AddComponent<FlowFacade>());
+		Facades<FidelityManager>.Register(new FidelityManager());
+		GameObject gui = new GameObject("GUIEd_Layout");
+		GUIEd_Layout layout = gui.AddComponent<GUIEd_Layout>();
+		gui.AddComponent<Camera>();
+		layout.guiCamera = gui.AddComponent<GUIEd_Camera>();
+		Facades<FlowFacade>.Instance.AddLocationChangeTarget(new GUILayoutFacade(layout));
 		_operationQueue = gameObject.AddComponent<OperationQueue>();
 		_operationQueue.operations.AddRange(operations);
 	}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace YOWAPP_AssetLoaders
+{
+	/// <summary>
+	/// Loads a level (a scene) when asked, or when signalled, and once it is loaded signals its receiver.
+	/// </summary>
+	public class SceneLoader : MonoBehaviour
+	{
+		public string levelName = string.Empty;
+		public bool assetbundle;
+		public GameObject signalReceiver;
+		private bool _loading;
+
+		public bool AttemptLoadLevel()
+		{
+			if (string.IsNullOrEmpty(levelName) || _loading)
+			{
+				return false;
+			}
+			Debug.Log("SceneLoader: loading level [" + levelName + "]" + (assetbundle ? " from its asset bundle" : ""));
+			_loading = true;
+			return true;
+		}
+
+		void OnSignal()
+		{
+			AttemptLoadLevel();
+		}
+
+		void Update()
+		{
+			if (_loading)
+			{
+				_loading = false;
+				Application.loadedLevelName = levelName;
+				if (signalReceiver != null)
+				{
+					signalReceiver.SendMessage("OnSignal");
+				}
+			}
+		}
+	}
+}
