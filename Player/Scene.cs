@@ -96,7 +96,7 @@ public static class Scene
 		PopupLayer popup = Screen<PopupLayer>("PopupLayer", loader);
 		popup.background = Gui("Background", popup, 0, 0, 100, 100);
 		popup.panel = Gui("Panel", popup, 20, 20, 60, 60);
-		popup.contentText = Gui("Content", popup.panel, 5, 5, 90, 60);
+		popup.contentText = Gui("PopupText", popup.panel, 5, 5, 90, 60);
 		popup.left = Button("Left", popup.panel, 5, 75, 40, 20, popup, "OnButtonLeft");
 		popup.right = Button("Right", popup.panel, 55, 75, 40, 20, popup, "OnButtonRight");
 		popup.middle = Button("Middle", popup.panel, 30, 75, 40, 20, popup, "OnButtonMiddle");
