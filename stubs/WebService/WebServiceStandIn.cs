@@ -126,7 +126,7 @@ public class WebServiceStandIn
 				}
 				return "suggestion=" + name;
 			case "forgottenPassword":
-				r = Find(F("username"));
+				r = Find(F("username")) ?? Rangers.Values.FirstOrDefault(x => string.Equals(x["parentEmail"], F("username").Trim(), StringComparison.OrdinalIgnoreCase));
 				return r == null ? "error=unknown username" : "parentEmail=" + r["parentEmail"];
 			case "resetPassword" or "deactivate" or "updateRanger" or "saveCrystals" or "saveXP" or "saveQuizAnswered" or "saveGame" or "getStickersOwned" or "saveStickersOwned":
 				if (r == null)

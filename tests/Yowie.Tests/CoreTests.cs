@@ -22,15 +22,14 @@ public class CoreTests : GameTest
 	{
 		Frames(2);
 		Assert.Equal("LoadingScreen", Location);
-		Frames(2);
-		Assert.Equal("Parents", Location);
+		ReachTheParentsPage();
 		Assert.Contains("OperationQueue: starting GUILoader", log.ToString());
 	}
 
 	[Fact]
 	public void LinksMoveToTheirLocationAndTellEachHandlerInPriorityOrder()
 	{
-		Frames(4);
+		ReachTheParentsPage();
 		var calls = new List<string>();
 		FlowFacade flow = Facades<FlowFacade>.Instance;
 		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -3 });

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using Highwire.Ed.Json;
 using Highwire.FlowSystem;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// Runs the game from the start that the README gives, and acts as the player does.
@@ -10,9 +12,13 @@ using UnityEngine;
 public abstract class GameTest
 {
 	protected StringWriter log = new StringWriter();
+	protected static WebServiceStandIn service;
 
 	protected GameTest()
 	{
+		service?.Stop();
+		service = new WebServiceStandIn((string)JsonLoader.data("config")["webService"]);
+		service.Start();
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) UnityEngine.Object.DestroyImmediate(t.gameObject);
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "yowie-tests-" + Path.GetRandomFileName());
 		Application.loadedLevelName = "";
@@ -28,6 +34,29 @@ public abstract class GameTest
 	protected static void Frames(int count = 1)
 	{
 		PlayerLoop.RunFrames(count);
+	}
+
+	protected static void WaitFor(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+		{
+			Frames();
+			System.Threading.Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	protected static void ReachTheParentsPage()
+	{
+		WaitFor(() => Facades<FlowFacade>.Instance.CurrentLocation == "Parents");
+		Frames(2);
+	}
+
+	protected static void Type(string field, string text)
+	{
+		Press(field);
+		Input.Type(new string('\b', 30) + text);
+		Frames();
 	}
 
 	static void Pointer(Vector2 at, bool down)

@@ -7,7 +7,7 @@ public class GuiTests : GameTest
 {
 	public GuiTests()
 	{
-		Frames(4);
+		ReachTheParentsPage();
 	}
 
 	static void CloseYowieMessage()

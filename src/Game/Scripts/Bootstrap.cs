@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Yowie;
 
 /// <summary>
 /// The start, on the first scene's first object: creates the facades and the GUI layout, runs the queued
@@ -27,8 +28,12 @@ public class Bootstrap : MonoBehaviour
 		gui.AddComponent<Camera>();
 		layout.guiCamera = gui.AddComponent<GUIEd_Camera>();
 		Facades<FlowFacade>.Instance.AddLocationChangeTarget(new GUILayoutFacade(layout));
+		WebServiceFacade webService = gameObject.AddComponent<WebServiceFacade>();
+		webService.InitSaveData();
 		_operationQueue = gameObject.AddComponent<OperationQueue>();
+		_operationQueue.operations.Add(webService);
 		_operationQueue.operations.AddRange(operations);
+		webService.operationQueue = _operationQueue;
 	}
 
 	void Update()

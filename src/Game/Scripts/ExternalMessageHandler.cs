@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Messages to and from the page the game runs in: the user id and name it hands in, and whether the game is online.
+/// Messages to and from the page the game runs in: the user id and name it hands in (from a reset-password
+/// or deactivate link), and whether the game is online.
 /// </summary>
 public class ExternalMessageHandler : MonoBehaviour
 {
@@ -11,6 +13,7 @@ public class ExternalMessageHandler : MonoBehaviour
 	public bool _pIsOnline = true;
 	public string inputUserId = string.Empty;
 	public string inputUsername = string.Empty;
+	private bool _isOfflineMode;
 
 	void Awake()
 	{
@@ -25,10 +28,25 @@ public class ExternalMessageHandler : MonoBehaviour
 	public void SetOfflineMode()
 	{
 		_pIsOnline = false;
+		_isOfflineMode = true;
 	}
 
+	/// <summary>
+	/// Tells whether the game's web service can be reached (never in offline mode).
+	/// </summary>
 	public void RequestInternetConnection(Action<bool> onResult)
 	{
+		StartCoroutine(CheckConnection(onResult));
+	}
+
+	private IEnumerator CheckConnection(Action<bool> onResult)
+	{
+		if (!_isOfflineMode)
+		{
+			WWW www = new WWW((string)JsonLoader.data("config")["webService"]);
+			yield return www;
+			_pIsOnline = www.error == null;
+		}
 		onResult(_pIsOnline);
 	}
 }

@@ -1,9 +1,12 @@
 using UnityEngine;
 
-public class TrackingFacade : MonoBehaviour
+namespace Yowie
 {
-	public void LogMetric(string metric, string value, bool isTimed)
+	public class TrackingFacade : MonoBehaviour
 	{
-		Debug.Log("Tracking: " + metric + " [" + value + "]");
+		public void LogMetric(string metric, string value, bool isTimed)
+		{
+			Debug.Log("Tracking: " + metric + " [" + value + "]");
+		}
 	}
 }

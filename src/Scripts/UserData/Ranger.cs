@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The ranger playing: account, Yowie, level, XP, crystals, quiz answers and best game levels.
-/// Kept by the SaveDataFacade under "ranger"; a signed-in ranger is loaded from the web service.
+/// Kept by the SaveDataFacade under "ranger"; a signed-in ranger is loaded from the web service, and each
+/// change of progress is sent to it.
 /// </summary>
 public class Ranger : PersistentBehaviour
 {
@@ -122,6 +123,10 @@ public class Ranger : PersistentBehaviour
 		hasAccount = hasLeveledUp = false;
 		_games.Clear();
 		markedForSave = true;
+		if (WebServiceFacade.Instance != null)
+		{
+			WebServiceFacade.Instance.signout();
+		}
 	}
 
 	public void SetAccount()
@@ -140,17 +145,24 @@ public class Ranger : PersistentBehaviour
 	public void UpdateAvatar()
 	{
 		markedForSave = true;
+		WebServiceFacade.Instance.updateRanger(null, null, this, "avatar");
 	}
 
 	public void UpdateXP(int amount, string notes)
 	{
 		xp += amount;
+		int before = level;
 		while (level < GlobalDefines.MAX_LEVEL && xp >= GlobalDefines.getLevelXP(level))
 		{
 			level++;
 			hasLeveledUp = true;
 		}
 		markedForSave = true;
+		WebServiceFacade.Instance.saveXP(null, null, this, amount, notes);
+		if (level != before)
+		{
+			WebServiceFacade.Instance.updateRanger(null, null, this, "level");
+		}
 	}
 
 	public void UpdateCrystalsEarned(int amount, string notes)
@@ -158,12 +170,14 @@ public class Ranger : PersistentBehaviour
 		crystals += amount;
 		crystalsTotal += amount;
 		markedForSave = true;
+		WebServiceFacade.Instance.saveCrystals(null, null, this, amount, notes);
 	}
 
 	public void SpendCrystals(int amount, string notes)
 	{
 		crystals -= amount;
 		markedForSave = true;
+		WebServiceFacade.Instance.saveCrystals(null, null, this, -amount, notes);
 	}
 
 	public void UpdateQuestionsAnswered(int total)
@@ -171,6 +185,7 @@ public class Ranger : PersistentBehaviour
 		quiz = "" + total;
 		quizTotal += total;
 		markedForSave = true;
+		WebServiceFacade.Instance.saveAnswered(null, null, this, total);
 	}
 
 	public int GetGameData(string gameId)

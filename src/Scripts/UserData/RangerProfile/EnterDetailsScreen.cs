@@ -191,11 +191,10 @@ public class EnterDetailsScreen : ScreenBase
 				if (!_isGenerating && Facades<WebServiceFacade>.Instance != null)
 				{
 						_isGenerating = true;
-						Facades<WebServiceFacade>.Instance.generateUsername(onGenerateValid, onGenerateFail, new object[]
-						{
+						Facades<WebServiceFacade>.Instance.generateUsername(onGenerateValid, onGenerateFail,
 								gender.ToString(),
 								username
-						});
+						);
 				}
 		}
 
@@ -233,12 +232,11 @@ public class EnterDetailsScreen : ScreenBase
 				}
 				else
 				{
-						Facades<WebServiceFacade>.Instance.register(onRegisterValid, onRegisterFail, new object[]
-						{
+						Facades<WebServiceFacade>.Instance.register(onRegisterValid, onRegisterFail,
 								Ranger.Instance,
 								passwordText,
 								emailText
-						});
+						);
 				}
 		}
 

@@ -77,10 +77,9 @@ public class ForgottenDetailsScreen : ScreenBase
 		{
         if (_isEmailValid)
         {
-            Facades<WebServiceFacade>.Instance.forgottenPassword(OnRequestValid, OnRequestFail, new object[]
-            {
+            Facades<WebServiceFacade>.Instance.forgottenPassword(OnRequestValid, OnRequestFail,
 						inputText
-            });
+            );
         }
         else
         {

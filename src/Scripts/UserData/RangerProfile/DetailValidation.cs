@@ -1,0 +1,5 @@
+public enum DetailValidation
+{
+	EMAIL,
+	CONFIRM
+}

@@ -1,0 +1,159 @@
+using Highwire.FlowSystem;
+using UnityEngine;
+using Xunit;
+
+public class RangerTests : GameTest
+{
+	public RangerTests()
+	{
+		ReachTheParentsPage();
+		Press("MessageButton");
+		Frames();
+	}
+
+	static WebServiceFacade Web
+	{
+		get { return Facades<WebServiceFacade>.Instance; }
+	}
+
+	string Register(string name, string password)
+	{
+		Web.register(null, null, Ranger.Instance, password, "mum@example.com");
+		WaitFor(() => Web.IsSignedIn);
+		Ranger.Instance.SignOut();
+		return Ranger.Instance.pastUsernames[0] == name ? service.Rangers.Count + "" : null;
+	}
+
+	void LogIn(string password)
+	{
+		Press("NavHub");
+		Assert.Equal("Login", Location);
+		Frames();
+		Type("Password", password);
+		Press("LoginButton");
+	}
+
+	[Fact]
+	public void LoggingInLoadsTheRangerAndAWrongPasswordShowsThePopup()
+	{
+		Ranger.Instance.Username = "bob";
+		Register("bob", "secret");
+		LogIn("wrong");
+		WaitFor(() => Gui("LoginPopup").visible);
+		Assert.Equal("That name and password don't match. Try again!", Gui("LoginPopupTitle").guiText);
+		Assert.Equal("Login", Location);
+		Press("LoginPopup");
+		Type("Password", "secret");
+		Press("LoginButton");
+		WaitFor(() => Location == "WelcomeRanger");
+		Assert.Equal("bob", Ranger.Instance.Username);
+		Assert.True(Web.IsSignedIn && Ranger.Instance.hasAccount);
+	}
+
+	[Fact]
+	public void ForgottenResetAndDeactivateSendTheirRequestsAndShowTheResult()
+	{
+		Ranger.Instance.Username = "amy";
+		string id = Register("amy", "old");
+		LogIn("x");
+		WaitFor(() => Gui("LoginPopup").visible);
+		Press("LoginPopup");
+		Press("ForgottenButton");
+		Type("EmailInput", "nobody@example.com");
+		Press("SendButton");
+		WaitFor(() => Gui("ForgottenPopup").visible);
+		Assert.Equal("We couldn't find a ranger with that e-mail.", Gui("ForgottenPopupTitle").guiText);
+		Gui("ForgottenPopup").visible = false;
+		Type("EmailInput", "mum@example.com");
+		Press("SendButton");
+		WaitFor(() => Gui("ForgottenPopupTitle").guiText.Contains("mum@example.com"));
+
+		ExternalMessageHandler.Instance.inputUserId = id;
+		ExternalMessageHandler.Instance.inputUsername = "amy";
+		Facades<FlowFacade>.Instance.FollowGlobalLink("ResetPassword");
+		Frames(2);
+		Assert.Equal("Hi amy, choose a new password.", Gui("ResetIntro").guiText);
+		Type("NewPassword", "new");
+		Type("ConfirmPassword", "new");
+		Press("ResetSend");
+		WaitFor(() => Gui("ResetPopup").visible);
+		Assert.Equal("Done, amy! Log in with your new password.", Gui("ResetPopupTitle").guiText);
+		Assert.Equal("new", service.Rangers[id]["password"]);
+
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Deactivate");
+		Frames(2);
+		Press("DeactivateSend");
+		WaitFor(() => Gui("DeactivateIntro").guiText == "The account is closed.");
+		Assert.Equal("0", service.Rangers[id]["active"]);
+	}
+
+	[Fact]
+	public void ProgressWaitsForSignInThenReachesTheServiceAndFailuresAreReported()
+	{
+		Ranger.Instance.Username = "cat";
+		string id = Register("cat", "pw");
+		Ranger.Instance.UpdateXP(150, "quiz");
+		Ranger.Instance.UpdateCrystalsEarned(5, "quiz");
+		Ranger.Instance.UpdateQuestionsAnswered(3);
+		Frames(20);
+		Assert.Equal("0", service.Rangers[id]["xp"]);
+		LogIn("pw");
+		WaitFor(() => service.Rangers[id]["quizTotal"] == "3");
+		Assert.Equal("150", service.Rangers[id]["xp"]);
+		Assert.Equal("2", service.Rangers[id]["level"]);
+		Assert.Equal("5", service.Rangers[id]["crystals"]);
+		Web.saveGame(null, null, Ranger.Instance, "FruitFlinger", 4, 2, 10);
+		WaitFor(() => service.Rangers[id]["games"].Contains("\"FruitFlinger\":4"));
+
+		service.Stop();
+		Ranger.Instance.UpdateCrystalsEarned(1, "quiz");
+		WaitFor(() => Gui("MessageText").guiText == "The connection is weak. Try again soon!" && Gui("Message").visible);
+	}
+
+	[Fact]
+	public void LoggingOutWaitsForThePendingSaves()
+	{
+		Ranger.Instance.Username = "dan";
+		string id = Register("dan", "pw");
+		LogIn("pw");
+		WaitFor(() => Web.IsSignedIn);
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Parents");
+		Ranger.Instance.UpdateCrystalsEarned(7, "game");
+		Press("NavHub");
+		Assert.Equal("ConfirmLogout", Location);
+		Press("ConfirmLogout");
+		WaitFor(() => Location == "Login");
+		Assert.Equal("7", service.Rangers[id]["crystals"]);
+		Assert.False(Web.IsSignedIn);
+		Assert.Equal("", Ranger.Instance.id);
+	}
+
+	[Fact]
+	public void TheMenuBarLaysOutItsButtonsShowsScoresMutesAndFollowsLinks()
+	{
+		Assert.True(Gui("NavHub").visible && Gui("Parents").visible && !Gui("RangerLevel").visible);
+		Assert.Equal("Log in", Gui("IconLogin").guiText);
+		Press("NavAudio");
+		Assert.True(AudioFacade.Instance.muted && Gui("AudioOff").visible && !Gui("AudioOn").visible);
+		Press("NavHub");
+		Assert.Equal("Login", Location);
+		Assert.False(Gui("NavHub").visible);
+		Ranger.Instance.UpdateCrystalsEarned(12, "test");
+		Facades<GUILayoutFacade>.Instance.Refresh();
+		Assert.Equal("12", Gui("Crystals").guiText);
+		Assert.Equal("1", Gui("Level").guiText);
+		Press("Parents");
+		Assert.Equal("Parents", Location);
+	}
+
+	[Fact]
+	public void ChoosingARangerSetsTheGenderAndGoesOn()
+	{
+		Press("NavHub");
+		Press("NewMemberButton");
+		Assert.Equal("ChooseRanger", Location);
+		Press("Girl");
+		Assert.Equal(GameDefines.GENDER.GIRL, Ranger.Instance.Gender);
+		Assert.Equal("EnterDetails", Location);
+	}
+}
