@@ -23,7 +23,9 @@ public class CoreTests : GameTest
 		Frames(2);
 		Assert.Equal("LoadingScreen", Location);
 		ReachTheParentsPage();
-		Assert.Contains("OperationQueue: starting GUILoader", log.ToString());
+		string started = log.ToString();
+		Assert.True(started.IndexOf("starting WebServiceFacade") < started.IndexOf("WebServiceFacade: Initialise"));
+		Assert.True(started.IndexOf("WebServiceFacade: Initialise") < started.IndexOf("starting GUILoader"));
 	}
 
 	[Fact]

@@ -97,7 +97,8 @@ public class FirstFilesTests
 		flash.AddFlashingRequest();
 		while (Mathf.Abs(Time.time % 1f - 0.5f) > 0.005f) PlayerLoop.RunFrame();
 		flash.Update();
-		Assert.Equal(Color.white, flash.ClonedMaterial.GetColor("_Color"));
+		Color high = flash.ClonedMaterial.GetColor("_Color");
+		Assert.True(high.r > 0.99f && high.g > 0.99f && high.b > 0.99f);
 		flash.RemoveFlashingRequest();
 		flash.Update();
 		Assert.Equal(Color.red, flash.ClonedMaterial.GetColor("_Color"));

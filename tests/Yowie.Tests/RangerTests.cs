@@ -119,11 +119,13 @@ public class RangerTests : GameTest
 		WaitFor(() => Web.IsSignedIn);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Parents");
 		Ranger.Instance.UpdateCrystalsEarned(7, "game");
+		Ranger.Instance.UpdateCrystalsEarned(7, "game");
 		Press("NavHub");
 		Assert.Equal("ConfirmLogout", Location);
 		Press("ConfirmLogout");
+		Assert.True(Gui("ConfirmSpinner").visible);
 		WaitFor(() => Location == "Login");
-		Assert.Equal("7", service.Rangers[id]["crystals"]);
+		WaitFor(() => service.Rangers[id]["crystals"] == "14");
 		Assert.False(Web.IsSignedIn);
 		Assert.Equal("", Ranger.Instance.id);
 	}
