@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using LitJson;
 using UnityEngine;
@@ -67,8 +68,8 @@ public class PersistentBehaviour : MonoBehaviour, IPersistent
 }
 
 /// <summary>
-/// Keeps the data of every PersistentBehaviour in the PlayerPrefs under its persistence key (for the signed-in
-/// ranger unless it is global), hands each save to onSave, and encrypts and decrypts text.
+/// Keeps the data of every PersistentBehaviour under its persistence key (for the signed-in ranger unless it is
+/// global), in the PlayerPrefs or else in a file of its own, hands each save to onSave, and encrypts and decrypts text.
 /// </summary>
 public class SaveDataFacade : MonoBehaviour
 {
@@ -79,18 +80,27 @@ public class SaveDataFacade : MonoBehaviour
 	{
 		foreach (PersistentBehaviour persistent in FindObjectsOfType<PersistentBehaviour>())
 		{
-			string key = (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "/") + persistent.persistenceKey;
-			if (_loaded.Add(persistent) && persistent.doUsePlayerPrefs && PlayerPrefs.HasKey(key))
+			string key = (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "_") + persistent.persistenceKey;
+			string file = Path.Combine(Application.persistentDataPath, key + ".json");
+			if (_loaded.Add(persistent))
 			{
-				persistent.FromString(PlayerPrefs.GetString(key));
+				if (persistent.doUsePlayerPrefs ? PlayerPrefs.HasKey(key) : File.Exists(file))
+				{
+					persistent.FromString(persistent.doUsePlayerPrefs ? PlayerPrefs.GetString(key) : File.ReadAllText(file));
+				}
 			}
 			if (persistent.markedForSave)
 			{
 				persistent.markedForSave = false;
 				string data = ((IPersistent)persistent).saveData;
-				if (persistent.doUsePlayerPrefs && data != null)
+				if (data != null && persistent.doUsePlayerPrefs)
 				{
 					PlayerPrefs.SetString(key, data);
+				}
+				else if (data != null)
+				{
+					Directory.CreateDirectory(Application.persistentDataPath);
+					File.WriteAllText(file, data);
 				}
 				if (onSave != null)
 				{

@@ -27,6 +27,25 @@ namespace Highwire.FlowUtil
 		}
 
 		/// <summary>
+		/// Whether the object is parent itself or lies under it (anywhere below, or right below when not recursive).
+		/// </summary>
+		public static bool IsChildOf(this GameObject gameObject, GameObject parent, bool recursive)
+		{
+			for (Transform t = gameObject.transform; t != null; t = t.parent)
+			{
+				if (t == parent.transform)
+				{
+					return true;
+				}
+				if (!recursive && t != gameObject.transform)
+				{
+					return false;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// Wraps the value round into min..max, both included.
 		/// </summary>
 		public static int Wrap(int value, int min, int max)
