@@ -38,6 +38,21 @@ public static class Scene
 		return o;
 	}
 
+	public static GUIEd_Object Button(string name, Component parent, float x, float y, float w, float h, Component receiver, string action, int arg)
+	{
+		GUIEd_Object o = Button(name, parent, x, y, w, h, receiver, action);
+		o.input.onReleaseSignals.receivers[0].altArgType = ReceiverItem.ArgType.Int;
+		o.input.onReleaseSignals.receivers[0].intArg = arg;
+		return o;
+	}
+
+	static GUIEd_Object Input(string name, Component parent, float x, float y, float w, float h)
+	{
+		GUIEd_Object o = Gui(name, parent, x, y, w, h);
+		o.gameObject.AddComponent<GUIEd_Input>().keyboardInput = true;
+		return o;
+	}
+
 	/// <summary>
 	/// A screen, built inactive so that its script's fields are set before it wakes, as a prefab's are.
 	/// </summary>
@@ -47,6 +62,79 @@ public static class Scene
 		go.SetActive(false);
 		go.AddComponent<GUIEd_Screen>().layerNames.AddRange(layers);
 		return go.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// The sticker book: its scene of six habitats above a strip of sticker buttons, and its popups.
+	/// </summary>
+	static StickerbookScreen StickerBook(GUILoader loader)
+	{
+		StickerbookScreen book = Screen<StickerbookScreen>("StickerbookScreen", loader, "MenuBar", "PopupLayer");
+		StickerScene scene = book.scene = Gui("StickerScene", book, 0, 10, 100, 60).gameObject.AddComponent<StickerScene>();
+		scene.titleText = Gui("HabitatTitle", book, 30, 10, 40, 6);
+		Button("HabitatLeft", book, 2, 35, 5, 10, scene, "onEnvironmentScrollPressed", -1);
+		Button("HabitatRight", book, 93, 35, 5, 10, scene, "onEnvironmentScrollPressed", 1);
+		GUIEd_Object strip = Gui("StickerStrip", book, 10, 75, 80, 20);
+		book.dragArea = strip.gameObject.AddComponent<GUIEd_DragArea>();
+		GUIEd_Object scroll = Gui("StickerScroll", strip, 0, 0, 100, 100);
+		scroll.gameObject.AddComponent<ScrollableGUIObject>()._dragArea = book.dragArea;
+		var types = (StickerData.Environment[])System.Enum.GetValues(typeof(StickerData.Environment));
+		scene.environments = new StickerEnvironment[types.Length];
+		for (int i = 0; i < types.Length; i++)
+		{
+			string habitat = types[i].ToString();
+			scene.environments[i] = Gui(habitat, scene, 0, 0, 100, 100).gameObject.AddComponent<StickerEnvironment>();
+			scene.environments[i].type = types[i];
+			GUIEd_Object container = Gui("Container_" + habitat, scroll, 0, 0, 100, 100);
+			typeof(StickerbookScreen).GetField("container_" + habitat).SetValue(book, container);
+			Button("Tab_" + habitat, book, 10 + i * 13, 72 - 3, 12, 3, scene, "EnvironmentTabPressed", i);
+		}
+		book.stickerArrowLeft = Button("StripLeft", book, 2, 80, 6, 10, book, "OnStickerScrollPressed", "Back");
+		book.stickerArrowRight = Button("StripRight", book, 92, 80, 6, 10, book, "OnStickerScrollPressed", "Next");
+		book.stickerContainer = Gui("PlacedStickers", book, 0, 0, 100, 100);
+
+		GameObject buttonPrefab = PlayerLoop.Prefab("StickerButton");
+		GUIEd_Object button = buttonPrefab.AddComponent<GUIEd_Object>();
+		button.width = button.height = 100;
+		buttonPrefab.AddComponent<GUIEd_Input>();
+		StickerButton sticker = buttonPrefab.AddComponent<StickerButton>();
+		sticker.stickerImage = Gui("StickerImage", button, 0, 0, 100, 100);
+		sticker.panel = Gui("LockPanel", button, 0, 0, 100, 100);
+		sticker.code = Gui("CodeIcon", button, 0, 0, 30, 30);
+		sticker.timed = Gui("TimedIcon", button, 0, 0, 30, 30);
+		sticker.levelLabel = Gui("LevelLabel", button, 0, 70, 50, 30);
+		sticker.crystalsLabel = Gui("CrystalsLabel", button, 50, 70, 50, 30);
+		book.stickerButtonPrefab = button;
+
+		GameObject placedPrefab = PlayerLoop.Prefab("Sticker");
+		GUIEd_Object placed = placedPrefab.AddComponent<GUIEd_Object>();
+		placed.width = placed.height = 60;
+		Sticker handles = placedPrefab.AddComponent<Sticker>();
+		handles.handle_Container = Gui("Handles", placed, 0, 0, 100, 100);
+		handles.handle_FlipVertical = Gui("FlipVertical", placed, -20, -20, 20, 20);
+		handles.handle_FlipHorizontal = Gui("FlipHorizontal", placed, 100, -20, 20, 20);
+		handles.handle_Rotate = Gui("Rotate", placed, 100, 100, 20, 20);
+		book.stickerPrefab = placed;
+
+		book.loadSpinner = Gui("BookSpinner", book, 45, 40, 10, 10);
+		book.popup_Fade = Gui("Fade", book, 0, 0, 100, 100);
+		book.popup_AnimalInfo = Gui("AnimalInfo", book, 15, 15, 70, 70);
+		Transform info = book.popup_AnimalInfo.transform;
+		string[] fields = { "Image", "Name", "Latin", "LatinLabel", "Eats", "EatsLabel", "Conservation", "Description", "Status", "Found", "FoundLabel", "BannerColor", "Endangered", "NewRescueTitle" };
+		for (int i = 0; i < fields.Length; i++)
+		{
+			typeof(StickerbookScreen).GetField("animalInfo" + fields[i]).SetValue(book, Gui("AnimalInfo" + fields[i], info, 40, i * 6, 55, 6));
+		}
+		book.animalVideo = Gui("AnimalVideo", info, 0, 0, 35, 50);
+		Button("AnimalInfoClose", info, 90, 0, 10, 8, book, "HideAnimalInfo");
+		book.popup_CodeInvalid = Gui("StickerCodeInvalid", book, 25, 30, 50, 30, "That code doesn't work.");
+		book.popup_EnterCode = Gui("EnterCode", book, 25, 30, 50, 30);
+		book.enterCodeTitle = Gui("StickerEnterCodeTitle", book.popup_EnterCode, 5, 5, 90, 20);
+		book.codeHint = Gui("StickerCodeHint", book.popup_EnterCode, 5, 25, 90, 20);
+		book.codeInputArea = Input("StickerCodeInput", book.popup_EnterCode, 5, 50, 90, 20);
+		Button("StickerCodeOk", book.popup_EnterCode, 35, 75, 30, 20, book, "EnterCodeClicked");
+		book.guiSkin = new GUISkin();
+		return book;
 	}
 
 	public static Bootstrap Build()
@@ -192,11 +280,63 @@ public static class Scene
 		Button("Girl", ranger, 55, 40, 25, 30, ranger, "onRangerPressed", "GIRL");
 		screens.Add(ranger);
 
+		IntroScreen intro = Screen<IntroScreen>("IntroScreen", loader, "MenuBar", "PopupLayer");
+		GUIEd_Object introLoading = Gui("IntroLoading", intro, 30, 45, 40, 10, "Loading...");
+		GUIEd_Object introContent = Gui("IntroContent", intro, 0, 10, 100, 90);
+		GUIEd_Object introError = Button("IntroError", intro, 30, 45, 40, 10, intro, "OnExitApp");
+		GUIEd_Object introOffline = Button("PlayOffline", intro, 30, 60, 40, 10, intro, "OnOfflinePlayPressed");
+		intro._hiddenWhileLoading = new[] { introContent };
+		intro._hiddenAfterLoading = new[] { introLoading };
+		intro._shownOnError = new[] { introError };
+		intro._shownOnOffLine = new[] { introOffline };
+		intro.newsTitle = Gui("NewsTitle", introContent, 5, 5, 50, 10);
+		intro.newsText = Gui("NewsText", introContent, 5, 15, 50, 30);
+		intro.enterCodeTitle = Gui("EnterCodeTitle", introContent, 60, 5, 35, 8, "Enter your code");
+		intro.codeInput = Input("CodeInput", introContent, 60, 15, 35, 8);
+		intro.codeHint = Gui("CodeHint", introContent, 60, 24, 35, 8);
+		Button("SubmitCode", introContent, 60, 34, 35, 8, intro, "OnSubmitCode");
+		Button("Play", introContent, 35, 70, 30, 12, intro, "onPlayPressed");
+		intro.popupCode = Gui("CodeInvalid", intro, 25, 30, 50, 30, "That code doesn't work. Try again!");
+		intro.popupMessage = Gui("IntroPopup", intro, 25, 30, 50, 30);
+		intro.popupTitle = Gui("IntroPopupTitle", intro.popupMessage, 5, 5, 90, 90);
+		intro.inputTextFieldStyle = new GUIStyle();
+		screens.Add(intro);
+
+		screens.Add(StickerBook(loader));
+
+		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");
+		levelUp.badges = new GUIEd_Object[14];
+		for (int i = 0; i < levelUp.badges.Length; i++)
+		{
+			levelUp.badges[i] = Gui("Badge" + i, levelUp, 5, 5, 10, 10);
+		}
+		levelUp.rangerNameText = Gui("RangerName", levelUp, 20, 5, 40, 8);
+		levelUp.rangerLevelText = Gui("RangerLevel", levelUp, 20, 14, 40, 8);
+		levelUp.rangerYowieText = Gui("RangerYowie", levelUp, 20, 23, 40, 8);
+		levelUp.progressInfo = Gui("ProgressInfo", levelUp, 10, 35, 80, 40);
+		levelUp.progressStickers = Gui("ProgressStickers", levelUp.progressInfo, 0, 0, 30, 100);
+		levelUp.progressCrystals = Gui("ProgressCrystals", levelUp.progressInfo, 35, 0, 30, 100);
+		levelUp.progressQuestions = Gui("ProgressQuestions", levelUp.progressInfo, 70, 0, 30, 100);
+		levelUp.animalInfo = Gui("RewardInfo", levelUp, 10, 35, 80, 40);
+		levelUp.animalInfoImage = Gui("RewardImage", levelUp.animalInfo, 0, 0, 30, 100);
+		levelUp.animalInfoName = Gui("RewardName", levelUp.animalInfo, 35, 0, 60, 20);
+		levelUp.animalInfoEats = Gui("RewardEats", levelUp.animalInfo, 35, 20, 60, 20);
+		levelUp.animalInfoConservation = Gui("RewardThreat", levelUp.animalInfo, 35, 40, 60, 20);
+		levelUp.animalInfoFound = Gui("RewardFound", levelUp.animalInfo, 35, 60, 60, 20);
+		levelUp.animalInfoBannerColor = Gui("RewardBanner", levelUp.animalInfo, 0, 90, 100, 10);
+		levelUp.animalInfoEndangered = Gui("RewardRisk", levelUp.animalInfo, 35, 80, 60, 20);
+		Button("LevelUpPlay", levelUp, 40, 80, 20, 10, levelUp, "onPlayPressed");
+		screens.Add(levelUp);
+
 		foreach (MonoBehaviour screen in screens)
 		{
 			screen.gameObject.SetActive(true);
 		}
-		new GameObject("GUIYowie").AddComponent<GUIYowie>();
+		GameObject yowie = new GameObject("GUIYowie");
+		yowie.SetActive(false);
+		var yowies = (GameDefines.YOWIE[])System.Enum.GetValues(typeof(GameDefines.YOWIE));
+		yowie.AddComponent<GUIYowie>()._yowiePrefabs = System.Array.ConvertAll(yowies, y => new GUIYowie.YowiePrefabPair { _name = y, _prefab = PlayerLoop.Prefab(y.ToString()), _scale = 1f });
+		yowie.SetActive(true);
 		return bootstrap;
 	}
 }

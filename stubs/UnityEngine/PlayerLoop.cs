@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop (UnityEngine): the host (the Player example, a test) sets the
 // input and calls PlayerLoop.RunFrame(); each frame runs Start, FixedUpdate (rigidbodies, agents), Update,
-// coroutines and invokes, OnGUI, end-of-frame coroutines, then the destroys of the frame.
+// coroutines and invokes, OnGUI, end-of-frame coroutines, then the destroys of the frame. A prefab the host
+// builds with PlayerLoop.Prefab stays out of the scene, as an asset does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -77,6 +78,11 @@ namespace UnityEngine
 			foreach (Object o in destroyQueue.ToArray()) o.DoDestroy();
 			destroyQueue.Clear();
 			Input.EndFrame();
+		}
+
+		public static GameObject Prefab(string name)
+		{
+			return new GameObject(name) { inScene = false };
 		}
 
 		public static void RunFrames(int count)

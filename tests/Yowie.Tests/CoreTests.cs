@@ -21,8 +21,7 @@ public class CoreTests : GameTest
 	public void TheStartRunsTheQueueThenFollowsTheFirstLinks()
 	{
 		Frames(2);
-		Assert.Equal("LoadingScreen", Location);
-		ReachTheParentsPage();
+		Assert.Equal("IntroScreen", Location);
 		string started = log.ToString();
 		Assert.True(started.IndexOf("starting WebServiceFacade") < started.IndexOf("WebServiceFacade: Initialise"));
 		Assert.True(started.IndexOf("WebServiceFacade: Initialise") < started.IndexOf("starting GUILoader"));

@@ -14,6 +14,7 @@ public abstract class GameTest
 	protected StringWriter log = new StringWriter();
 	protected static WebServiceStandIn service;
 
+
 	protected GameTest()
 	{
 		service?.Stop();
@@ -48,7 +49,11 @@ public abstract class GameTest
 
 	protected static void ReachTheParentsPage()
 	{
-		WaitFor(() => Facades<FlowFacade>.Instance.CurrentLocation == "Parents");
+		Frames(2);
+		WaitFor(() => Gui("IntroContent").visible);
+		Frames();
+		Press("Parents");
+		Assert.Equal("Parents", Facades<FlowFacade>.Instance.CurrentLocation);
 		Frames(2);
 	}
 

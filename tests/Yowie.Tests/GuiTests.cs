@@ -119,12 +119,14 @@ public class GuiTests : GameTest
 	[Fact]
 	public void TheLoadingScreenLoadsTheLevelThenFollowsTheNextLink()
 	{
+		LoadingScreen.NavigateToHub();
+		Assert.Equal("LoadingScreen", Location);
+		WaitFor(() => Location == "Hub");
 		Assert.Equal("Main", Application.loadedLevelName);
 		LoadingScreen.NavigateToHub();
 		Assert.Equal("LoadingScreen", Location);
-		Frames(2);
+		WaitFor(() => Location == "Hub");
 		Assert.Equal("Combined_Hub_Scenes", Application.loadedLevelName);
-		Assert.Equal("Hub", Location);
 	}
 
 	[Fact]

@@ -118,14 +118,13 @@ public class RangerTests : GameTest
 		LogIn("pw");
 		WaitFor(() => Web.IsSignedIn);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Parents");
-		Ranger.Instance.UpdateCrystalsEarned(7, "game");
-		Ranger.Instance.UpdateCrystalsEarned(7, "game");
+		for (int i = 0; i < 5; i++) Ranger.Instance.UpdateCrystalsEarned(7, "game");
 		Press("NavHub");
 		Assert.Equal("ConfirmLogout", Location);
 		Press("ConfirmLogout");
 		Assert.True(Gui("ConfirmSpinner").visible);
 		WaitFor(() => Location == "Login");
-		WaitFor(() => service.Rangers[id]["crystals"] == "14");
+		WaitFor(() => service.Rangers[id]["crystals"] == "35");
 		Assert.False(Web.IsSignedIn);
 		Assert.Equal("", Ranger.Instance.id);
 	}

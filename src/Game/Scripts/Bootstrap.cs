@@ -3,7 +3,8 @@ using UnityEngine;
 using Yowie;
 
 /// <summary>
-/// The start, on the first scene's first object: creates the facades and the GUI layout, runs the queued
+/// The start, on the first scene's first object: creates the facades (the content downloads start with them)
+/// and the GUI layout, runs the queued
 /// operations in order (the scene's GUI loaders among them), then follows the flow's first link.
 /// </summary>
 public class Bootstrap : MonoBehaviour
@@ -30,8 +31,13 @@ public class Bootstrap : MonoBehaviour
 		Facades<FlowFacade>.Instance.AddLocationChangeTarget(new GUILayoutFacade(layout));
 		WebServiceFacade webService = gameObject.AddComponent<WebServiceFacade>();
 		webService.InitSaveData();
+		gameObject.AddComponent<NewsFacade>();
+		gameObject.AddComponent<PartnersFacade>();
+		gameObject.AddComponent<QuizFacade>();
+		gameObject.AddComponent<DLCFacade_YOWAPP>();
 		_operationQueue = gameObject.AddComponent<OperationQueue>();
 		_operationQueue.operations.Add(webService);
+		_operationQueue.operations.Add(gameObject.AddComponent<StickerFacade>());
 		_operationQueue.operations.AddRange(operations);
 		webService.operationQueue = _operationQueue;
 	}
