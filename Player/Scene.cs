@@ -310,9 +310,9 @@ public static class Scene
 		{
 			levelUp.badges[i] = Gui("Badge" + i, levelUp, 5, 5, 10, 10);
 		}
-		levelUp.rangerNameText = Gui("RangerName", levelUp, 20, 5, 40, 8);
-		levelUp.rangerLevelText = Gui("RangerLevel", levelUp, 20, 14, 40, 8);
-		levelUp.rangerYowieText = Gui("RangerYowie", levelUp, 20, 23, 40, 8);
+		levelUp.rangerNameText = Gui("LevelUpName", levelUp, 20, 5, 40, 8);
+		levelUp.rangerLevelText = Gui("LevelUpLevel", levelUp, 20, 14, 40, 8);
+		levelUp.rangerYowieText = Gui("LevelUpYowie", levelUp, 20, 23, 40, 8);
 		levelUp.progressInfo = Gui("ProgressInfo", levelUp, 10, 35, 80, 40);
 		levelUp.progressStickers = Gui("ProgressStickers", levelUp.progressInfo, 0, 0, 30, 100);
 		levelUp.progressCrystals = Gui("ProgressCrystals", levelUp.progressInfo, 35, 0, 30, 100);

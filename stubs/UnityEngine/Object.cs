@@ -12,7 +12,17 @@ namespace UnityEngine
 	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
-		public string name { get; set; }
+		string _name;
+
+		public string name
+		{
+			get { return this is Component && ((Component)this).go != null ? ((Component)this).go.name : _name; }
+			set
+			{
+				if (this is Component && ((Component)this).go != null) ((Component)this).go.name = value;
+				else _name = value;
+			}
+		}
 
 		public static implicit operator bool(Object o)
 		{
@@ -303,7 +313,7 @@ namespace UnityEngine
 		public GameObject gameObject
 		{
 			get { return go; }
-			internal set { go = value; name = value.name; }
+			internal set { go = value; }
 		}
 
 		public Transform transform

@@ -71,6 +71,14 @@ public abstract class GameTest
 		Frames();
 	}
 
+	protected static void Drag(string name, Vector2 to)
+	{
+		Vector2 from = Gui(name).screenBounds.center;
+		Pointer(from, true);
+		for (int i = 1; i <= 5; i++) Pointer(from + (to - from) * (i / 5f), true);
+		Pointer(to, false);
+	}
+
 	protected static void Press(string name, string releaseOn = null)
 	{
 		Pointer(Gui(name).screenBounds.center, true);

@@ -3,9 +3,8 @@ using UnityEngine;
 using Yowie;
 
 /// <summary>
-/// The start, on the first scene's first object: creates the facades (the content downloads start with them)
-/// and the GUI layout, runs the queued
-/// operations in order (the scene's GUI loaders among them), then follows the flow's first link.
+/// The start, on the first scene's first object: creates the facades and the GUI layout, runs the queued
+/// operations in order (the scene's GUI loaders among them), then starts the content downloads and follows the flow's first link.
 /// </summary>
 public class Bootstrap : MonoBehaviour
 {
@@ -34,7 +33,6 @@ public class Bootstrap : MonoBehaviour
 		gameObject.AddComponent<NewsFacade>();
 		gameObject.AddComponent<PartnersFacade>();
 		gameObject.AddComponent<QuizFacade>();
-		gameObject.AddComponent<DLCFacade_YOWAPP>();
 		_operationQueue = gameObject.AddComponent<OperationQueue>();
 		_operationQueue.operations.Add(webService);
 		_operationQueue.operations.Add(gameObject.AddComponent<StickerFacade>());
@@ -47,6 +45,7 @@ public class Bootstrap : MonoBehaviour
 		if (_operationQueue.GetOperationQueueLength() == 0)
 		{
 			enabled = false;
+			gameObject.AddComponent<DLCFacade_YOWAPP>();
 			Facades<FlowFacade>.Instance.FollowGlobalLink(firstLink);
 		}
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using LitJson;
 using UnityEngine;
@@ -68,8 +67,9 @@ public class PersistentBehaviour : MonoBehaviour, IPersistent
 }
 
 /// <summary>
-/// Keeps the data of every PersistentBehaviour under its persistence key (for the signed-in ranger unless it is
-/// global), in the PlayerPrefs or else in a file of its own, hands each save to onSave, and encrypts and decrypts text.
+/// Keeps the data of every PersistentBehaviour that uses the PlayerPrefs under its persistence key (for the
+/// signed-in ranger unless it is global), hands each save to onSave (the web service keeps the others), and
+/// encrypts and decrypts text.
 /// </summary>
 public class SaveDataFacade : MonoBehaviour
 {
@@ -81,26 +81,17 @@ public class SaveDataFacade : MonoBehaviour
 		foreach (PersistentBehaviour persistent in FindObjectsOfType<PersistentBehaviour>())
 		{
 			string key = (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "_") + persistent.persistenceKey;
-			string file = Path.Combine(Application.persistentDataPath, key + ".json");
-			if (_loaded.Add(persistent))
+			if (_loaded.Add(persistent) && persistent.doUsePlayerPrefs && PlayerPrefs.HasKey(key))
 			{
-				if (persistent.doUsePlayerPrefs ? PlayerPrefs.HasKey(key) : File.Exists(file))
-				{
-					persistent.FromString(persistent.doUsePlayerPrefs ? PlayerPrefs.GetString(key) : File.ReadAllText(file));
-				}
+				persistent.FromString(PlayerPrefs.GetString(key));
 			}
 			if (persistent.markedForSave)
 			{
 				persistent.markedForSave = false;
 				string data = ((IPersistent)persistent).saveData;
-				if (data != null && persistent.doUsePlayerPrefs)
+				if (persistent.doUsePlayerPrefs && data != null)
 				{
 					PlayerPrefs.SetString(key, data);
-				}
-				else if (data != null)
-				{
-					Directory.CreateDirectory(Application.persistentDataPath);
-					File.WriteAllText(file, data);
 				}
 				if (onSave != null)
 				{

@@ -66,6 +66,10 @@ public class Ranger : PersistentBehaviour
 		}
 		this.hasAccount = hasAccount;
 		markedForSave = true;
+		if (hasAccount && WebServiceFacade.Instance != null && WebServiceFacade.Instance.IsSignedIn && StickerFacade.Instance != null)
+		{
+			StickerFacade.Instance.loadPlayersStickers();
+		}
 	}
 
 	private static string Text(JsonData data, string key, string value)

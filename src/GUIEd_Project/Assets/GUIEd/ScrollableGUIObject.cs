@@ -36,7 +36,8 @@ public class GUIEd_DragArea : MonoBehaviour
 }
 
 /// <summary>
-/// Content that scrolls: dragged in its drag area, flung with a velocity that dies away, or set.
+/// Content that scrolls: dragged in its drag area (along each way it is bigger than the area), flung with a
+/// velocity that dies away, or set.
 /// </summary>
 public class ScrollableGUIObject : MonoBehaviour
 {
@@ -55,8 +56,9 @@ public class ScrollableGUIObject : MonoBehaviour
 	{
 		if (_dragArea != null && _dragArea.tracking)
 		{
+			Rect content = GetComponent<GUIEd_Object>().screenBounds, window = _dragArea.GetComponent<GUIEd_Object>().screenBounds;
 			_velocity = Vector3.zero;
-			transform.localPosition += _dragArea.dragDelta;
+			transform.localPosition += new Vector3(content.width > window.width ? _dragArea.dragDelta.x : 0f, content.height > window.height ? _dragArea.dragDelta.y : 0f);
 		}
 		transform.localPosition += _velocity;
 		_velocity *= DAMPING;
