@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's object model (UnityEngine): objects, GameObjects, components and
 // the transform hierarchy, with the engine's lifetime rules (Destroy at the end of the frame, destroyed
-// objects comparing equal to null) and Instantiate copying the object tree.
+// objects comparing equal to null) and Instantiate copying the object tree (serialized classes copied too).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -134,6 +134,12 @@ namespace UnityEngine
 				var list = (IList)Activator.CreateInstance(value.GetType());
 				foreach (object item in (IList)value) list.Add(Remap(item, map));
 				return list;
+			}
+			if (value != null && value.GetType().IsClass && value.GetType().IsSerializable && !(value is string || value is Object || value is Delegate))
+			{
+				object copy = Activator.CreateInstance(value.GetType(), true);
+				foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) f.SetValue(copy, Remap(f.GetValue(value), map));
+				return copy;
 			}
 			return value;
 		}
