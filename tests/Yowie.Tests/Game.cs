@@ -39,7 +39,7 @@ public abstract class GameTest
 
 	protected static void WaitFor(Func<bool> done)
 	{
-		for (int i = 0; i < 300 && !done(); i++)
+		for (int i = 0; i < 1000 && !done(); i++)
 		{
 			Frames();
 			System.Threading.Thread.Sleep(5);

@@ -55,8 +55,15 @@ public class PersistentBehaviour : MonoBehaviour, IPersistent
 	{
 	}
 
+	/// <summary>
+	/// Loads the saved text, which may come wrapped in quotes.
+	/// </summary>
 	public void FromString(string data)
 	{
+		if (data != null && data.Length > 1 && data[0] == '"' && data[data.Length - 1] == '"')
+		{
+			data = data.Substring(1, data.Length - 2);
+		}
 		Load(string.IsNullOrEmpty(data) ? null : JsonMapper.ToObject(data));
 	}
 
@@ -68,36 +75,57 @@ public class PersistentBehaviour : MonoBehaviour, IPersistent
 
 /// <summary>
 /// Keeps the data of every PersistentBehaviour that uses the PlayerPrefs under its persistence key (for the
-/// signed-in ranger unless it is global), hands each save to onSave (the web service keeps the others), and
-/// encrypts and decrypts text.
+/// signed-in ranger unless it is global) when it is marked for save and when the game closes, hands each save
+/// to onSave (the web service keeps the others), and encrypts and decrypts text.
 /// </summary>
 public class SaveDataFacade : MonoBehaviour
 {
 	public Action<IPersistent, string> onSave;
 	private HashSet<PersistentBehaviour> _loaded = new HashSet<PersistentBehaviour>();
 
+	private static string Key(PersistentBehaviour persistent)
+	{
+		return (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "_") + persistent.persistenceKey;
+	}
+
+	private static string Store(PersistentBehaviour persistent)
+	{
+		string data = ((IPersistent)persistent).saveData;
+		if (persistent.doUsePlayerPrefs && data != null)
+		{
+			PlayerPrefs.SetString(Key(persistent), data);
+		}
+		return data;
+	}
+
 	void Update()
 	{
 		foreach (PersistentBehaviour persistent in FindObjectsOfType<PersistentBehaviour>())
 		{
-			string key = (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "_") + persistent.persistenceKey;
-			if (_loaded.Add(persistent) && persistent.doUsePlayerPrefs && PlayerPrefs.HasKey(key))
+			if (_loaded.Add(persistent) && persistent.doUsePlayerPrefs && PlayerPrefs.HasKey(Key(persistent)))
 			{
-				persistent.FromString(PlayerPrefs.GetString(key));
+				persistent.FromString(PlayerPrefs.GetString(Key(persistent)));
 			}
 			if (persistent.markedForSave)
 			{
 				persistent.markedForSave = false;
-				string data = ((IPersistent)persistent).saveData;
-				if (persistent.doUsePlayerPrefs && data != null)
-				{
-					PlayerPrefs.SetString(key, data);
-				}
+				string data = Store(persistent);
 				if (onSave != null)
 				{
 					onSave(persistent, data);
 				}
 			}
+		}
+	}
+
+	/// <summary>
+	/// When the game closes, everything is kept.
+	/// </summary>
+	void OnDisable()
+	{
+		foreach (PersistentBehaviour persistent in _loaded)
+		{
+			Store(persistent);
 		}
 	}
 
