@@ -304,6 +304,41 @@ public static class Scene
 
 		screens.Add(StickerBook(loader));
 
+		NewsScreen news = Screen<NewsScreen>("NewsScreen", loader, "MenuBar");
+		news.StaticTitle = Gui("NewsPageTitle", news, 10, 10, 80, 8);
+		news.draggableWindow = Gui("NewsWindow", news, 10, 20, 80, 60);
+		news.scrollableGUIObjectRef = Gui("NewsContent", news.draggableWindow, 0, 0, 100, 100).gameObject.AddComponent<ScrollableGUIObject>();
+		news.StaticContent = Gui("NewsBody", news.scrollableGUIObjectRef, 0, 0, 100, 100);
+		news.StaticButton = Button("NewsBack", news, 10, 85, 20, 10, news, "onBackPressed");
+		Button("NewsUp", news, 92, 20, 6, 10, news, "ContentScroll", "Up");
+		Button("NewsDown", news, 92, 70, 6, 10, news, "ContentScroll", "Down");
+		screens.Add(news);
+
+		PartnersScreen partners = Screen<PartnersScreen>("PartnersScreen", loader, "MenuBar");
+		partners.StaticTitle = Gui("PartnersTitle", partners, 10, 10, 80, 8, "Our partners");
+		partners.StaticContent = Gui("PartnersIntro", partners, 10, 18, 80, 5);
+		partners.draggableWindow = Gui("PartnersWindow", partners, 10, 25, 80, 55);
+		partners.draggableWindow.gameObject.AddComponent<GUIEd_DragArea>();
+		GUIEd_Object list = Gui("PartnersList", partners.draggableWindow, 0, 0, 100, 100);
+		partners.scrollableGUIObjectRef = list.gameObject.AddComponent<ScrollableGUIObject>();
+		partners.scrollableGUIObjectRef._dragArea = partners.draggableWindow.GetComponent<GUIEd_DragArea>();
+		partners.contentDisplayAnchor = Gui("PartnersAnchor", list, 0, 0, 100, 100);
+		partners.LoadSpinner = Gui("PartnersSpinner", partners, 45, 45, 10, 10);
+		partners.StaticButton = Button("PartnersBack", partners, 10, 85, 20, 10, partners, "onBackPressed");
+		Button("PartnersUp", partners, 92, 25, 6, 10, partners, "ContentScroll", "Up");
+		Button("PartnersDown", partners, 92, 70, 6, 10, partners, "ContentScroll", "Down");
+		GameObject displayPrefab = PlayerLoop.Prefab("PartnerDisplay");
+		GUIEd_Object display = displayPrefab.AddComponent<GUIEd_Object>();
+		display.height = 120;
+		ContentDisplay content = displayPrefab.AddComponent<ContentDisplay>();
+		content.imageURL = Gui("Logo", display, 0, 0, 25, 100);
+		content.titleText = Gui("PartnerTitle", display, 30, 0, 70, 30);
+		content.bodyText = Gui("PartnerBody", display, 30, 30, 70, 40);
+		content.urlText = Gui("PartnerUrl", display, 30, 70, 70, 30);
+		partners.contentDisplayPrefab = display;
+		partners.elementSpacing = 10;
+		screens.Add(partners);
+
 		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");
 		levelUp.badges = new GUIEd_Object[14];
 		for (int i = 0; i < levelUp.badges.Length; i++)

@@ -98,8 +98,8 @@ namespace FennoLio
 	}
 
 	/// <summary>
-	/// Yowie world's content: hands each data list to its facade and sets its load flag; when every flag is
-	/// set, all the content has loaded. A download that fails is fatal.
+	/// Yowie world's content: hands each data list to its facade (its images addressed like the content) and
+	/// sets its load flag; when every flag is set, all the content has loaded. A download that fails is fatal.
 	/// </summary>
 	public class DLCFacade_YOWAPP : DLCFacade
 	{
@@ -138,6 +138,15 @@ namespace FennoLio
 
 		private void OnDataLoaded(string requestName, JsonData data)
 		{
+			JsonData list = data.TryGet(requestName);
+			for (int i = 0; list != null && list.IsArray && i < list.Count; i++)
+			{
+				JsonData image = list[i].TryGet("imageURL");
+				if (image != null && (string)image != "" && !((string)image).Contains("://"))
+				{
+					list[i]["imageURL"] = Address((string)image);
+				}
+			}
 			switch (requestName)
 			{
 				case "stickers": Facades<StickerFacade>.Instance.CreateStickerDatasFromDLC(data); SetAndCheckLoadFlag(1u); break;
