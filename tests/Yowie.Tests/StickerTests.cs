@@ -28,7 +28,7 @@ public class StickerTests : GameTest
 		Assert.Equal("Welcome, rangers!", Gui("NewsTitle").guiText);
 		Assert.Equal(12, Stickers.allStickers.Count);
 		Assert.Equal(3, QuizFacade.Instance.questions.Count);
-		Assert.Single(PartnersFacade.Instance.partners);
+		Assert.Equal(2, PartnersFacade.Instance.partners.Count);
 		Assert.True(UnlockCodes.Instance._pLoaded);
 	}
 
