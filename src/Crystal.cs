@@ -46,11 +46,11 @@ public class Crystal : MonoBehaviour
 
 	void updatePlayerTracking()
 	{
-		if (state != CrystalState.AT_REST || ELNOTOR_AvatarFacade.Instance == null || !ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+		if (state != CrystalState.AT_REST || YOWAPP_AvatarFacade.Instance == null || !YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 			return;
 
 		// Get the player height and then adjust crystal height to that level (y component only)
-		GameObject currentPlayer = ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+		GameObject currentPlayer = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
 		Vector3 crystalHeightPosition = transform.position;
 		crystalHeightPosition.y = currentPlayer.transform.position.y;
 		float distance = Vector3.Distance(currentPlayer.transform.position, crystalHeightPosition);

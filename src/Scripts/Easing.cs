@@ -23,6 +23,11 @@ public static class Easing
 		}
 	}
 
+	public static float Ease(EaseType type, float progress)
+	{
+		return Progress(type, progress, 1f);
+	}
+
 	public static float Ease(EaseType type, float time, float duration, float from, float to)
 	{
 		return from + (to - from) * Progress(type, time, duration);

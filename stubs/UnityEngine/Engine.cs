@@ -179,9 +179,12 @@ namespace UnityEngine
 			get { return Screen.width / (float)Screen.height; }
 		}
 
+		Rect? _pixelRect;
+
 		public Rect pixelRect
 		{
-			get { return new Rect(0, 0, Screen.width, Screen.height); }
+			get { return _pixelRect ?? new Rect(0, 0, Screen.width, Screen.height); }
+			set { _pixelRect = value; }
 		}
 
 		float focal

@@ -6,7 +6,7 @@ public class ChangingRoomManager : MonoBehaviour
 	public WheelManager leftWheel;
 	public WheelManager rightWheel;
 	public Transform avatarStandingPosition;
-	public ELNOTOR_AvatarInfo playerAvatarCopy;
+	public YOWAPP_AvatarInfo playerAvatarCopy;
 	public GameObject rightIconQuad;
 	public Renderer rightIconRenderer;
 	public Material[] rightQuadMaterials;
@@ -56,13 +56,13 @@ public class ChangingRoomManager : MonoBehaviour
 	{
 		Debug.Log("Starting Changing Room.");
 		
-		if (ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+		if (YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 		{
 			Debug.Log("Deactivating player avatar.");
-			ELNOTOR_AvatarFacade.Instance.releaseCurrentPlayersAvatar();
+			YOWAPP_AvatarFacade.Instance.releaseCurrentPlayersAvatar();
 		}
 		
-		playerAvatarCopy = ELNOTOR_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
+		playerAvatarCopy = (YOWAPP_AvatarInfo)YOWAPP_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
 		
 		if (leftWheel!=null)
 		{
@@ -97,13 +97,13 @@ public class ChangingRoomManager : MonoBehaviour
 		
 		
 		
-		if (ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+		if (YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 		{
-			playerAvatarCopy =(ELNOTOR_AvatarInfo)ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarInfo();
+			playerAvatarCopy =(YOWAPP_AvatarInfo)YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo();
 		}
 		else
 		{
-			playerAvatarCopy = (ELNOTOR_AvatarInfo)ELNOTOR_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
+			playerAvatarCopy = (YOWAPP_AvatarInfo)YOWAPP_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
 			playerAvatarCopy.spawnGameObject(avatarStandingPosition.position,avatarStandingPosition.rotation); 
 		}
 		

@@ -74,8 +74,8 @@ public class AvatarScreen : ScreenBase
 			this.playNewAmbientTrack(INTERIOR_AMBIENT_TRACK_NAME);
 			
 			//Reset the avatar's details to default, get the details of the default avatar
-			ELNOTOR_AvatarFacade.Instance.releaseCurrentPlayersAvatar();
-			var avatarInfo = ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarInfo();
+			YOWAPP_AvatarFacade.Instance.releaseCurrentPlayersAvatar();
+			var avatarInfo = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo();
 			onGenderChosen(avatarInfo.getBoolProperty("isMale"));
 			
 		}
@@ -89,9 +89,9 @@ public class AvatarScreen : ScreenBase
 			hutButton.visible = !didComeFromYOWIESelect;
 		}
 		
-		if(ELNOTOR_AvatarFacade.Instance != null && ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+		if(YOWAPP_AvatarFacade.Instance != null && YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 		{			
-			playerAvatarObject = ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+			playerAvatarObject = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
 			playerNavMeshAgent = playerAvatarObject.GetComponent<UnityEngine.NavMeshAgent>();
 		}
 	}
@@ -99,10 +99,10 @@ public class AvatarScreen : ScreenBase
 	private void onBackPressed()
 	{
 		if(didComeFromYOWIESelect == false
-			&& ELNOTOR_AvatarFacade.Instance != null
+			&& YOWAPP_AvatarFacade.Instance != null
 			&& ChangingRoomManager.Instance != null)
 		{
-			ELNOTOR_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(ChangingRoomManager.Instance.playerAvatarCopy);
+			YOWAPP_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(ChangingRoomManager.Instance.playerAvatarCopy);
 		}
 
 		if(didComeFromYOWIESelect) {
@@ -120,9 +120,9 @@ public class AvatarScreen : ScreenBase
 	
 	private void onNextPressed()
 	{
-		if(ELNOTOR_AvatarFacade.Instance != null && ChangingRoomManager.Instance != null)
+		if(YOWAPP_AvatarFacade.Instance != null && ChangingRoomManager.Instance != null)
 		{
-			ELNOTOR_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(ChangingRoomManager.Instance.playerAvatarCopy);
+			YOWAPP_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(ChangingRoomManager.Instance.playerAvatarCopy);
 			Ranger.Instance.UpdateAvatar();
 		}
 
@@ -295,12 +295,12 @@ public class AvatarScreen : ScreenBase
 	{
 		isWaitingForGender = false;
 
-		var avatarInfo = ELNOTOR_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
+		var avatarInfo = YOWAPP_AvatarFacade.Instance.getCopyOfCurrentPlayersAvatarInfo();
 		var avatarGenderProperty = avatarInfo.getProperty("isMale");
 		avatarGenderProperty.boolean = isMale;
 		
 		//Update the new avatar info to reflect the gender
-		ELNOTOR_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(avatarInfo);
+		YOWAPP_AvatarFacade.Instance.setCurrentPlayersAvatarInfo(avatarInfo);
 
 		//Enable the left and right wheels on the left and right, and enable the slot buttons for selection
 		canUseLeftWheel = true;

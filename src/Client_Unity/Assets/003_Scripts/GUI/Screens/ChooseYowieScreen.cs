@@ -35,10 +35,10 @@ public class ChooseYowieScreen : ScreenBase
 	{
 		_isFromProfile = link == "Reset";
 		
-		if (ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+		if (YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 		{
 			//Disable movement
-			var playerAvatarObject = ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+			var playerAvatarObject = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
 			var exteriorControls = playerAvatarObject.GetComponent<ExteriorPlayerControls>();
 			exteriorControls.doAllowUserMovement = false;
 		}
@@ -97,10 +97,10 @@ public class ChooseYowieScreen : ScreenBase
 		if(isAutoFocus)
 		{
 			Facades<FlowFacade>.Instance.FollowLink("HubHUD");
-			if (ELNOTOR_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
+			if (YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 			{
 				//Enable movement
-				var playerAvatarObject = ELNOTOR_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+				var playerAvatarObject = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
 				var exteriorControls = playerAvatarObject.GetComponent<ExteriorPlayerControls>();
 				exteriorControls.doAllowUserMovement = true;
 			}

@@ -1,0 +1,5 @@
+public enum AvatarState
+{
+	IDLE,
+	WALK
+}

@@ -1,0 +1,6 @@
+public enum CrystalState
+{
+	AT_REST,
+	BOUNCING,
+	ASCENDING
+}

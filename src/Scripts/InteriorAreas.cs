@@ -1,0 +1,8 @@
+public enum InteriorAreas
+{
+	AVATAR,
+	EXIT,
+	GAMES,
+	QUIZ,
+	STICKERS
+}
