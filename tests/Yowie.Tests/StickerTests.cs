@@ -150,7 +150,9 @@ public class StickerTests : GameTest
 		Press("DESERT_stickerButton00");
 		Press("AnimalInfoClose");
 		Drag("DESERT_stickerButton00", Gui("StickerScene").screenBounds.center);
-		WaitFor(() => service.Rangers["1"]["stickersOwned"].Contains("\"stickerPositions\":[{\"stickerID\":\"s01\""));
+		Frames(2);
+		WaitFor(() => service.Rangers["1"]["stickersOwned"] == ((IPersistent)Stickers).saveData);
+		Assert.Contains("\"stickerPositions\":[{\"stickerID\":\"s01\"", service.Rangers["1"]["stickersOwned"]);
 		Ranger.Instance.SignOut();
 		Stickers.resetStickerBook();
 		Assert.Empty(Stickers.stickersPlaced);
