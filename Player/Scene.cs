@@ -339,6 +339,44 @@ public static class Scene
 		partners.elementSpacing = 10;
 		screens.Add(partners);
 
+		QuizScreen quiz = Screen<QuizScreen>("QuizScreen", loader, "MenuBar", "PopupLayer");
+		quiz.titleTextObject = Gui("QuizTitle", quiz, 10, 10, 80, 8, "Daily quiz");
+		quiz.textQuestion = Gui("QuizQuestion", quiz, 10, 20, 80, 10);
+		quiz.textAnswer = Gui("QuizAnswer", quiz, 10, 20, 80, 10);
+		quiz.textMessage = Gui("QuizMessage", quiz, 10, 20, 80, 10);
+		quiz.bodyTextObject = Gui("QuizBody", quiz, 10, 32, 80, 10);
+		quiz.bodyTextHalfObject = Gui("QuizBodyHalf", quiz, 10, 32, 40, 10);
+		quiz.imageHalfObject = Gui("QuizImage", quiz, 55, 32, 35, 30);
+		quiz.imageDownloadingProgressBarBackground = Gui("QuizImageLoading", quiz, 55, 60, 35, 3);
+		quiz.imageDownloadingProgressBar = Gui("QuizImageProgress", quiz.imageDownloadingProgressBarBackground, 0, 0, 100, 100);
+		quiz.quizLoadSpinner = Gui("QuizSpinner", quiz, 45, 45, 10, 10);
+		string[] numbers = { "One", "Two", "Three" };
+		quiz.choiceButtons = new GUIEd_Object[3];
+		quiz.quizOptions = new QuizScreen.QuizOption[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GUIEd_Object choice = quiz.choiceButtons[i] = Button("Choice" + (i + 1), quiz, 10, 35 + i * 12, 40, 10, quiz, "onChoice" + numbers[i] + "Pressed");
+			Gui("ChoiceButton" + (i + 1) + "Text", choice, 0, 0, 100, 100);
+			quiz.quizOptions[i] = new QuizScreen.QuizOption { choiceParts = new[] { choice }, choiceValid = Gui("Right" + (i + 1), choice, 90, 0, 10, 100), choiceInvalid = Gui("Wrong" + (i + 1), choice, 90, 0, 10, 100) };
+		}
+		quiz.colorNormal = new QuizScreen.QuizOptionGradient { colorTop = Color.white, colorBottom = Color.white };
+		quiz.colorActive = new QuizScreen.QuizOptionGradient { colorTop = Color.yellow, colorBottom = Color.yellow };
+		quiz.colorInactive = new QuizScreen.QuizOptionGradient { colorTop = Color.clear, colorBottom = Color.clear };
+		quiz.colorValid = new QuizScreen.QuizOptionGradient { colorTop = Color.green, colorBottom = Color.green };
+		quiz.colorInvalid = new QuizScreen.QuizOptionGradient { colorTop = Color.red, colorBottom = Color.red };
+		quiz.okButton = Button("QuizOk", quiz, 40, 80, 20, 10, quiz, "onOkPressed");
+		Gui("OkButtonText", quiz.okButton, 0, 0, 100, 100);
+		quiz.popupMessage = Gui("QuizPopup", quiz, 25, 30, 50, 30);
+		quiz.popupTitle = Gui("QuizPopupTitle", quiz.popupMessage, 5, 5, 90, 90);
+		screens.Add(quiz);
+
+		QuizResultsScreen results = Screen<QuizResultsScreen>("QuizResultsScreen", loader, "MenuBar");
+		results.textMessage = Gui("ResultsMessage", results, 10, 20, 80, 10);
+		results.textResult = Gui("ResultsScore", results, 10, 35, 80, 10);
+		results.textReward = Gui("ResultsReward", results, 10, 50, 80, 10);
+		results.buttonOk = Button("ResultsOk", results, 40, 80, 20, 10, results, "onOkPressed");
+		screens.Add(results);
+
 		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");
 		levelUp.badges = new GUIEd_Object[14];
 		for (int i = 0; i < levelUp.badges.Length; i++)

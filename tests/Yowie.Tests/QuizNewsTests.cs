@@ -1,3 +1,4 @@
+using System.Linq;
 using Highwire.FlowSystem;
 using UnityEngine;
 using Xunit;
@@ -8,6 +9,80 @@ public class QuizNewsTests : GameTest
 	{
 		Frames(2);
 		WaitFor(() => Gui("IntroContent").visible);
+	}
+
+	static void AnswerTheQuiz(bool right)
+	{
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
+		for (int question = 0; question < 5; question++)
+		{
+			QuestionVO current = QuizFacade.Instance.questions[QuizFacade.Instance.getQuestionNumber()];
+			string answer = current.options[int.Parse(current.answer) - 1];
+			for (int i = 1; i <= 3; i++)
+			{
+				if ((Gui("ChoiceButton" + i + "Text").guiText == answer) == right)
+				{
+					Press("Choice" + i);
+					break;
+				}
+			}
+			Press("QuizOk");
+			Assert.True(Gui("QuizAnswer").visible);
+			Press("QuizOk");
+		}
+	}
+
+	[Fact]
+	public void TheQuizOpensOnTodaysQuestionWithShuffledOptionsAndClosesOnceAnswered()
+	{
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
+		QuestionVO current = QuizFacade.Instance.questions[QuizFacade.Instance.getQuestionNumber()];
+		Assert.Equal(current.body, Gui("QuizQuestion").guiText);
+		string[] shown = { Gui("ChoiceButton1Text").guiText, Gui("ChoiceButton2Text").guiText, Gui("ChoiceButton3Text").guiText };
+		Assert.Equal(current.options.OrderBy(o => o), shown.OrderBy(o => o));
+		WaitFor(() => Gui("QuizImage").texture != null);
+		Press("QuizOk");
+		Assert.True(Gui("QuizPopup").visible);
+		AnswerTheQuiz(false);
+		Assert.Equal("QuizResults", Location);
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
+		Assert.Equal("QuizClosed", Location);
+		Assert.StartsWith("You have answered today's quiz.", Gui("Body").guiText);
+	}
+
+	[Fact]
+	public void RightAnswersPayCrystalsDoubledOnConsecutiveDaysAndAreSaved()
+	{
+		Ranger.Instance.Username = "gus";
+		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
+		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
+		AnswerTheQuiz(true);
+		Assert.Equal("You got 5 of 5 right", Gui("ResultsScore").guiText);
+		Assert.Equal(5, Ranger.Instance.crystals);
+		WaitFor(() => service.Rangers["1"]["quizTotal"] == "5");
+		Press("ResultsOk");
+		Assert.Equal("Hut", Location);
+
+		string yesterday = System.DateTime.Now.AddDays(-1).Ticks.ToString();
+		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+		PlayerPrefs.SetString("1_quiz", "{\"quiz\":[{\"timestamp\":\"" + yesterday + "\"},{\"questionId\":\"1\"},{\"seenQuestions\":\"\"}]}");
+		Scene.Build();
+		Frames(2);
+		WaitFor(() => Gui("IntroContent").visible);
+		AnswerTheQuiz(true);
+		Assert.Equal("10", Gui("ResultsReward").guiText);
+	}
+
+	[Fact]
+	public void TheQuizStateSurvivesASaveAndLoad()
+	{
+		AnswerTheQuiz(false);
+		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+		Scene.Build();
+		Frames(2);
+		WaitFor(() => Gui("IntroContent").visible);
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
+		Assert.Equal("QuizClosed", Location);
 	}
 
 	[Fact]

@@ -109,8 +109,9 @@ namespace Highwire.FlowSystem
 			Debug.Log("FlowFacade: [" + previous + "] -> [" + current + "] by [" + linkName + "]");
 			foreach (ILocationHandler handler in _handlers.OrderBy(h => h.locationChangePriority).ToArray())
 			{
+				string handled = current;
 				handler.ChangeLocation(previous, ref current, linkName, link, locationData);
-				if (current != CurrentLocation)
+				if (current != handled)
 				{
 					CurrentLocation = current;
 					locationData = _flow["locations"].TryGet(current) ?? locationData;
