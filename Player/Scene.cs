@@ -275,6 +275,26 @@ public static class Scene
 		confirm.spinner = Gui("ConfirmSpinner", confirm, 45, 45, 10, 10);
 		screens.Add(confirm);
 
+		EnterDetailsScreen details = Screen<EnterDetailsScreen>("EnterDetailsScreen", loader, "MenuBar", "PopupLayer");
+		details.inputForm = Gui("DetailsForm", details, 30, 15, 40, 60);
+		details.usernameInput = Gui("NewUsername", details.inputForm, 0, 0, 100, 15);
+		details.passwordInput = Gui("NewPassword1", details.inputForm, 0, 20, 100, 15);
+		details.emailInput = Gui("ParentEmail", details.inputForm, 0, 40, 100, 15);
+		details.confirmInput = Gui("ConfirmEmail", details.inputForm, 0, 60, 100, 15);
+		details.emailValid = Gui("EmailOk", details.inputForm, 101, 40, 10, 15);
+		details.emailInvalid = Gui("EmailWrong", details.inputForm, 101, 40, 10, 15);
+		details.confirmValid = Gui("ConfirmOk", details.inputForm, 101, 60, 10, 15);
+		details.confirmInvalid = Gui("ConfirmWrong", details.inputForm, 101, 60, 10, 15);
+		details.menuButtons = Gui("DetailsButtons", details, 20, 80, 60, 10);
+		Button("DetailsBack", details.menuButtons, 0, 0, 30, 100, details, "onBackPressed");
+		Button("NewName", details.menuButtons, 35, 0, 30, 100, details, "onGeneratePressed");
+		Button("DetailsSave", details.menuButtons, 70, 0, 30, 100, details, "onSavePressed");
+		details.loadSpinner = Gui("DetailsSpinner", details, 45, 45, 10, 10);
+		details.popupMessage = Gui("DetailsPopup", details, 25, 30, 50, 30);
+		details.popupTitle = Gui("DetailsPopupTitle", details.popupMessage, 5, 5, 90, 90);
+		details.inputTextFieldStyle = new GUIStyle();
+		screens.Add(details);
+
 		ChooseRangerScreen ranger = Screen<ChooseRangerScreen>("ChooseRangerScreen", loader, "MenuBar");
 		Button("Boy", ranger, 20, 40, 25, 30, ranger, "onRangerPressed", "BOY");
 		Button("Girl", ranger, 55, 40, 25, 30, ranger, "onRangerPressed", "GIRL");

@@ -148,6 +148,42 @@ public class RangerTests : GameTest
 	}
 
 	[Fact]
+	public void RegisteringGeneratesANameRefusesBadDetailsAndRegistersGoodOnes()
+	{
+		Press("NavHub");
+		Press("NewMemberButton");
+		Press("Boy");
+		Assert.Equal("EnterDetails", Location);
+		WaitFor(() => Ranger.Instance.Username != "");
+		Frames(2);
+		Press("DetailsSave");
+		Frames(2);
+		Assert.Equal("Your password needs at least 5 letters.", Gui("MessageText").guiText);
+		Press("MessageButton");
+		Frames(2);
+		Type("NewPassword1", "secret");
+		Type("ParentEmail", "mum@example.com");
+		Type("ConfirmEmail", "dad@example.com");
+		Press("DetailsSave");
+		Frames(2);
+		Assert.Equal("The two e-mail addresses don't match.", Gui("MessageText").guiText);
+		Assert.DoesNotContain(service.Received, r => r["command"] == "register");
+		Press("MessageButton");
+		Frames(2);
+		Type("ConfirmEmail", "mum@example.com");
+		Press("DetailsSave");
+		WaitFor(() => Location == "WelcomeRanger");
+		Assert.Equal(Ranger.Instance.Username, service.Rangers["1"]["username"]);
+		Assert.Contains("Ranger", Ranger.Instance.Username);
+		Ranger.Instance.SignOut();
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Login");
+		Frames();
+		Type("Password", "secret");
+		Press("LoginButton");
+		WaitFor(() => Location == "WelcomeRanger" && Web.IsSignedIn);
+	}
+
+	[Fact]
 	public void ChoosingARangerSetsTheGenderAndGoesOn()
 	{
 		Press("NavHub");
