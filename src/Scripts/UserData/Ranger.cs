@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The ranger playing: account, Yowie, level, XP, crystals, quiz answers and best game levels.
-/// Kept by the SaveDataFacade under "ranger"; a signed-in ranger is loaded from the web service, and each
-/// change of progress is sent to it.
+/// Kept by the SaveDataFacade under "ranger" (the avatar with it); a signed-in ranger is loaded from the web
+/// service, and each change of progress is sent to it.
 /// </summary>
 public class Ranger : PersistentBehaviour
 {
@@ -66,6 +66,10 @@ public class Ranger : PersistentBehaviour
 		}
 		this.hasAccount = hasAccount;
 		markedForSave = true;
+		if (avatar != string.Empty)
+		{
+			YOWAPP_AvatarFacade.Instance.FromString(avatar);
+		}
 		if (hasAccount && WebServiceFacade.Instance != null && WebServiceFacade.Instance.IsSignedIn && StickerFacade.Instance != null)
 		{
 			StickerFacade.Instance.loadPlayersStickers();
@@ -148,6 +152,7 @@ public class Ranger : PersistentBehaviour
 
 	public void UpdateAvatar()
 	{
+		avatar = ((IPersistent)YOWAPP_AvatarFacade.Instance).saveData;
 		markedForSave = true;
 		WebServiceFacade.Instance.updateRanger(null, null, this, "avatar");
 	}
