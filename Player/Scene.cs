@@ -137,6 +137,82 @@ public static class Scene
 		return book;
 	}
 
+	static Transform Point(string name, Transform parent, float x, float y, float z)
+	{
+		Transform t = Node(name, parent).transform;
+		t.position = new Vector3(x, y, z);
+		return t;
+	}
+
+	/// <summary>
+	/// An avatar model: the named parts its avatar code looks up, each drawn by a renderer, walked by an agent.
+	/// </summary>
+	static GameObject Avatar(string name, params string[][] parts)
+	{
+		GameObject avatar = PlayerLoop.Prefab(name);
+		avatar.AddComponent<NavMeshAgent>();
+		avatar.AddComponent<ExteriorPlayerControls>();
+		foreach (string path in System.Linq.Enumerable.SelectMany(parts, p => p))
+		{
+			Transform node = avatar.transform;
+			foreach (string step in path.Split('/'))
+			{
+				node = node.Find(step) ?? Node(step, node).transform;
+			}
+			if (node.GetComponent<SkinnedMeshRenderer>() == null)
+			{
+				node.gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+			}
+		}
+		return avatar;
+	}
+
+	/// <summary>
+	/// The hub: its cameras and spots outside (up high) and in the Yowie hut (below), its Yowies, the changing room.
+	/// </summary>
+	static void Hub()
+	{
+		GameObject hub = new GameObject("Hub");
+		hub.SetActive(false);
+		HubCameraManager cameras = hub.AddComponent<HubCameraManager>();
+		cameras.hutInteriorCamera = Point("HutCamera", hub.transform, 0, 2, -6).gameObject.AddComponent<Camera>();
+		cameras.freeRoamCamera = Point("FreeRoamCamera", hub.transform, 0, 26, -6).gameObject.AddComponent<Camera>();
+		cameras.freeRoamCamera.gameObject.AddComponent<SimpleTargetCamBase>();
+		cameras.freeRoamCamera.gameObject.tag = "MainCamera";
+		cameras.yowieCamera = Point("YowieCamera", hub.transform, 50, 22, -6).gameObject.AddComponent<Camera>();
+		cameras.interiorCameraPivot = Point("HutPivot", hub.transform, 0, 0, 0);
+		cameras.cameraTransformsByRoomType = new[] { Point("HutView", hub.transform, 0, 2, -6), Point("ChangingRoomView", hub.transform, 6, 2, -6) };
+		cameras.interiorPlayerStartPoint = Point("HutDoor", hub.transform, 0, 0, -4);
+		cameras.interiorPlayerHutSpot = Point("HutMiddle", hub.transform, 0, 0, 0);
+		cameras.interiorPlayerChangingRoomSpot = Point("ChangingRoomSpot", hub.transform, 6, 0, 0);
+		cameras.playerStartPoint = Point("HubStart", hub.transform, 0, 20, 0);
+		cameras.gameExitPoints = new[] { Point("FruitFlingerExit", hub.transform, 20, 20, 0) };
+		cameras.gameReentryStartPoints = new[] { Point("FruitFlingerReentry", hub.transform, 18, 20, 0) };
+		cameras.exteriorHubHideableObjects = new[] { Node("Outside", hub.transform) };
+		cameras.interiorHubHidableObjects = new[] { Node("HutInside", hub.transform) };
+		cameras.exteriorEnviromentAudioSources = new GameObject[0];
+		var yowies = (GameDefines.YOWIE[])System.Enum.GetValues(typeof(GameDefines.YOWIE));
+		cameras.yowiePrefabs = System.Array.ConvertAll(yowies, y => PlayerLoop.Prefab(y.ToString()));
+		cameras.yowieSelect = Point("YowieSelect", hub.transform, 50, 20, 0);
+		cameras.yowieHub = Point("YowieHub", hub.transform, 10, 20, 10);
+		for (int i = 0; i < yowies.Length; i++)
+		{
+			Point(yowies[i] + "_select", cameras.yowieSelect, 48 + i, 20, 2);
+			Point(yowies[i] + "_hub", cameras.yowieHub, 10 + i * 2, 20, 10);
+		}
+
+		ChangingRoomManager room = hub.AddComponent<ChangingRoomManager>();
+		room.avatarStandingPosition = cameras.interiorPlayerChangingRoomSpot;
+		room.leftWheel = Point("LeftWheel", hub.transform, 4, 1, 1).gameObject.AddComponent<WheelManager>();
+		room.rightWheel = Point("RightWheel", hub.transform, 8, 1, 1).gameObject.AddComponent<WheelManager>();
+		room.leftWheel.colourBlockMaterial = room.rightWheel.colourBlockMaterial = new Material((Shader)null);
+		room.rightQuadMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+		hub.SetActive(true);
+
+		YOWAPP_AvatarFacade.Instance.maleBasePrefab = Avatar("Avatar_Boy", YOWAPP_AvatarInfo.SKIN_COLOUR_OBJECTS_B, YOWAPP_AvatarInfo.TOP_OBJECTS_B, YOWAPP_AvatarInfo.HAIR_OBJECTS_B, YOWAPP_AvatarInfo.TROUSER_OBJECTS_B, YOWAPP_AvatarInfo.SHOE_OBJECTS_B);
+		YOWAPP_AvatarFacade.Instance.femaleBasePrefab = Avatar("Avatar_Girl", YOWAPP_AvatarInfo.SKIN_COLOUR_OBJECTS_G, YOWAPP_AvatarInfo.TOP_OBJECTS_G, YOWAPP_AvatarInfo.HAIR_OBJECTS_G, YOWAPP_AvatarInfo.TROUSER_OBJECTS_G, YOWAPP_AvatarInfo.SHOE_OBJECTS_G);
+	}
+
 	public static Bootstrap Build()
 	{
 		GameObject start = new GameObject("Bootstrap");
@@ -397,6 +473,51 @@ public static class Scene
 		results.buttonOk = Button("ResultsOk", results, 40, 80, 20, 10, results, "onOkPressed");
 		screens.Add(results);
 
+		ChooseYowieScreen chooseYowie = Screen<ChooseYowieScreen>("ChooseYowieScreen", loader, "MenuBar");
+		chooseYowie.screenTitle = Gui("ChooseYowieTitle", chooseYowie, 10, 5, 80, 8, "Choose your Yowie");
+		chooseYowie.yowieButtons = Gui("YowieButtons", chooseYowie, 5, 80, 90, 15);
+		var names = (GameDefines.YOWIE[])System.Enum.GetValues(typeof(GameDefines.YOWIE));
+		for (int i = 0; i < names.Length; i++)
+		{
+			Button("Yowie_" + names[i], chooseYowie.yowieButtons, i * 16, 0, 15, 100, chooseYowie, "onYowiePressed", names[i].ToString());
+		}
+		chooseYowie.popupMessage = Gui("YowiePopup", chooseYowie, 55, 15, 40, 50);
+		chooseYowie.popupTitle = Gui("YowieName", chooseYowie.popupMessage, 5, 5, 90, 15);
+		chooseYowie.popupTribe = Gui("YowieTribe", chooseYowie.popupMessage, 5, 20, 90, 15);
+		chooseYowie.popupText = Gui("YowieText", chooseYowie.popupMessage, 5, 40, 90, 40);
+		chooseYowie.saveButton = Button("YowieSave", chooseYowie, 70, 68, 20, 8, chooseYowie, "onSavePressed");
+		chooseYowie._skipButtonLeft = Gui("YowieSkipLeft", chooseYowie, 5, 68, 20, 8);
+		chooseYowie._skipButtonCenter = Gui("YowieSkipCenter", chooseYowie, 40, 68, 20, 8);
+		screens.Add(chooseYowie);
+
+		AvatarScreen avatarScreen = Screen<AvatarScreen>("AvatarScreen", loader, "MenuBar");
+		string[] controls = { "onHeadBackPressed", "onHeadNextPressed", "onTopBackPressed", "onTopNextPressed", "onLegsBackPressed", "onLegsNextPressed", "onBoyPressed", "onGirlPressed" };
+		for (int i = 0; i < controls.Length; i++)
+		{
+			Button(controls[i].Substring(2, controls[i].Length - 9), avatarScreen, i % 2 == 0 ? 30 : 60, 10 + i / 2 * 15, 10, 10, avatarScreen, controls[i]);
+		}
+		avatarScreen.hutButton = Button("AvatarHut", avatarScreen, 5, 85, 15, 10, avatarScreen, "onBackPressed");
+		avatarScreen.nextButton = Button("AvatarNext", avatarScreen, 80, 85, 15, 10, avatarScreen, "onNextPressed");
+		screens.Add(avatarScreen);
+
+		WelcomeRangerScreen welcome = Screen<WelcomeRangerScreen>("WelcomeRangerScreen", loader, "MenuBar");
+		welcome.badges = new GUIEd_Object[14];
+		for (int i = 0; i < welcome.badges.Length; i++)
+		{
+			welcome.badges[i] = Gui("WelcomeBadge" + i, welcome, 5, 5, 10, 10);
+		}
+		welcome.titleText = Gui("WelcomeTitle", welcome, 20, 5, 60, 8);
+		welcome.rangerNameText = Gui("WelcomeName", welcome, 20, 15, 60, 8);
+		welcome.rangerLevelText = Gui("WelcomeRank", welcome, 20, 24, 60, 8);
+		welcome.rangerYowieText = Gui("WelcomeYowie", welcome, 20, 33, 60, 8);
+		welcome.levelText = Gui("WelcomeLevel", welcome, 20, 42, 60, 8);
+		welcome.levelBar = Gui("WelcomeXPBar", welcome, 20, 51, 60, 4);
+		welcome.progressStickers = Gui("WelcomeStickers", welcome, 20, 60, 18, 8);
+		welcome.progressCrystals = Gui("WelcomeCrystals", welcome, 41, 60, 18, 8);
+		welcome.progressQuestions = Gui("WelcomeQuestions", welcome, 62, 60, 18, 8);
+		welcome.buttonText = Gui("WelcomePlayText", Button("WelcomePlay", welcome, 40, 80, 20, 10, welcome, "onPlayPressed"), 0, 0, 100, 100);
+		screens.Add(welcome);
+
 		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");
 		levelUp.badges = new GUIEd_Object[14];
 		for (int i = 0; i < levelUp.badges.Length; i++)
@@ -425,6 +546,7 @@ public static class Scene
 		{
 			screen.gameObject.SetActive(true);
 		}
+		Hub();
 		GameObject yowie = new GameObject("GUIYowie");
 		yowie.SetActive(false);
 		var yowies = (GameDefines.YOWIE[])System.Enum.GetValues(typeof(GameDefines.YOWIE));

@@ -30,7 +30,7 @@ namespace LitJson
 		public static implicit operator JsonData(bool v) => new JsonData(v);
 		public static implicit operator JsonData(long v) => new JsonData(v);
 
-		public static explicit operator string(JsonData d) => d.type == JsonType.String ? (string)d.val : throw Bad("a string");
+		public static explicit operator string(JsonData d) => d == null ? null : d.type == JsonType.String ? (string)d.val : throw Bad("a string");
 		public static explicit operator bool(JsonData d) => d.val is bool b ? b : throw Bad("a boolean");
 		public static explicit operator int(JsonData d) => d.val is int i ? i : d.val is long l && l == (int)l ? (int)l : throw Bad("an int");
 		public static explicit operator long(JsonData d) => d.val is long l ? l : d.val is int i ? i : throw Bad("a long");

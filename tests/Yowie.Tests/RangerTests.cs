@@ -153,6 +153,11 @@ public class RangerTests : GameTest
 		Press("NavHub");
 		Press("NewMemberButton");
 		Press("Boy");
+		Assert.Equal("ChooseYowie", Location);
+		Press("Yowie_NAP");
+		Press("YowieSave");
+		Assert.Equal("AvatarBuilder", Location);
+		Press("AvatarNext");
 		Assert.Equal("EnterDetails", Location);
 		WaitFor(() => Ranger.Instance.Username != "");
 		Frames(2);
@@ -191,6 +196,6 @@ public class RangerTests : GameTest
 		Assert.Equal("ChooseRanger", Location);
 		Press("Girl");
 		Assert.Equal(GameDefines.GENDER.GIRL, Ranger.Instance.Gender);
-		Assert.Equal("EnterDetails", Location);
+		Assert.Equal("ChooseYowie", Location);
 	}
 }
