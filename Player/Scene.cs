@@ -206,6 +206,8 @@ public static class Scene
 		room.leftWheel = Point("LeftWheel", hub.transform, 4, 1, 1).gameObject.AddComponent<WheelManager>();
 		room.rightWheel = Point("RightWheel", hub.transform, 8, 1, 1).gameObject.AddComponent<WheelManager>();
 		room.leftWheel.colourBlockMaterial = room.rightWheel.colourBlockMaterial = new Material((Shader)null);
+		room.leftWheel.colourArray = SkinTones.colours;
+		room.rightWheel.colourArray = ClothingColours.tShirtsAndHoodies;
 		room.rightQuadMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
 		hub.SetActive(true);
 
@@ -495,6 +497,11 @@ public static class Scene
 		for (int i = 0; i < controls.Length; i++)
 		{
 			Button(controls[i].Substring(2, controls[i].Length - 9), avatarScreen, i % 2 == 0 ? 30 : 60, 10 + i / 2 * 15, 10, 10, avatarScreen, controls[i]);
+		}
+		foreach (string wheel in new[] { "Left", "Right" })
+		{
+			GUIEd_Object area = Gui(wheel + "Wheel", avatarScreen, wheel == "Left" ? 5 : 80, 20, 15, 50);
+			area.gameObject.AddComponent<GUIEd_Input>().onPressSignals.receivers.Add(new ReceiverItem { receiver = avatarScreen.gameObject, action = "on" + wheel + "WheelUpPressed" });
 		}
 		avatarScreen.hutButton = Button("AvatarHut", avatarScreen, 5, 85, 15, 10, avatarScreen, "onBackPressed");
 		avatarScreen.nextButton = Button("AvatarNext", avatarScreen, 80, 85, 15, 10, avatarScreen, "onNextPressed");

@@ -59,6 +59,11 @@ public class AvatarTests : GameTest
 		Assert.Equal(hair, Copy.getIntProperty(YOWAPP_AvatarInfo.HAIR_INDEX_KEY));
 		Press("TopBack");
 		Assert.True(Copy.getIntProperty(YOWAPP_AvatarInfo.TOP_INDEX_KEY) > 0);
+		Color skin = Copy.getColourProperty(YOWAPP_AvatarInfo.SKIN_COLOUR_KEY);
+		Vector2 wheel = Gui("LeftWheel").screenBounds.center;
+		Drag("LeftWheel", wheel + new Vector2(0, Screen.height * 0.3f));
+		Frames(60);
+		Assert.NotEqual(skin, Copy.getColourProperty(YOWAPP_AvatarInfo.SKIN_COLOUR_KEY));
 		bool male = Copy.getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY);
 		Press(male ? "Girl" : "Boy");
 		Assert.Equal(!male, Copy.getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY));

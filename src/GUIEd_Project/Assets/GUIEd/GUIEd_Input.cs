@@ -42,7 +42,7 @@ public class GUIEd_Signals
 
 /// <summary>
 /// Makes a GUI object a button (or, with keyboardInput, a text input): its press and release callbacks run,
-/// and its release sends its receivers' messages.
+/// and its press and release send their receivers' messages.
 /// </summary>
 public class GUIEd_Input : MonoBehaviour
 {
@@ -53,6 +53,7 @@ public class GUIEd_Input : MonoBehaviour
 		Down
 	}
 
+	public GUIEd_Signals onPressSignals = new GUIEd_Signals();
 	public GUIEd_Signals onReleaseSignals = new GUIEd_Signals();
 	public bool keyboardInput;
 	public string _pKeyboardText = string.Empty;
@@ -112,6 +113,10 @@ public class GUIEd_Input : MonoBehaviour
 		foreach (eventCallback callback in _onPressed.ToArray())
 		{
 			callback(guiObject);
+		}
+		foreach (ReceiverItem item in onPressSignals.receivers.ToArray())
+		{
+			item.Send();
 		}
 	}
 
