@@ -201,6 +201,25 @@ public static class Scene
 			Point(yowies[i] + "_hub", cameras.yowieHub, 10 + i * 2, 20, 10);
 		}
 
+		Point("Ground", hub.transform, 0, 19.5f, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+		Transform yowieArea = Point("YowieArea", hub.transform, 10, 20, 20);
+		yowieArea.gameObject.AddComponent<SphereCollider>().radius = 1.5f;
+		InteractiveYowieArea yowieSpot = yowieArea.gameObject.AddComponent<InteractiveYowieArea>();
+		yowieSpot.relatedYowie = "NAP";
+		yowieSpot.rollOverObject = Node("YowieAreaGlow", yowieArea);
+		foreach (string area in new[] { "HutEntryHitArea", "GamesHitArea" })
+		{
+			Point(area, hub.transform, area == "GamesHitArea" ? -20 : 0, 20, -20).gameObject.AddComponent<SphereCollider>().radius = 2;
+			hub.transform.Find(area).gameObject.AddComponent<PlayerHitArea>();
+		}
+		HubCrystalManager crystals = hub.AddComponent<HubCrystalManager>();
+		crystals.openAreaCrystalSpawnLocations = new[] { Point("CrystalSpot1", hub.transform, 5, 20, 5), Point("CrystalSpot2", hub.transform, -5, 20, 5), Point("CrystalSpot3", hub.transform, 5, 20, -5), Point("CrystalSpot4", hub.transform, -5, 20, -8) };
+		crystals.crystalPrefab = PlayerLoop.Prefab("Crystal");
+		crystals.crystalPrefab.AddComponent<Crystal>();
+		Transform hiddenArea = Point("HollowLog", hub.transform, -12, 20, 12);
+		hiddenArea.gameObject.AddComponent<SphereCollider>().radius = 1.5f;
+		hiddenArea.gameObject.AddComponent<InteractiveHiddenCrystalArea>();
+
 		ChangingRoomManager room = hub.AddComponent<ChangingRoomManager>();
 		room.avatarStandingPosition = cameras.interiorPlayerChangingRoomSpot;
 		room.leftWheel = Point("LeftWheel", hub.transform, 4, 1, 1).gameObject.AddComponent<WheelManager>();
@@ -524,6 +543,51 @@ public static class Scene
 		welcome.progressQuestions = Gui("WelcomeQuestions", welcome, 62, 60, 18, 8);
 		welcome.buttonText = Gui("WelcomePlayText", Button("WelcomePlay", welcome, 40, 80, 20, 10, welcome, "onPlayPressed"), 0, 0, 100, 100);
 		screens.Add(welcome);
+
+		HubHUD hud = Screen<HubHUD>("HubHUD", loader, "ExteriorPlayerControlsLayer", "MenuBar");
+		Button("Pause", hud, 2, 90, 8, 8, hud, "onPausePressed");
+		hud.popUp = Gui("HubPopup", hud, 25, 25, 50, 50);
+		hud.popUpTitleText = Gui("HubPopupTitle", hud.popUp, 5, 5, 90, 15);
+		hud.popUpBodyText = Gui("HubPopupBody", hud.popUp, 5, 25, 90, 40);
+		hud.popUpChoice1Button = Button("HubMenu", hud.popUp, 5, 75, 40, 20, hud, "onChoiceOnePressed");
+		hud.popUpChoice1Text = Gui("HubMenuText", hud.popUpChoice1Button, 0, 0, 100, 100);
+		hud.popUpChoice2Button = Button("HubContinue", hud.popUp, 55, 75, 40, 20, hud, "onChoiceTwoPressed");
+		hud.popUpChoice2Text = Gui("HubContinueText", hud.popUpChoice2Button, 0, 0, 100, 100);
+		screens.Add(hud);
+
+		ExteriorPlayerControlsLayer walkLayer = Screen<ExteriorPlayerControlsLayer>("ExteriorPlayerControlsLayer", loader);
+		walkLayer._fullScreenButton = Button("Walk", walkLayer, 0, 10, 100, 80, walkLayer, "onScreenClicked");
+		screens.Add(walkLayer);
+
+		HutScreen hut = Screen<HutScreen>("HutScreen", loader, "MenuBar");
+		hut.quizButton = Button("HutQuiz", hut, 5, 30, 18, 30, hut, "onButtonPressed", "Quiz");
+		hut.gamesButton = Button("HutGames", hut, 24, 30, 18, 30, hut, "onButtonPressed", "GamesMenu");
+		hut.stickerButton = Button("HutStickers", hut, 43, 30, 18, 30, hut, "onButtonPressed", "Stickerbook");
+		hut.avatarButton = Button("HutAvatar", hut, 62, 30, 18, 30, hut, "onButtonPressed", "AvatarBuilder");
+		hut.exitButton = Button("HutExit", hut, 81, 30, 18, 30, hut, "onButtonPressed", "Exit");
+		screens.Add(hut);
+
+		GamesMenuScreen games = Screen<GamesMenuScreen>("GamesMenuScreen", loader, "MenuBar");
+		string[] gameNames = { "FruitFlinger", "SelrorelRacer", "SnappySnacks" };
+		games.gameButtons = new GUIEd_Object[gameNames.Length];
+		games.comingSoonNotice = new GUIEd_Object[gameNames.Length];
+		for (int i = 0; i < gameNames.Length; i++)
+		{
+			games.gameButtons[i] = Button("Game_" + gameNames[i], games, 5 + i * 31, 30, 28, 40, games, "onGamePressed", gameNames[i]);
+			games.comingSoonNotice[i] = Gui("ComingSoon_" + gameNames[i], games.gameButtons[i], 0, 80, 100, 20, "Coming soon");
+		}
+		games.closeButton = Button("GamesClose", games, 85, 10, 10, 8, games, "onClosePressed");
+		screens.Add(games);
+
+		GameObject overEffects = new GameObject("InteriorOverEffects");
+		overEffects.SetActive(false);
+		InteriorOverEffectsManager effects = overEffects.AddComponent<InteriorOverEffectsManager>();
+		effects.quizOverObject = Node("QuizGlow", overEffects.transform);
+		effects.gamesOverObject = Node("GamesGlow", overEffects.transform);
+		effects.stickersOverObject = Node("StickersGlow", overEffects.transform);
+		effects.avatarOverObject = Node("AvatarGlow", overEffects.transform);
+		effects.exitOverObject = Node("ExitGlow", overEffects.transform);
+		overEffects.SetActive(true);
 
 		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");
 		levelUp.badges = new GUIEd_Object[14];
