@@ -151,7 +151,9 @@ public static class Scene
 	{
 		GameObject avatar = PlayerLoop.Prefab(name);
 		avatar.AddComponent<NavMeshAgent>();
-		avatar.AddComponent<ExteriorPlayerControls>();
+		ExteriorPlayerControls controls = avatar.AddComponent<ExteriorPlayerControls>();
+		controls.leftFoot = Node("LeftFoot", avatar.transform).transform;
+		controls.rightFoot = Node("RightFoot", avatar.transform).transform;
 		foreach (string path in System.Linq.Enumerable.SelectMany(parts, p => p))
 		{
 			Transform node = avatar.transform;
@@ -202,21 +204,21 @@ public static class Scene
 		}
 
 		Point("Ground", hub.transform, 0, 19.5f, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-		Transform yowieArea = Point("YowieArea", hub.transform, 10, 20, 20);
+		Transform yowieArea = Point("YowieArea", hub.transform, 0, 20, 22);
 		yowieArea.gameObject.AddComponent<SphereCollider>().radius = 1.5f;
 		InteractiveYowieArea yowieSpot = yowieArea.gameObject.AddComponent<InteractiveYowieArea>();
 		yowieSpot.relatedYowie = "NAP";
 		yowieSpot.rollOverObject = Node("YowieAreaGlow", yowieArea);
 		foreach (string area in new[] { "HutEntryHitArea", "GamesHitArea" })
 		{
-			Point(area, hub.transform, area == "GamesHitArea" ? -20 : 0, 20, -20).gameObject.AddComponent<SphereCollider>().radius = 2;
+			Point(area, hub.transform, area == "GamesHitArea" ? 8 : -8, 20, 12).gameObject.AddComponent<SphereCollider>().radius = 2;
 			hub.transform.Find(area).gameObject.AddComponent<PlayerHitArea>();
 		}
 		HubCrystalManager crystals = hub.AddComponent<HubCrystalManager>();
-		crystals.openAreaCrystalSpawnLocations = new[] { Point("CrystalSpot1", hub.transform, 5, 20, 5), Point("CrystalSpot2", hub.transform, -5, 20, 5), Point("CrystalSpot3", hub.transform, 5, 20, -5), Point("CrystalSpot4", hub.transform, -5, 20, -8) };
+		crystals.openAreaCrystalSpawnLocations = new[] { Point("CrystalSpot1", hub.transform, 4, 20, 6), Point("CrystalSpot2", hub.transform, -4, 20, 6), Point("CrystalSpot3", hub.transform, 1.5f, 20, 10), Point("CrystalSpot4", hub.transform, -1.5f, 20, 10) };
 		crystals.crystalPrefab = PlayerLoop.Prefab("Crystal");
 		crystals.crystalPrefab.AddComponent<Crystal>();
-		Transform hiddenArea = Point("HollowLog", hub.transform, -12, 20, 12);
+		Transform hiddenArea = Point("HollowLog", hub.transform, 6, 20, 2);
 		hiddenArea.gameObject.AddComponent<SphereCollider>().radius = 1.5f;
 		hiddenArea.gameObject.AddComponent<InteractiveHiddenCrystalArea>();
 

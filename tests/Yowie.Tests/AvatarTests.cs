@@ -73,7 +73,7 @@ public class AvatarTests : GameTest
 	}
 
 	[Fact]
-	public void TheWelcomePageShowsTheRangerAndPlayGoesToTheHut()
+	public void TheWelcomePageShowsTheRangerAndPlayGoesToTheHutWhichShowsTheLevelUp()
 	{
 		Ranger.Instance.Username = "hal";
 		Ranger.Instance.UpdateXP(450, "test");
@@ -86,7 +86,7 @@ public class AvatarTests : GameTest
 		Assert.True(Gui("WelcomeBadge2").visible && !Gui("WelcomeBadge1").visible);
 		Assert.True(Ranger.Instance.hasAccount);
 		Press("WelcomePlay");
-		Assert.Equal("Hut", Location);
+		Assert.Equal("LevelUp", Location);
 	}
 
 	[Fact]

@@ -92,6 +92,10 @@ public class Ranger : PersistentBehaviour
 
 	protected override string GetSaveData()
 	{
+		if (AvatarFacade.Instance != null)
+		{
+			avatar = ((IPersistent)AvatarFacade.Instance).saveData;
+		}
 		JsonWriter writer = Extensions.BeginJson();
 		writer.WriteValue("id", id);
 		writer.WriteValue("username", Username);

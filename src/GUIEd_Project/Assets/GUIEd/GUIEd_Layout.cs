@@ -4,7 +4,8 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The root of the GUI: its screens are its children. Each frame it finds the button under the pointer,
+/// The root of the GUI: its screens are its children. Each frame it finds the button under the pointer (the
+/// nearest, then the smallest: a button lies on what it is drawn over),
 /// presses and releases it as the pointer does, and gives typed characters to the focused text input.
 /// </summary>
 public class GUIEd_Layout : MonoBehaviour
@@ -35,7 +36,8 @@ public class GUIEd_Layout : MonoBehaviour
 			Facades<GUILayoutFacade>.Instance.Update();
 		}
 		Vector2 pointer = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-		GUIEd_Input over = GetComponentsInChildren<GUIEd_Input>().LastOrDefault(i => i.guiObject.isReallyInteractive && i.guiObject.screenBounds.Contains(pointer));
+		GUIEd_Input over = GetComponentsInChildren<GUIEd_Input>().Where(i => i.guiObject.isReallyInteractive && i.guiObject.screenBounds.Contains(pointer))
+			.OrderByDescending(i => i.guiObject.zdepth).ThenBy(i => i.guiObject.screenBounds.width * i.guiObject.screenBounds.height).FirstOrDefault();
 		if (Input.GetMouseButtonDown(0))
 		{
 			_pressed = over;
