@@ -619,6 +619,7 @@ public static class Scene
 		{
 			screen.gameObject.SetActive(true);
 		}
+		new GameObject("Tutorial").AddComponent<Tutorial>();
 		Hub();
 		GameObject yowie = new GameObject("GUIYowie");
 		yowie.SetActive(false);

@@ -19,12 +19,12 @@ public class AvatarTests : GameTest
 	{
 		Press("NavHub");
 		Press("NewMemberButton");
-		Press("Boy");
 		Press("Yowie_RUMBLE");
 		Assert.Equal("Rumble looks after the waterways.", Gui("YowieText").guiText);
 		Assert.True(Gui("YowiePopup").visible && Gui("YowieSave").visible);
 		Press("YowieSave");
 		Assert.Equal(GameDefines.YOWIE.RUMBLE, Ranger.Instance.Yowie);
+		Press("Boy");
 		Assert.Equal("AvatarBuilder", Location);
 		Frames();
 	}

@@ -43,9 +43,12 @@ public class FirstFilesTests
 	}
 
 	[Fact]
-	public void CubeSpinsAboutItsForwardAxis()
+	public void CubeSpinsAboutItsForwardAxisUntilPaused()
 	{
 		var cube = new GameObject("Cube").AddComponent<CubeRotator>();
+		PlayerLoop.RunFrames(50);
+		Assert.Equal(15f, cube.transform.localEulerAngles.z, 2);
+		cube.togglePauseRotation();
 		PlayerLoop.RunFrames(50);
 		Assert.Equal(15f, cube.transform.localEulerAngles.z, 2);
 	}

@@ -152,10 +152,10 @@ public class RangerTests : GameTest
 	{
 		Press("NavHub");
 		Press("NewMemberButton");
-		Press("Boy");
 		Assert.Equal("ChooseYowie", Location);
 		Press("Yowie_NAP");
 		Press("YowieSave");
+		Press("Boy");
 		Assert.Equal("AvatarBuilder", Location);
 		Press("AvatarNext");
 		Assert.Equal("EnterDetails", Location);
@@ -193,9 +193,11 @@ public class RangerTests : GameTest
 	{
 		Press("NavHub");
 		Press("NewMemberButton");
+		Press("Yowie_NAP");
+		Press("YowieSave");
 		Assert.Equal("ChooseRanger", Location);
 		Press("Girl");
 		Assert.Equal(GameDefines.GENDER.GIRL, Ranger.Instance.Gender);
-		Assert.Equal("ChooseYowie", Location);
+		Assert.Equal("AvatarBuilder", Location);
 	}
 }

@@ -42,7 +42,7 @@ public class GUIEd_Signals
 
 /// <summary>
 /// Makes a GUI object a button (or, with keyboardInput, a text input): its press and release callbacks run,
-/// and its press and release send their receivers' messages.
+/// and its press and release send their receivers' messages. Its look can be set apart from its state (a tutorial flashes it).
 /// </summary>
 public class GUIEd_Input : MonoBehaviour
 {
@@ -62,6 +62,8 @@ public class GUIEd_Input : MonoBehaviour
 	private List<eventCallback> _onReleased = new List<eventCallback>();
 
 	public ButtonState state { get; private set; }
+
+	public ButtonState appearance { get; private set; }
 
 	public GUIEd_Object guiObject
 	{
@@ -85,7 +87,7 @@ public class GUIEd_Input : MonoBehaviour
 
 	public void SetAppearanceState(ButtonState newState, Action onDone)
 	{
-		state = newState;
+		appearance = newState;
 		if (onStateChange != null)
 		{
 			onStateChange(newState);
@@ -94,17 +96,23 @@ public class GUIEd_Input : MonoBehaviour
 
 	public void ResetState()
 	{
-		SetAppearanceState(ButtonState.Over, null);
+		SetState(ButtonState.Over);
 	}
 
 	public void ResetStateLeave()
 	{
-		SetAppearanceState(ButtonState.Leave, null);
+		SetState(ButtonState.Leave);
+	}
+
+	void SetState(ButtonState newState)
+	{
+		state = newState;
+		SetAppearanceState(newState, null);
 	}
 
 	internal void Press()
 	{
-		SetAppearanceState(ButtonState.Down, null);
+		SetState(ButtonState.Down);
 		ScreenBase screenScript = guiObject.screen == null ? null : guiObject.screen.GetComponent<ScreenBase>();
 		if (screenScript != null)
 		{
@@ -122,7 +130,7 @@ public class GUIEd_Input : MonoBehaviour
 
 	internal void Release()
 	{
-		SetAppearanceState(ButtonState.Over, null);
+		ResetState();
 		foreach (eventCallback callback in _onReleased.ToArray())
 		{
 			callback(guiObject);
