@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using YOWAPP_AssetLoaders;
 
-public static class Scene
+public static partial class Scene
 {
 	static GameObject Node(string name, Transform parent)
 	{
@@ -245,6 +245,7 @@ public static class Scene
 		bootstrap.operations.Add(loader);
 		start.SetActive(true);
 		LightmapSettings.lightProbes = new LightProbes { count = 1 };
+		Application.levels["Main"] = () => start.AddComponent<FennoLio.DLCFacade_YOWAPP>();
 		var screens = new List<MonoBehaviour>();
 
 		LoadingScreen loading = Screen<LoadingScreen>("LoadingScreen", loader);
@@ -614,6 +615,7 @@ public static class Scene
 		levelUp.animalInfoEndangered = Gui("RewardRisk", levelUp.animalInfo, 35, 80, 60, 20);
 		Button("LevelUpPlay", levelUp, 40, 80, 20, 10, levelUp, "onPlayPressed");
 		screens.Add(levelUp);
+		FruitFlingerScreens(loader, screens);
 
 		foreach (MonoBehaviour screen in screens)
 		{

@@ -22,9 +22,21 @@ namespace UnityEngine
 		public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Yowie");
 
+		public static Dictionary<string, Action> levels = new Dictionary<string, Action>();
+
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
+		}
+
+		public static void LoadLevel(string name)
+		{
+			loadedLevelName = name;
+			Action build;
+			if (levels.TryGetValue(name, out build))
+			{
+				build();
+			}
 		}
 	}
 

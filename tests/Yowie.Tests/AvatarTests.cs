@@ -7,7 +7,7 @@ public class AvatarTests : GameTest
 	public AvatarTests()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 	}
 
 	static YOWAPP_AvatarInfo Copy

@@ -21,7 +21,9 @@ public class CoreTests : GameTest
 	public void TheStartRunsTheQueueThenFollowsTheFirstLinks()
 	{
 		Frames(2);
-		Assert.Equal("IntroScreen", Location);
+		Assert.Equal("LoadingScreen", Location);
+		WaitFor(() => Location == "IntroScreen");
+		Assert.Equal("Main", Application.loadedLevelName);
 		string started = log.ToString();
 		Assert.True(started.IndexOf("starting WebServiceFacade") < started.IndexOf("WebServiceFacade: Initialise"));
 		Assert.True(started.IndexOf("WebServiceFacade: Initialise") < started.IndexOf("starting GUILoader"));

@@ -50,7 +50,7 @@ public abstract class GameTest
 	protected static void ReachTheParentsPage()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		Frames();
 		Press("Parents");
 		Assert.Equal("Parents", Facades<FlowFacade>.Instance.CurrentLocation);

@@ -122,10 +122,6 @@ public class GuiTests : GameTest
 		LoadingScreen.NavigateToHub();
 		Assert.Equal("LoadingScreen", Location);
 		WaitFor(() => Location == "Hub");
-		Assert.Equal("Main", Application.loadedLevelName);
-		LoadingScreen.NavigateToHub();
-		Assert.Equal("LoadingScreen", Location);
-		WaitFor(() => Location == "Hub");
 		Assert.Equal("Combined_Hub_Scenes", Application.loadedLevelName);
 	}
 

@@ -9,7 +9,7 @@ public class HubTests : GameTest
 	public HubTests()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Hub");
 		Frames(2);
 		player = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
@@ -122,7 +122,7 @@ public class HubTests : GameTest
 		Assert.Equal("LoadingScreen", Location);
 
 		ExternalMessageHandler.Instance.SetOfflineMode();
-		Facades<FlowFacade>.Instance.FollowGlobalLink("Start");
+		Facades<FlowFacade>.Instance.FollowGlobalLink("IntroScreen");
 		Press("PlayOffline");
 		Assert.Equal("GamesMenuOffline", Location);
 		Assert.False(Gui("GamesClose").visible);

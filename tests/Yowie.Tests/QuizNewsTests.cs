@@ -8,7 +8,7 @@ public class QuizNewsTests : GameTest
 	public QuizNewsTests()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 	}
 
 	static void AnswerTheQuiz(bool right)
@@ -68,7 +68,7 @@ public class QuizNewsTests : GameTest
 		PlayerPrefs.SetString("1_quiz", "{\"quiz\":[{\"timestamp\":\"" + yesterday + "\"},{\"questionId\":\"1\"},{\"seenQuestions\":\"\"}]}");
 		Scene.Build();
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		AnswerTheQuiz(true);
 		Assert.Equal("10", Gui("ResultsReward").guiText);
 	}
@@ -80,7 +80,7 @@ public class QuizNewsTests : GameTest
 		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
 		Scene.Build();
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
 		Assert.Equal("QuizClosed", Location);
 	}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Highwire.FlowSystem;
 using UnityEngine;
 using Xunit;
@@ -172,7 +173,7 @@ public class RangerTests : GameTest
 		Press("DetailsSave");
 		Frames(2);
 		Assert.Equal("The two e-mail addresses don't match.", Gui("MessageText").guiText);
-		Assert.DoesNotContain(service.Received, r => r["command"] == "register");
+		Assert.DoesNotContain(service.Received, r => r.GetValueOrDefault("command") == "register");
 		Press("MessageButton");
 		Frames(2);
 		Type("ConfirmEmail", "mum@example.com");

@@ -13,7 +13,7 @@ public class StickerTests : GameTest
 	void OpenTheStickerBook()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible && Stickers._pLoaded);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible && Stickers._pLoaded);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Stickerbook");
 		Frames(2);
 	}
@@ -21,8 +21,8 @@ public class StickerTests : GameTest
 	[Fact]
 	public void ContentLoadsAtStartAndTheIntroShowsItAfterLoading()
 	{
-		Frames(2);
-		Assert.True(Gui("IntroLoading").isActuallyActive && !Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen");
+		Assert.Equal(Gui("IntroLoading").isActuallyActive, !Gui("IntroContent").visible);
 		WaitFor(() => Gui("IntroContent").visible);
 		Assert.False(Gui("IntroLoading").visible);
 		Assert.Equal("Welcome, rangers!", Gui("NewsTitle").guiText);
@@ -39,7 +39,7 @@ public class StickerTests : GameTest
 		try
 		{
 			Frames(2);
-			WaitFor(() => Gui("IntroError").visible);
+			WaitFor(() => Location == "IntroScreen" && Gui("IntroError").visible);
 			Assert.False(Gui("IntroContent").visible || Gui("IntroLoading").visible);
 		}
 		finally

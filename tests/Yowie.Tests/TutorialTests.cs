@@ -9,7 +9,7 @@ public class TutorialTests : GameTest
 	public TutorialTests()
 	{
 		Frames(2);
-		WaitFor(() => Gui("IntroContent").visible);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 	}
 
 	static HashSet<GUIEd_Input.ButtonState> Looks(string name, int frames = 40)

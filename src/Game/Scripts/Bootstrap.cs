@@ -4,7 +4,7 @@ using Yowie;
 
 /// <summary>
 /// The start, on the first scene's first object: creates the facades and the GUI layout, runs the queued
-/// operations in order (the scene's GUI loaders among them), then starts the content downloads and follows the flow's first link.
+/// operations in order (the scene's GUI loaders among them), then follows the flow's first link (the loading screen, whose "Main" level holds the content downloads).
 /// </summary>
 public class Bootstrap : MonoBehaviour
 {
@@ -45,7 +45,6 @@ public class Bootstrap : MonoBehaviour
 		if (_operationQueue.GetOperationQueueLength() == 0)
 		{
 			enabled = false;
-			gameObject.AddComponent<DLCFacade_YOWAPP>();
 			Facades<FlowFacade>.Instance.FollowGlobalLink(firstLink);
 		}
 	}

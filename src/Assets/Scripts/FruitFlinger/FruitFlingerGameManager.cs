@@ -331,6 +331,9 @@ public class FruitFlingerGameManager : MonoBehaviour
 			activeSigns.Add(basket);
 		}
 		
+		for (int i = 0; i < NUM_SIMULTANEOUS_TIME_TARGETS; i++)
+			spawnObject(TIME_TARGET_PREFAB_NAME,timeTargetSpawnPoints,ref timeTargetSpawnPointOccupancy);
+		
 		//make sure to skip the first catapult update step, otherwise 1st projectile misfires wildly
 		FruitFlingerCatapultManager.SKIP_FRAME_FLAG = true;
 		

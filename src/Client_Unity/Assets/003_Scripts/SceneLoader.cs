@@ -33,7 +33,7 @@ namespace YOWAPP_AssetLoaders
 			if (_loading)
 			{
 				_loading = false;
-				Application.loadedLevelName = levelName;
+				Application.LoadLevel(levelName);
 				if (signalReceiver != null)
 				{
 					signalReceiver.SendMessage("OnSignal");

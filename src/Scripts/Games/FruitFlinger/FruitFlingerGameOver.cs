@@ -44,14 +44,13 @@ public class FruitFlingerGameOver : ScreenBase
 				setTextOnObject(endCrystalsLbl, string.Empty + gameCrystals);
 				setTextOnObject(endXpLbl, "+" + gameXP);
 
-				Facades<WebServiceFacade>.Instance.saveGame(onSaveValid, onSaveFail, new object[]
-				{
+				Facades<WebServiceFacade>.Instance.saveGame(onSaveValid, onSaveFail,
 					Ranger.Instance,
 					FruitFlingerGameManager.GAME_ID,
 					gameLevel,
 					gameCrystals,
 					gameXP
-				});
+				);
 
 				Ranger.Instance.UpdateCrystalsEarned(gameCrystals, FruitFlingerGameManager.GAME_ID);
 				Ranger.Instance.UpdateXP(gameXP, FruitFlingerGameManager.GAME_ID);

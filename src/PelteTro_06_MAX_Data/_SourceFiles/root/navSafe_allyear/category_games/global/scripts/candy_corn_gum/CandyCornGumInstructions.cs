@@ -41,6 +41,7 @@ public class FruitFlingerInstructions : ScreenBase
 		ScreenBase.setVisibilityOnObject(playButton, !DO_SHOW_HUT_BUTTON_FLAG);
 		ScreenBase.setVisibilityOnObject(hutButton, DO_SHOW_HUT_BUTTON_FLAG);
 		ScreenBase.setVisibilityOnObject(continueButton, DO_SHOW_HUT_BUTTON_FLAG);
+		DO_SHOW_HUT_BUTTON_FLAG = false;
 		
 		
 	}
