@@ -32,8 +32,8 @@ public class SelrorelRacerTests : GameTest
 
 	static GameObject[] Laid(string name = null)
 	{
-		return TrackManager.Instance.GetComponentsInChildren<Transform>().Select(t => t.gameObject)
-			.Where(g => g.transform.parent == TrackManager.Instance.transform || g.name == name).Where(g => name == null || g.name == name).ToArray();
+		Transform track = TrackManager.Instance.transform;
+		return track.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Where(g => name == null ? g.transform.parent == track : g.name == name).ToArray();
 	}
 
 	GameObject Sail(params string[] names)

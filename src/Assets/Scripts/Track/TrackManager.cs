@@ -20,11 +20,11 @@ public class TrackManager : MonoBehaviour
 	private TrackType nextType = TrackType.ANY;
 	private bool isPaused = true;
 
-	/// Track pieces until the start line
+	// Track pieces until the start line
 	public int roughIn { get; private set; }
-	/// How far the boat is along the piece it is on, 0..1
+	// How far the boat is along the piece it is on, 0..1
 	public float trackProgressDecimal { get; private set; }
-	/// Index of the piece the boat is on
+	// Index of the piece the boat is on
 	public int currentPeice { get; private set; }
 
 	void Awake()

@@ -18,21 +18,21 @@ public class SelrorelRacerGameManager : MonoBehaviour
 	public SelrorelGameSettings settings = new SelrorelGameSettings();
 	public SelrorelRacerCameraManager cameraManager;
 	public float speed = 10;
-	/// Track pieces from the start line to the end of the first level
+	// Track pieces from the start line to the end of the first level
 	public int levelPeices = 10;
 
 	private bool isMoving = false;
 	private bool isLevelOver = false;
 	private float afterburnerTimer = 0;
 
-	/// The level played, from 1
+	// The level played, from 1
 	public int level { get; private set; }
-	/// The levels done
+	// The levels done
 	public int gameLevel { get { return level - 1; } }
 	public int numLives { get; private set; }
 	public bool isPlayingGame { get; private set; }
 	public int pickupsCollected { get; private set; }
-	/// Afterburner letters lit
+	// Afterburner letters lit
 	public int afterburner { get; private set; }
 
 	void Awake()
