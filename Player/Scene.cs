@@ -616,6 +616,7 @@ public static partial class Scene
 		Button("LevelUpPlay", levelUp, 40, 80, 20, 10, levelUp, "onPlayPressed");
 		screens.Add(levelUp);
 		FruitFlingerScreens(loader, screens);
+		SnappySnacksScreens(loader, screens);
 
 		foreach (MonoBehaviour screen in screens)
 		{

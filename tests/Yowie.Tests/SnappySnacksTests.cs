@@ -1,0 +1,191 @@
+using System;
+using System.Linq;
+using Highwire.FlowSystem;
+using UnityEngine;
+using Xunit;
+
+public class SnappySnacksTests : GameTest
+{
+	SnappySnacksController game;
+
+	public SnappySnacksTests()
+	{
+		UnityEngine.Random.InitState(13);
+		Frames(2);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Hub");
+		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
+		Press("Game_SnappySnacks");
+		WaitFor(() => Location == "SnappySnacksHUD" && Gui("SSPlay").isReallyInteractive);
+		Press("SSPlay");
+		game = SnappySnacksController.Instance;
+		Frames();
+	}
+
+	static Transform Player
+	{
+		get { return SSPlayerController.Instance.transform; }
+	}
+
+	/// <summary>
+	/// Points at the nearest creature of the kind that matches, each frame, so that the fish swims to it, until done.
+	/// </summary>
+	static bool Chase<T>(Func<T, bool> which, Func<bool> done, int frames = 3000) where T : SnappySnacksFish
+	{
+		for (int i = 0; i < frames && !done(); i++)
+		{
+			T target = UnityEngine.Object.FindObjectsOfType<T>().Where(which).OrderBy(f => Vector3.Distance(f.transform.position, Player.position)).FirstOrDefault();
+			if (target != null)
+			{
+				Input.mousePosition = SnappyCamera.Instance.camera.WorldToScreenPoint(target.transform.position);
+			}
+			Frames();
+		}
+		return done();
+	}
+
+	static bool Smaller(SSEnemyController fish)
+	{
+		return fish.rank < SSPlayerController.Instance.rank;
+	}
+
+	static bool Bigger(SSEnemyController fish)
+	{
+		return fish.rank >= SSPlayerController.Instance.rank;
+	}
+
+	[Fact]
+	public void TheLevelsLoadAndPlaySpawnsThePlayerInASeaBalancedBySize()
+	{
+		Assert.Equal(new[] { 1, 2, 3 }, game.levels.ToArray().Select(l => l.levelNumber));
+		Assert.Equal(2, game.levels[0].hazardList.Count);
+		Assert.Equal(0, game.levels[1].hazardList.Count);
+		Assert.Equal(3, game.levels[1].playerSizeLevels.Count);
+		Assert.Equal(1, SSPlayerController.Instance.rank);
+		Frames(150);
+		SSEnemyController[] fish = UnityEngine.Object.FindObjectsOfType<SSEnemyController>();
+		Assert.Equal(6, fish.Length);
+		Assert.Equal(4, fish.Count(Smaller));
+	}
+
+	[Fact]
+	public void ThePlayerFishAndTheCameraFollowThePointer()
+	{
+		Camera view = SnappyCamera.Instance.camera;
+		float cameraX = view.transform.position.x;
+		Input.mousePosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.3f, 0);
+		Frames(90);
+		Vector3 seen = view.WorldToScreenPoint(Player.position);
+		Assert.InRange(seen.x, Screen.width * 0.7f, Screen.width * 0.8f);
+		Assert.InRange(seen.y, Screen.height * 0.25f, Screen.height * 0.35f);
+		Assert.True(view.transform.position.x > cameraX + 0.5f);
+		Input.mousePosition = new Vector3(Screen.width * 0.25f, Screen.height * 0.6f, 0);
+		Frames(90);
+		seen = view.WorldToScreenPoint(Player.position);
+		Assert.InRange(seen.x, Screen.width * 0.2f, Screen.width * 0.3f);
+		Assert.InRange(seen.y, Screen.height * 0.55f, Screen.height * 0.65f);
+	}
+
+	[Fact]
+	public void EatingSmallerFishScoresAndGrowsThePlayerAndTheCameraZoomsOut()
+	{
+		Assert.InRange(SnappyCamera.Instance.transform.position.z, -3.6f, -2.4f);
+		Assert.True(Chase<SSEnemyController>(Smaller, () => game.score > 0));
+		Assert.Equal(5, game.score);
+		Assert.Equal(0, game.currentPlayerSizeIndex);
+		Assert.True(Chase<SSEnemyController>(Smaller, () => game.currentPlayerSizeIndex == 1));
+		Assert.Equal(10, game.foodPoints);
+		Assert.Equal(2, SSPlayerController.Instance.rank);
+		Frames(180);
+		Assert.InRange(SnappyCamera.Instance.transform.position.z, -5.6f, -4.4f);
+	}
+
+	static bool Touching<T>(Func<T, bool> which) where T : SnappySnacksFish
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(which).Any(f => Vector3.Scale(f.transform.position - Player.position, new Vector3(1, 1, 0)).magnitude < f.collisionRadius + 0.3f);
+	}
+
+	[Fact]
+	public void ABiggerFishOrTheSnakeCostsALifeWithAMomentOfInvincibilityAndTheTurtlesCrystalGivesOne()
+	{
+		Assert.True(Chase<SSEnemyController>(Bigger, () => game.lives < 3));
+		Assert.True(Touching<SSEnemyController>(Bigger));
+		Assert.False(Gui("SSLife2").visible);
+		Assert.True(SSPlayerController.Instance.isInvincible());
+		Assert.False(Chase<SSEnemyController>(Bigger, () => game.lives < 2, 60));
+		Assert.True(Chase<SnappySnacksCrystal>(crystal => true, () => game.lives == 3));
+		Assert.True(Gui("SSLife2").visible);
+		int lives = game.lives;
+		Assert.True(Chase<SnappySnacksSnake>(snake => true, () =>
+		{
+			bool bitten = game.lives < lives && Touching<SnappySnacksSnake>(snake => true);
+			lives = game.lives;
+			return bitten;
+		}));
+	}
+
+	[Fact]
+	public void TheLevelCompletesWhenItsFoodIsEatenAndTheNextLevelStarts()
+	{
+		Assert.True(Chase<SSEnemyController>(Smaller, () => Gui("SSComplete").visible));
+		Assert.True(game.foodPoints >= 20);
+		Assert.True(SSPlayerController.Instance == null);
+		Assert.Equal("2", Gui("SSLevelReached").guiText);
+		Frames(60);
+		Press("SSNextLevel");
+		Assert.False(Gui("SSComplete").visible);
+		Assert.Equal(1, game.level);
+		Assert.Equal("2", Gui("SSLevel").guiText);
+		Assert.NotNull(SSPlayerController.Instance);
+		Assert.Equal(60, game.totalFoodPointsForCompletion);
+	}
+
+	[Fact]
+	public void LosingTheLastLifeShowsFailedAwardsAndSavesAndPlayAgainStartsOver()
+	{
+		Ranger.Instance.Username = "fin";
+		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
+		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
+		Assert.True(Chase<SSEnemyController>(Bigger, () => Gui("SSFailed").visible));
+		Assert.Equal(0, game.lives);
+		int crystals = GameDefines.GlobalDefines.getCrystalsForLevel(0), xp = GameDefines.GlobalDefines.getXPForLevel(0);
+		Assert.Equal(crystals.ToString(), Gui("SSCrystals").guiText);
+		Assert.Equal("+" + xp, Gui("SSXP").guiText);
+		Assert.Equal(xp, Ranger.Instance.xp);
+		WaitFor(() => service.Rangers["1"]["games"].Contains("\"SnappySnacks\":1"));
+		Frames(60);
+		Press("SSPlayAgain");
+		Assert.Equal(3, game.lives);
+		Assert.Equal(0, game.level);
+		Assert.NotNull(SSPlayerController.Instance);
+	}
+
+	[Fact]
+	public void TheHudShowsLivesLevelAndSizeArrowsAndPausesHelpsMutesAndQuits()
+	{
+		Assert.True(Gui("SSLife2").visible && Gui("SSHud").visible);
+		Assert.Equal("1", Gui("SSLevel").guiText);
+		Rect bar = Gui("SSSizeBar").screenBounds;
+		Assert.Equal(bar.x + bar.width * 0.25f, Gui("SSArrow1").screenBounds.center.x, 1);
+		Assert.Equal(bar.x + bar.width * 0.5f, Gui("SSArrow2").screenBounds.center.x, 1);
+		Press("SSMute");
+		Assert.True(AudioFacade.Instance.muted && Gui("SSAudioOff").visible && !Gui("SSAudioOn").visible);
+		Press("SSMute");
+		Assert.False(AudioFacade.Instance.muted);
+		Press("SSPause");
+		Assert.True(Gui("SSPaused").visible);
+		Vector3 at = Player.position;
+		Frames(30);
+		Assert.Equal(at, Player.position);
+		Press("SSContinue");
+		Assert.False(Gui("SSPaused").visible);
+		Press("SSHelp");
+		Assert.True(Gui("SSHelpPopup").visible);
+		Assert.Equal(0, Time.timeScale);
+		Press("SSHelpContinue");
+		Assert.Equal(1, Time.timeScale);
+		Press("SSPause");
+		Press("SSPauseQuit");
+		WaitFor(() => Location == "Hub");
+	}
+}
