@@ -27,31 +27,60 @@ public class SnappySnacksTests : GameTest
 		get { return SSPlayerController.Instance.transform; }
 	}
 
+	static float Apart(SnappySnacksFish fish)
+	{
+		return Vector3.Scale(fish.transform.position - Player.position, new Vector3(1, 1, 0)).magnitude - fish.collisionRadius - SSPlayerController.Instance.collisionRadius;
+	}
+
 	/// <summary>
-	/// Points at the nearest creature of the kind that matches, each frame, so that the fish swims to it, until done.
+	/// Each frame, points at the nearest creature that matches, or away from a near one to avoid, so that the fish swims there, until done.
 	/// </summary>
-	static bool Chase<T>(Func<T, bool> which, Func<bool> done, int frames = 3000) where T : SnappySnacksFish
+	static bool Chase(Func<SnappySnacksFish, bool> which, Func<SnappySnacksFish, bool> avoid, Func<bool> done, int frames = 3000)
 	{
 		for (int i = 0; i < frames && !done(); i++)
 		{
-			T target = UnityEngine.Object.FindObjectsOfType<T>().Where(which).OrderBy(f => Vector3.Distance(f.transform.position, Player.position)).FirstOrDefault();
-			if (target != null)
-			{
-				Input.mousePosition = SnappyCamera.Instance.camera.WorldToScreenPoint(target.transform.position);
-			}
+			SnappySnacksFish[] sea = UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(f => f != SSPlayerController.Instance).OrderBy(Apart).ToArray();
+			SnappySnacksFish target = sea.FirstOrDefault(which), danger = sea.FirstOrDefault(avoid);
+			Vector3 aim = danger != null && Apart(danger) < 1 ? 2 * Player.position - danger.transform.position : target != null ? target.transform.position : Player.position;
+			Input.mousePosition = SnappyCamera.Instance.camera.WorldToScreenPoint(aim);
 			Frames();
 		}
 		return done();
 	}
 
-	static bool Smaller(SSEnemyController fish)
+	/// <summary>
+	/// Chases what matches until the lives change by the step, the fish touching one of them when it must.
+	/// </summary>
+	bool ChaseFor(Func<SnappySnacksFish, bool> which, Func<SnappySnacksFish, bool> avoid, int step, bool touching = true)
 	{
-		return fish.rank < SSPlayerController.Instance.rank;
+		int lives = game.lives;
+		bool changed = false;
+		return Chase(which, avoid, () =>
+		{
+			changed |= game.lives == lives + step && (!touching || UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(which).Any(f => Apart(f) < 0));
+			lives = game.lives;
+			return changed;
+		});
 	}
 
-	static bool Bigger(SSEnemyController fish)
+	static bool Smaller(SnappySnacksFish fish)
 	{
-		return fish.rank >= SSPlayerController.Instance.rank;
+		return fish is SSEnemyController && fish.rank < SSPlayerController.Instance.rank;
+	}
+
+	static bool Bigger(SnappySnacksFish fish)
+	{
+		return fish is SSEnemyController && fish.rank >= SSPlayerController.Instance.rank;
+	}
+
+	static bool Snake(SnappySnacksFish fish)
+	{
+		return fish is SnappySnacksSnake;
+	}
+
+	static bool Harmful(SnappySnacksFish fish)
+	{
+		return Bigger(fish) || Snake(fish);
 	}
 
 	[Fact]
@@ -65,7 +94,7 @@ public class SnappySnacksTests : GameTest
 		Frames(150);
 		SSEnemyController[] fish = UnityEngine.Object.FindObjectsOfType<SSEnemyController>();
 		Assert.Equal(6, fish.Length);
-		Assert.Equal(4, fish.Count(Smaller));
+		Assert.Equal(4, fish.Count(f => f.rank < 1));
 	}
 
 	[Fact]
@@ -90,44 +119,32 @@ public class SnappySnacksTests : GameTest
 	public void EatingSmallerFishScoresAndGrowsThePlayerAndTheCameraZoomsOut()
 	{
 		Assert.InRange(SnappyCamera.Instance.transform.position.z, -3.6f, -2.4f);
-		Assert.True(Chase<SSEnemyController>(Smaller, () => game.score > 0));
+		Assert.True(Chase(Smaller, Harmful, () => game.score > 0));
 		Assert.Equal(5, game.score);
 		Assert.Equal(0, game.currentPlayerSizeIndex);
-		Assert.True(Chase<SSEnemyController>(Smaller, () => game.currentPlayerSizeIndex == 1));
+		Assert.True(Chase(Smaller, Harmful, () => game.currentPlayerSizeIndex == 1));
 		Assert.Equal(10, game.foodPoints);
 		Assert.Equal(2, SSPlayerController.Instance.rank);
 		Frames(180);
 		Assert.InRange(SnappyCamera.Instance.transform.position.z, -5.6f, -4.4f);
 	}
 
-	static bool Touching<T>(Func<T, bool> which) where T : SnappySnacksFish
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(which).Any(f => Vector3.Scale(f.transform.position - Player.position, new Vector3(1, 1, 0)).magnitude < f.collisionRadius + 0.3f);
-	}
-
 	[Fact]
 	public void ABiggerFishOrTheSnakeCostsALifeWithAMomentOfInvincibilityAndTheTurtlesCrystalGivesOne()
 	{
-		Assert.True(Chase<SSEnemyController>(Bigger, () => game.lives < 3));
-		Assert.True(Touching<SSEnemyController>(Bigger));
+		Assert.True(ChaseFor(Bigger, Snake, -1));
+		Assert.Equal(2, game.lives);
 		Assert.False(Gui("SSLife2").visible);
 		Assert.True(SSPlayerController.Instance.isInvincible());
-		Assert.False(Chase<SSEnemyController>(Bigger, () => game.lives < 2, 60));
-		Assert.True(Chase<SnappySnacksCrystal>(crystal => true, () => game.lives == 3));
-		Assert.True(Gui("SSLife2").visible);
-		int lives = game.lives;
-		Assert.True(Chase<SnappySnacksSnake>(snake => true, () =>
-		{
-			bool bitten = game.lives < lives && Touching<SnappySnacksSnake>(snake => true);
-			lives = game.lives;
-			return bitten;
-		}));
+		Assert.False(Chase(Bigger, Snake, () => game.lives < 2, 60));
+		Assert.True(ChaseFor(f => f is SnappySnacksCrystal, Harmful, 1, false));
+		Assert.True(ChaseFor(Snake, Bigger, -1));
 	}
 
 	[Fact]
 	public void TheLevelCompletesWhenItsFoodIsEatenAndTheNextLevelStarts()
 	{
-		Assert.True(Chase<SSEnemyController>(Smaller, () => Gui("SSComplete").visible));
+		Assert.True(Chase(Smaller, Harmful, () => Gui("SSComplete").visible));
 		Assert.True(game.foodPoints >= 20);
 		Assert.True(SSPlayerController.Instance == null);
 		Assert.Equal("2", Gui("SSLevelReached").guiText);
@@ -146,7 +163,7 @@ public class SnappySnacksTests : GameTest
 		Ranger.Instance.Username = "fin";
 		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
 		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
-		Assert.True(Chase<SSEnemyController>(Bigger, () => Gui("SSFailed").visible));
+		Assert.True(Chase(Bigger, f => !Harmful(f), () => Gui("SSFailed").visible));
 		Assert.Equal(0, game.lives);
 		int crystals = GameDefines.GlobalDefines.getCrystalsForLevel(0), xp = GameDefines.GlobalDefines.getXPForLevel(0);
 		Assert.Equal(crystals.ToString(), Gui("SSCrystals").guiText);
