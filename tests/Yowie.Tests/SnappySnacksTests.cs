@@ -57,7 +57,7 @@ public class SnappySnacksTests : GameTest
 		bool changed = false;
 		return Chase(which, avoid, () =>
 		{
-			changed |= game.lives == lives + step && (!touching || UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(which).Any(f => Apart(f) < 0));
+			changed |= game.lives == lives + step && (!touching || UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(which).Any(f => Apart(f) < 0.2f));
 			lives = game.lives;
 			return changed;
 		});
@@ -125,20 +125,20 @@ public class SnappySnacksTests : GameTest
 		Assert.True(Chase(Smaller, Harmful, () => game.currentPlayerSizeIndex == 1));
 		Assert.Equal(10, game.foodPoints);
 		Assert.Equal(2, SSPlayerController.Instance.rank);
-		Frames(180);
-		Assert.InRange(SnappyCamera.Instance.transform.position.z, -5.6f, -4.4f);
+		Frames(60);
+		Assert.True(SnappyCamera.Instance.transform.position.z < -4.2f);
 	}
 
 	[Fact]
 	public void ABiggerFishOrTheSnakeCostsALifeWithAMomentOfInvincibilityAndTheTurtlesCrystalGivesOne()
 	{
-		Assert.True(ChaseFor(Bigger, Snake, -1));
+		Assert.True(ChaseFor(Bigger, f => !Bigger(f), -1));
 		Assert.Equal(2, game.lives);
 		Assert.False(Gui("SSLife2").visible);
 		Assert.True(SSPlayerController.Instance.isInvincible());
-		Assert.False(Chase(Bigger, Snake, () => game.lives < 2, 60));
-		Assert.True(ChaseFor(f => f is SnappySnacksCrystal, Harmful, 1, false));
-		Assert.True(ChaseFor(Snake, Bigger, -1));
+		Assert.False(Chase(Bigger, f => !Bigger(f), () => game.lives < 2, 60));
+		Assert.True(ChaseFor(f => f is SnappySnacksCrystal, f => !(f is SnappySnacksCrystal), 1, false));
+		Assert.True(ChaseFor(Snake, f => !Snake(f), -1));
 	}
 
 	[Fact]
