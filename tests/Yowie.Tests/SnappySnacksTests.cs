@@ -41,7 +41,7 @@ public class SnappySnacksTests : GameTest
 		{
 			SnappySnacksFish[] sea = UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(f => f != SSPlayerController.Instance).OrderBy(Apart).ToArray();
 			SnappySnacksFish target = sea.FirstOrDefault(which), danger = sea.FirstOrDefault(avoid);
-			Vector3 aim = danger != null && Apart(danger) < 1 ? 2 * Player.position - danger.transform.position : target != null ? target.transform.position : Player.position;
+			Vector3 aim = danger != null && Apart(danger) < 0.5f ? 2 * Player.position - danger.transform.position : target != null ? target.transform.position : Player.position;
 			Input.mousePosition = SnappyCamera.Instance.camera.WorldToScreenPoint(aim);
 			Frames();
 		}
@@ -132,13 +132,13 @@ public class SnappySnacksTests : GameTest
 	[Fact]
 	public void ABiggerFishOrTheSnakeCostsALifeWithAMomentOfInvincibilityAndTheTurtlesCrystalGivesOne()
 	{
-		Assert.True(ChaseFor(Bigger, f => !Bigger(f), -1));
+		Assert.True(ChaseFor(Bigger, f => Smaller(f) || Snake(f), -1));
 		Assert.Equal(2, game.lives);
 		Assert.False(Gui("SSLife2").visible);
 		Assert.True(SSPlayerController.Instance.isInvincible());
-		Assert.False(Chase(Bigger, f => !Bigger(f), () => game.lives < 2, 60));
-		Assert.True(ChaseFor(f => f is SnappySnacksCrystal, f => !(f is SnappySnacksCrystal), 1, false));
-		Assert.True(ChaseFor(Snake, f => !Snake(f), -1));
+		Assert.False(Chase(Bigger, f => Smaller(f) || Snake(f), () => game.lives < 2, 60));
+		Assert.True(ChaseFor(f => f is SnappySnacksCrystal, f => f is SSEnemyController || Snake(f), 1, false));
+		Assert.True(ChaseFor(Snake, f => f is SSEnemyController, -1));
 	}
 
 	[Fact]
@@ -163,7 +163,7 @@ public class SnappySnacksTests : GameTest
 		Ranger.Instance.Username = "fin";
 		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
 		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
-		Assert.True(Chase(Bigger, f => !Harmful(f), () => Gui("SSFailed").visible));
+		Assert.True(Chase(Bigger, f => Smaller(f) || f is SnappySnacksCrystal, () => Gui("SSFailed").visible));
 		Assert.Equal(0, game.lives);
 		int crystals = GameDefines.GlobalDefines.getCrystalsForLevel(0), xp = GameDefines.GlobalDefines.getXPForLevel(0);
 		Assert.Equal(crystals.ToString(), Gui("SSCrystals").guiText);
