@@ -10,7 +10,6 @@ public class SnappySnacksTests : GameTest
 
 	public SnappySnacksTests()
 	{
-		UnityEngine.Random.InitState(13);
 		Frames(2);
 		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Hub");
