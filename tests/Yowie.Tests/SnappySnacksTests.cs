@@ -90,10 +90,8 @@ public class SnappySnacksTests : GameTest
 		Assert.Equal(0, game.levels[1].hazardList.Count);
 		Assert.Equal(3, game.levels[1].playerSizeLevels.Count);
 		Assert.Equal(1, SSPlayerController.Instance.rank);
-		Frames(150);
-		SSEnemyController[] fish = UnityEngine.Object.FindObjectsOfType<SSEnemyController>();
-		Assert.Equal(6, fish.Length);
-		Assert.Equal(4, fish.Count(f => f.rank < 1));
+		WaitFor(() => UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Length == 6);
+		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Count(f => f.rank < 1));
 	}
 
 	[Fact]
