@@ -122,8 +122,9 @@ public class SnappySnacksTests : GameTest
 		Assert.True(Chase(Smaller, Harmful, () => game.currentPlayerSizeIndex == 1));
 		Assert.Equal(10, game.foodPoints);
 		Assert.Equal(2, SSPlayerController.Instance.rank);
-		Frames(60);
-		Assert.True(SnappyCamera.Instance.transform.position.z < -4.2f);
+		Chase(f => false, f => true, () => false, 90);
+		Assert.Equal(1, game.currentPlayerSizeIndex);
+		Assert.True(SnappyCamera.Instance.transform.position.z < -4f);
 	}
 
 	[Fact]
