@@ -8,8 +8,6 @@ using UnityEngine;
 /// </summary>
 public static partial class Scene
 {
-	static GameObject fruitFlinger;
-
 	static void FruitFlingerScreens(GUILoader loader, List<MonoBehaviour> screens)
 	{
 		FruitFlingerInstructions instructions = Screen<FruitFlingerInstructions>("FruitFlingerInstructions", loader);
@@ -76,11 +74,7 @@ public static partial class Scene
 
 	static void FruitFlingerLevel()
 	{
-		if (fruitFlinger != null)
-		{
-			Object.DestroyImmediate(fruitFlinger);
-		}
-		fruitFlinger = new GameObject("FruitFlinger");
+		GameObject fruitFlinger = Level("FruitFlinger");
 		fruitFlinger.SetActive(false);
 		Transform level = fruitFlinger.transform;
 

@@ -236,6 +236,18 @@ public static partial class Scene
 		YOWAPP_AvatarFacade.Instance.femaleBasePrefab = Avatar("Avatar_Girl", YOWAPP_AvatarInfo.SKIN_COLOUR_OBJECTS_G, YOWAPP_AvatarInfo.TOP_OBJECTS_G, YOWAPP_AvatarInfo.HAIR_OBJECTS_G, YOWAPP_AvatarInfo.TROUSER_OBJECTS_G, YOWAPP_AvatarInfo.SHOE_OBJECTS_G);
 	}
 
+	static GameObject loadedLevel;
+
+	static GameObject Level(string name)
+	{
+		if (loadedLevel != null)
+		{
+			Object.DestroyImmediate(loadedLevel);
+		}
+		loadedLevel = new GameObject(name);
+		return loadedLevel;
+	}
+
 	public static Bootstrap Build()
 	{
 		GameObject start = new GameObject("Bootstrap");
@@ -246,6 +258,8 @@ public static partial class Scene
 		start.SetActive(true);
 		LightmapSettings.lightProbes = new LightProbes { count = 1 };
 		Application.levels["Main"] = () => start.AddComponent<FennoLio.DLCFacade_YOWAPP>();
+		// The hub's objects are in the first scene: loading its level unloads the game's.
+		Application.levels[LoadingScreen.HUB_SCENE_NAME] = () => Object.Destroy(Level(LoadingScreen.HUB_SCENE_NAME));
 		var screens = new List<MonoBehaviour>();
 
 		LoadingScreen loading = Screen<LoadingScreen>("LoadingScreen", loader);
@@ -617,6 +631,7 @@ public static partial class Scene
 		screens.Add(levelUp);
 		FruitFlingerScreens(loader, screens);
 		SelrorelRacerScreens(loader, screens);
+		SnappySnacksScreens(loader, screens);
 
 		foreach (MonoBehaviour screen in screens)
 		{

@@ -10,8 +10,6 @@ using UnityEngine;
 /// </summary>
 public static partial class Scene
 {
-	static GameObject selrorelRacer;
-
 	static void SelrorelRacerScreens(GUILoader loader, List<MonoBehaviour> screens)
 	{
 		SelrorelRacerInstructions instructions = Screen<SelrorelRacerInstructions>("SelrorelRacerInstructions", loader);
@@ -100,11 +98,7 @@ public static partial class Scene
 
 	static void SelrorelRacerLevel()
 	{
-		if (selrorelRacer != null)
-		{
-			Object.DestroyImmediate(selrorelRacer);
-		}
-		selrorelRacer = new GameObject("SelrorelRacer");
+		GameObject selrorelRacer = Level("SelrorelRacer");
 		selrorelRacer.SetActive(false);
 		Transform level = selrorelRacer.transform;
 
