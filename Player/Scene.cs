@@ -629,6 +629,17 @@ public static partial class Scene
 		levelUp.animalInfoEndangered = Gui("RewardRisk", levelUp.animalInfo, 35, 80, 60, 20);
 		Button("LevelUpPlay", levelUp, 40, 80, 20, 10, levelUp, "onPlayPressed");
 		screens.Add(levelUp);
+		DevMenu dev = Screen<DevMenu>("DevMenu", loader);
+		dev.frames = new[] { Gui("DevFrame1", dev, 5, 10, 30, 80), Gui("DevFrame2", dev, 35, 10, 30, 80), Gui("DevFrame3", dev, 65, 10, 30, 80) };
+		GameObject devButton = PlayerLoop.Prefab("DevButton");
+		dev.devButtonPrefab = devButton.AddComponent<GUIEd_Object>();
+		dev.devButtonPrefab.xoffsetunit = dev.devButtonPrefab.yoffsetunit = dev.devButtonPrefab.widthunit = dev.devButtonPrefab.heightunit = MeasurementUnit.Percent;
+		dev.devButtonPrefab.width = 100;
+		dev.devButtonPrefab.height = 12;
+		devButton.AddComponent<GUIEd_Input>().onReleaseSignals.receivers.Add(new ReceiverItem());
+		Gui("Text", dev.devButtonPrefab, 0, 0, 100, 100);
+		screens.Add(dev);
+
 		FruitFlingerScreens(loader, screens);
 		SelrorelRacerScreens(loader, screens);
 		SnappySnacksScreens(loader, screens);

@@ -68,6 +68,7 @@ public static partial class Scene
 		screens.Add(hud);
 
 		Application.levels["SnappySnacks"] = SnappySnacksSea;
+		Application.levels["SnappySnacks_Environment"] = SnappySnacksSea;
 	}
 
 	/// <summary>

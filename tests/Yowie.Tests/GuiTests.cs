@@ -1,3 +1,4 @@
+using Highwire.FlowSystem;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -123,6 +124,19 @@ public class GuiTests : GameTest
 		Assert.Equal("LoadingScreen", Location);
 		WaitFor(() => Location == "Hub");
 		Assert.Equal("Combined_Hub_Scenes", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheDevMenuBuildsItsButtonsAndAButtonRunsItsShortcut()
+	{
+		CloseYowieMessage();
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Dev");
+		Assert.Equal("DevMenu", Location);
+		Assert.Equal("Ranger Profile", Gui("DevFrame3").GetGUIObject("Ranger Profile").GetGUIObject("Text").guiText);
+		WaitFor(() => Gui("Sticker Book").isReallyInteractive);
+		Press("Snappy Snacks");
+		WaitFor(() => Location == "SnappySnacksHUD");
+		Assert.NotNull(SnappySnacksController.Instance);
 	}
 
 	[Fact]
