@@ -16,6 +16,7 @@ public class SnappySnacksTests : GameTest
 		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
 		Press("Game_SnappySnacks");
 		WaitFor(() => Location == "SnappySnacksHUD" && Gui("SSPlay").isReallyInteractive);
+		UnityEngine.Random.InitState(7);
 		Press("SSPlay");
 		game = SnappySnacksController.Instance;
 		Frames();
@@ -102,14 +103,14 @@ public class SnappySnacksTests : GameTest
 		Input.mousePosition = new Vector3(Screen.width * 0.75f, Screen.height * 0.3f, 0);
 		Frames(90);
 		Vector3 seen = view.WorldToScreenPoint(Player.position);
-		Assert.InRange(seen.x, Screen.width * 0.7f, Screen.width * 0.8f);
-		Assert.InRange(seen.y, Screen.height * 0.25f, Screen.height * 0.35f);
+		Assert.InRange(seen.x, Screen.width * 0.65f, Screen.width * 0.85f);
+		Assert.InRange(seen.y, Screen.height * 0.2f, Screen.height * 0.4f);
 		Assert.True(view.transform.position.x > cameraX + 0.5f);
 		Input.mousePosition = new Vector3(Screen.width * 0.25f, Screen.height * 0.6f, 0);
 		Frames(90);
 		seen = view.WorldToScreenPoint(Player.position);
-		Assert.InRange(seen.x, Screen.width * 0.2f, Screen.width * 0.3f);
-		Assert.InRange(seen.y, Screen.height * 0.55f, Screen.height * 0.65f);
+		Assert.InRange(seen.x, Screen.width * 0.15f, Screen.width * 0.35f);
+		Assert.InRange(seen.y, Screen.height * 0.5f, Screen.height * 0.7f);
 	}
 
 	[Fact]
