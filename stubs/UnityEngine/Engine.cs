@@ -230,10 +230,27 @@ namespace UnityEngine
 	{
 	}
 
+	public class AudioClip : Object
+	{
+	}
+
 	public class AudioSource : Behaviour
 	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool isPlaying { get; private set; }
+
+		public void Play()
+		{
+			isPlaying = true;
+		}
+
 		public void Stop()
 		{
+			isPlaying = false;
 		}
 	}
 
@@ -608,6 +625,18 @@ namespace UnityEngine
 			else asset = new TextAsset { text = File.ReadAllText(file) };
 			asset.name = Path.GetFileName(path);
 			return loaded[path] = asset;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			T asset = Load(path) as T;
+			if (asset == null)
+			{
+				asset = Activator.CreateInstance<T>();
+				asset.name = Path.GetFileName(path);
+				loaded[path] = asset;
+			}
+			return asset;
 		}
 
 		public static void UnloadUnusedAssets()

@@ -36,6 +36,20 @@ public class GuiTests : GameTest
 	}
 
 	[Fact]
+	public void AButtonPlaysItsSoundOverTheMenuMusicAndMuteSilencesBothUntilUnmuted()
+	{
+		AudioSource button = AudioFacade.Instance.transform.Find("gui_button").GetComponent<AudioSource>();
+		AudioSource music = AudioFacade.Instance.GetComponent<AudioSource>();
+		Assert.True(button.isPlaying && music.isPlaying && music.loop && !button.mute && !music.mute);
+		Assert.Equal("music_main_menu", music.clip.name);
+		CloseYowieMessage();
+		Press("NavAudio");
+		Assert.True(button.mute && music.mute);
+		Press("NavAudio");
+		Assert.False(button.mute || music.mute);
+	}
+
+	[Fact]
 	public void AModalScreenLeavesTheOneBelowNonInteractive()
 	{
 		CloseYowieMessage();

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,13 +9,37 @@ public class AudioFacade : MonoBehaviour
 {
 	public static AudioFacade Instance { get; private set; }
 
-	public bool muted;
-	public float musicSpeed = 1f;
 	public string music;
+	private bool _muted;
+	private AudioSource _musicSource;
+	private List<AudioSource> _sounds = new List<AudioSource>();
+
+	public bool muted
+	{
+		get { return _muted; }
+		set
+		{
+			_muted = value;
+			_musicSource.mute = value;
+			_sounds.RemoveAll(s => s == null);
+			foreach (AudioSource source in _sounds)
+			{
+				source.mute = value;
+			}
+		}
+	}
+
+	public float musicSpeed
+	{
+		get { return _musicSource.pitch; }
+		set { _musicSource.pitch = value; }
+	}
 
 	void Awake()
 	{
 		Instance = this;
+		_musicSource = gameObject.AddComponent<AudioSource>();
+		_musicSource.loop = true;
 	}
 
 	public AudioSource PlaySound(string soundName, Transform parent = null, float volume = 1f, float delay = 0f, bool loop = false, float pitch = 1f)
@@ -24,24 +50,48 @@ public class AudioFacade : MonoBehaviour
 		{
 			sound = new GameObject(soundName).transform;
 			sound.parent = holder;
-			sound.gameObject.AddComponent<AudioSource>();
+			_sounds.Add(sound.gameObject.AddComponent<AudioSource>());
 		}
-		return sound.GetComponent<AudioSource>();
+		AudioSource source = sound.GetComponent<AudioSource>();
+		source.clip = Resources.Load<AudioClip>(soundName);
+		source.volume = volume;
+		source.loop = loop;
+		source.pitch = pitch;
+		source.mute = _muted;
+		StartCoroutine(PlayAfter(source, delay));
+		return source;
+	}
+
+	IEnumerator PlayAfter(AudioSource source, float delay)
+	{
+		if (delay > 0f)
+		{
+			yield return new WaitForSeconds(delay);
+		}
+		source.Play();
 	}
 
 	public void StartMusic(string musicName, float fadeTime = 0f, bool restart = false, int loops = -1)
 	{
+		if (musicName == music && _musicSource.isPlaying && !restart)
+		{
+			return;
+		}
 		music = musicName;
+		_musicSource.clip = Resources.Load<AudioClip>(musicName);
+		_musicSource.Play();
 	}
 
 	public void StopMusic(float fadeTime = 0f)
 	{
 		music = null;
+		_musicSource.Stop();
 	}
 
 	public void StopAllSfx()
 	{
-		foreach (AudioSource source in GetComponentsInChildren<AudioSource>())
+		_sounds.RemoveAll(s => s == null);
+		foreach (AudioSource source in _sounds)
 		{
 			source.Stop();
 		}
