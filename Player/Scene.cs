@@ -74,6 +74,7 @@ public static partial class Scene
 		scene.titleText = Gui("HabitatTitle", book, 30, 10, 40, 6);
 		Button("HabitatLeft", book, 2, 35, 5, 10, scene, "onEnvironmentScrollPressed", -1);
 		Button("HabitatRight", book, 93, 35, 5, 10, scene, "onEnvironmentScrollPressed", 1);
+		Button("BookHut", book, 2, 11, 10, 7, book, "OnHutPressed");
 		GUIEd_Object strip = Gui("StickerStrip", book, 10, 75, 80, 20);
 		book.dragArea = strip.gameObject.AddComponent<GUIEd_DragArea>();
 		GUIEd_Object scroll = Gui("StickerScroll", strip, 0, 0, 100, 100);
@@ -128,6 +129,7 @@ public static partial class Scene
 		book.animalVideo = Gui("AnimalVideo", info, 0, 0, 35, 50);
 		Button("AnimalInfoClose", info, 90, 0, 10, 8, book, "HideAnimalInfo");
 		book.popup_CodeInvalid = Gui("StickerCodeInvalid", book, 25, 30, 50, 30, "That code doesn't work.");
+		Button("StickerCodeInvalidClose", book.popup_CodeInvalid, 90, 0, 10, 15, book, "HideAllPopups");
 		book.popup_EnterCode = Gui("EnterCode", book, 25, 30, 50, 30);
 		book.enterCodeTitle = Gui("StickerEnterCodeTitle", book.popup_EnterCode, 5, 5, 90, 20);
 		book.codeHint = Gui("StickerCodeHint", book.popup_EnterCode, 5, 25, 90, 20);
@@ -161,9 +163,9 @@ public static partial class Scene
 			{
 				node = node.Find(step) ?? Node(step, node).transform;
 			}
-			if (node.GetComponent<SkinnedMeshRenderer>() == null)
+			if (node.GetComponent<Renderer>() == null)
 			{
-				node.gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+				(path.Contains("_Hair_") ? node.gameObject.AddComponent<MeshRenderer>() : (Renderer)node.gameObject.AddComponent<SkinnedMeshRenderer>()).sharedMaterial = new Material((Shader)null);
 			}
 		}
 		return avatar;
@@ -185,7 +187,7 @@ public static partial class Scene
 		cameras.interiorCameraPivot = Point("HutPivot", hub.transform, 0, 0, 0);
 		cameras.cameraTransformsByRoomType = new[] { Point("HutView", hub.transform, 0, 2, -6), Point("ChangingRoomView", hub.transform, 6, 2, -6) };
 		cameras.interiorPlayerStartPoint = Point("HutDoor", hub.transform, 0, 0, -4);
-		cameras.interiorPlayerHutSpot = Point("HutMiddle", hub.transform, 0, 0, 0);
+		cameras.interiorPlayerHutSpot = Point("HutMiddle", hub.transform, 0, 0, 2);
 		cameras.interiorPlayerChangingRoomSpot = Point("ChangingRoomSpot", hub.transform, 6, 0, 0);
 		cameras.playerStartPoint = Point("HubStart", hub.transform, 0, 20, 0);
 		cameras.gameExitPoints = new[] { Point("FruitFlingerExit", hub.transform, 20, 20, 0) };
@@ -343,6 +345,7 @@ public static partial class Scene
 		Button("NewMemberButton", login, 60, 80, 30, 8, login, "onNewMemberPressed");
 		login.loadSpinner = Gui("LoginSpinner", login, 45, 45, 10, 10);
 		login.popupMessage = Button("LoginPopup", login, 20, 30, 60, 30, login, "HidePopup");
+		login.popupMessage.zdepth = 1;
 		login.popupTitle = Gui("LoginPopupTitle", login.popupMessage, 5, 5, 90, 50);
 		screens.Add(login);
 
@@ -431,6 +434,7 @@ public static partial class Scene
 		Button("SubmitCode", introContent, 60, 34, 35, 8, intro, "OnSubmitCode");
 		Button("Play", introContent, 35, 70, 30, 12, intro, "onPlayPressed");
 		intro.popupCode = Gui("CodeInvalid", intro, 25, 30, 50, 30, "That code doesn't work. Try again!");
+		Button("CodeInvalidClose", intro.popupCode, 90, 0, 10, 15, intro, "HidePopup");
 		intro.popupMessage = Gui("IntroPopup", intro, 25, 30, 50, 30);
 		intro.popupTitle = Gui("IntroPopupTitle", intro.popupMessage, 5, 5, 90, 90);
 		intro.inputTextFieldStyle = new GUIStyle();
@@ -441,7 +445,9 @@ public static partial class Scene
 		NewsScreen news = Screen<NewsScreen>("NewsScreen", loader, "MenuBar");
 		news.StaticTitle = Gui("NewsPageTitle", news, 10, 10, 80, 8);
 		news.draggableWindow = Gui("NewsWindow", news, 10, 20, 80, 60);
-		news.scrollableGUIObjectRef = Gui("NewsContent", news.draggableWindow, 0, 0, 100, 100).gameObject.AddComponent<ScrollableGUIObject>();
+		news.scrollableGUIObjectRef = Gui("NewsContent", news.draggableWindow, 0, 0, 100, 200).gameObject.AddComponent<ScrollableGUIObject>();
+		news.scrollableGUIObjectRef._dragArea = news.draggableWindow.gameObject.AddComponent<GUIEd_DragArea>();
+		news.autoScrollRate = -50;
 		news.StaticContent = Gui("NewsBody", news.scrollableGUIObjectRef, 0, 0, 100, 100);
 		news.StaticButton = Button("NewsBack", news, 10, 85, 20, 10, news, "onBackPressed");
 		Button("NewsUp", news, 92, 20, 6, 10, news, "ContentScroll", "Up");
@@ -524,8 +530,8 @@ public static partial class Scene
 		chooseYowie.popupTribe = Gui("YowieTribe", chooseYowie.popupMessage, 5, 20, 90, 15);
 		chooseYowie.popupText = Gui("YowieText", chooseYowie.popupMessage, 5, 40, 90, 40);
 		chooseYowie.saveButton = Button("YowieSave", chooseYowie, 70, 68, 20, 8, chooseYowie, "onSavePressed");
-		chooseYowie._skipButtonLeft = Gui("YowieSkipLeft", chooseYowie, 5, 68, 20, 8);
-		chooseYowie._skipButtonCenter = Gui("YowieSkipCenter", chooseYowie, 40, 68, 20, 8);
+		chooseYowie._skipButtonLeft = Button("YowieSkipLeft", chooseYowie, 5, 68, 20, 8, chooseYowie, "HidePopup");
+		chooseYowie._skipButtonCenter = Button("YowieSkipCenter", chooseYowie, 40, 68, 20, 8, chooseYowie, "HidePopup");
 		screens.Add(chooseYowie);
 
 		AvatarScreen avatarScreen = Screen<AvatarScreen>("AvatarScreen", loader, "MenuBar");
@@ -585,13 +591,16 @@ public static partial class Scene
 		screens.Add(hut);
 
 		GamesMenuScreen games = Screen<GamesMenuScreen>("GamesMenuScreen", loader, "MenuBar");
-		string[] gameNames = { "FruitFlinger", "SelrorelRacer", "SnappySnacks" };
+		string[] gameNames = { "SnappySnacks", "SelrorelRacer", "FruitFlinger" };
 		games.gameButtons = new GUIEd_Object[gameNames.Length];
-		games.comingSoonNotice = new GUIEd_Object[gameNames.Length];
+		games.comingSoonNotice = new GUIEd_Object[gameNames.Length - 1];
 		for (int i = 0; i < gameNames.Length; i++)
 		{
 			games.gameButtons[i] = Button("Game_" + gameNames[i], games, 5 + i * 31, 30, 28, 40, games, "onGamePressed", gameNames[i]);
-			games.comingSoonNotice[i] = Gui("ComingSoon_" + gameNames[i], games.gameButtons[i], 0, 80, 100, 20, "Coming soon");
+			if (i > 0)
+			{
+				games.comingSoonNotice[i - 1] = Gui("ComingSoon_" + gameNames[i], games, 5 + i * 31, 30, 28, 40, "Coming soon");
+			}
 		}
 		games.closeButton = Button("GamesClose", games, 85, 10, 10, 8, games, "onClosePressed");
 		screens.Add(games);
@@ -604,6 +613,10 @@ public static partial class Scene
 		effects.stickersOverObject = Node("StickersGlow", overEffects.transform);
 		effects.avatarOverObject = Node("AvatarGlow", overEffects.transform);
 		effects.exitOverObject = Node("ExitGlow", overEffects.transform);
+		foreach (Transform glow in overEffects.transform)
+		{
+			glow.gameObject.AddComponent<MeshRenderer>().enabled = false;
+		}
 		overEffects.SetActive(true);
 
 		LevelUpScreen levelUp = Screen<LevelUpScreen>("LevelUpScreen", loader, "MenuBar");

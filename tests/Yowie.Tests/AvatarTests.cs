@@ -1,3 +1,4 @@
+using System.Linq;
 using Highwire.FlowSystem;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,12 @@ public class AvatarTests : GameTest
 		int hair = Copy.getIntProperty(YOWAPP_AvatarInfo.HAIR_INDEX_KEY);
 		Press("HeadNext");
 		Assert.Equal(hair + 1, Copy.getIntProperty(YOWAPP_AvatarInfo.HAIR_INDEX_KEY));
+		Renderer shown = Copy.activeInstance.GetComponentsInChildren<Renderer>().Single(r => r.name.Contains("_Hair_"));
+		Color colour = shown.material.color;
+		Drag("RightWheel", Gui("RightWheel").screenBounds.center + new Vector2(0, Screen.height * 0.3f));
+		Frames(60);
+		Assert.NotEqual(colour, shown.material.color);
+		Assert.Equal(Copy.getColourProperty(YOWAPP_AvatarInfo.HAIR_COLOUR_KEY), shown.material.color);
 		Press("HeadBack");
 		Assert.Equal(hair, Copy.getIntProperty(YOWAPP_AvatarInfo.HAIR_INDEX_KEY));
 		Press("TopBack");
@@ -80,6 +87,9 @@ public class AvatarTests : GameTest
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Login");
 		Facades<FlowFacade>.Instance.FollowLink("Login");
 		Assert.Equal("WelcomeRanger", Location);
+		Frames(60);
+		Vector3 seen = HubCameraManager.Instance.hutInteriorCamera.WorldToScreenPoint(YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject().transform.position);
+		Assert.True(seen.z > 3f && new Rect(0, 0, Screen.width, Screen.height).Contains(seen));
 		Assert.Equal("hal", Gui("WelcomeName").guiText);
 		Assert.Equal("Level 2", Gui("WelcomeLevel").guiText);
 		Assert.Equal(0.5f, Gui("WelcomeXPBar").width, 2);

@@ -38,10 +38,10 @@ public class CoreTests : GameTest
 		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -3 });
 		flow.AddLocationChangeTarget(new Handler { calls = calls, locationChangePriority = -10 });
 		flow.FollowLink("Back");
-		Assert.Equal("ChooseSkin", flow.CurrentLocation);
-		Assert.Equal(new[] { "-10:Parents>ChooseSkin:ChooseSkinScreen", "-3:Parents>ChooseSkin:ChooseSkinScreen" }, calls);
+		Assert.Equal("IntroScreen", flow.CurrentLocation);
+		Assert.Equal(new[] { "-10:Parents>IntroScreen:IntroScreen", "-3:Parents>IntroScreen:IntroScreen" }, calls);
 		flow.FollowLink("Nowhere");
-		Assert.Equal("ChooseSkin", flow.CurrentLocation);
+		Assert.Equal("IntroScreen", flow.CurrentLocation);
 		Assert.Equal(2, calls.Count);
 		Assert.Contains("no link [Nowhere]", log.ToString());
 	}

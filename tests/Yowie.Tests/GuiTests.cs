@@ -39,14 +39,12 @@ public class GuiTests : GameTest
 	public void AModalScreenLeavesTheOneBelowNonInteractive()
 	{
 		CloseYowieMessage();
-		GUIEd_Screen style = Gui("Style").screen;
-		style.overlay = style.modal = true;
+		GUIEd_Screen intro = Gui("Play").screen;
+		intro.overlay = intro.modal = true;
 		Press("Back");
-		Press("Light");
-		Press("Red");
-		Assert.Equal("ChooseStyle", Location);
-		Assert.True(Shown("ChooseColorScreen"));
-		Assert.False(Gui("Red").isReallyInteractive);
+		Assert.Equal("IntroScreen", Location);
+		Assert.True(Shown("StaticScreen"));
+		Assert.False(Gui("Back").isReallyInteractive);
 	}
 
 	[Fact]
@@ -56,13 +54,7 @@ public class GuiTests : GameTest
 		Press("Back", releaseOn: "Title");
 		Assert.Equal("Parents", Location);
 		Press("Back");
-		Assert.Equal("ChooseSkin", Location);
-		Press("Dark");
-		Assert.Equal("ChooseColor", Location);
-		Press("Blue");
-		Assert.Equal("ChooseStyle", Location);
-		Press("Style");
-		Assert.Equal("ChooseSkin", Location);
+		Assert.Equal("IntroScreen", Location);
 	}
 
 	[Fact]
@@ -78,23 +70,6 @@ public class GuiTests : GameTest
 		Press("Up");
 		Frames(20);
 		Assert.True(Gui("Body").screenBounds.y > top);
-	}
-
-	[Fact]
-	public void APopupTakesItsButtonsFromTheLocationAndFollowsTheirLinks()
-	{
-		CloseYowieMessage();
-		Press("Back");
-		Press("Light");
-		Press("Red");
-		Assert.Equal("ChooseStyle", Location);
-		PopupLayer.Instance.ShowPopup("ChooseStyle/Done");
-		Frames();
-		Assert.Equal("Your Yowie ranger is ready!", Gui("PopupText").guiText);
-		Assert.True(Gui("Middle").visible && !Gui("Left").visible);
-		Assert.Equal("Done", Gui("Middle").GetGUIObject("Label").guiText);
-		Press("Middle");
-		Assert.Equal("Parents", Location);
 	}
 
 	[Fact]
@@ -114,7 +89,7 @@ public class GuiTests : GameTest
 		Frames(60);
 		Assert.False(Gui("Message").visible);
 		Press("Back");
-		Assert.Equal("ChooseSkin", Location);
+		Assert.Equal("IntroScreen", Location);
 	}
 
 	[Fact]

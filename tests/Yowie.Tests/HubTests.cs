@@ -58,6 +58,8 @@ public class HubTests : GameTest
 		ClickAt(area.position);
 		Assert.Equal("ChooseYowie", Location);
 		Assert.Equal("Nap looks after the treetops.", Gui("YowieText").guiText);
+		Press("YowieSkipCenter");
+		Assert.Equal("Hub", Location);
 	}
 
 	[Fact]
@@ -100,10 +102,13 @@ public class HubTests : GameTest
 	{
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Hub");
 		Facades<FlowFacade>.Instance.FollowLink("Hut");
+		Renderer glow = InteriorOverEffectsManager.Instance.quizOverObject.GetComponent<Renderer>();
+		Frames();
+		Assert.False(glow.enabled);
 		Vector2 quiz = Gui("HutQuiz").screenBounds.center;
 		Input.mousePosition = new Vector3(quiz.x, Screen.height - quiz.y, 0);
 		Frames(2);
-		Assert.True(InteriorOverEffectsManager.Instance.quizOverObject.activeSelf);
+		Assert.True(glow.enabled);
 		Press("HutStickers");
 		Assert.Equal("Stickerbook", Location);
 	}
@@ -117,7 +122,11 @@ public class HubTests : GameTest
 		Press("HubContinue");
 		Assert.False(Gui("HubPopup").visible);
 		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
-		Assert.True(Gui("Game_SnappySnacks").visible && Gui("Game_FruitFlinger").visible && Gui("GamesClose").visible);
+		Assert.True(Gui("Game_SnappySnacks").visible && Gui("Game_SelrorelRacer").visible && Gui("Game_FruitFlinger").visible);
+		Assert.DoesNotContain(Gui("GamesClose").screen.GetComponentsInChildren<GUIEd_Object>(), o => o.guiText == "Coming soon" && o.isActuallyActive);
+		Press("GamesClose");
+		Assert.Equal("Hub", Location);
+		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
 		Press("Game_FruitFlinger");
 		Assert.Equal("LoadingScreen", Location);
 

@@ -93,10 +93,11 @@ public class QuizNewsTests : GameTest
 		Assert.StartsWith("The Yowies have new friends", Gui("NewsBody").guiText);
 		float top = Gui("NewsBody").screenBounds.y;
 		Press("NewsDown");
-		Assert.True(Gui("NewsBody").screenBounds.y > top);
+		Assert.True(Gui("NewsBody").screenBounds.y < top - 20);
 		Press("NewsUp");
-		Press("NewsUp");
-		Assert.True(Gui("NewsBody").screenBounds.y < top);
+		Assert.Equal(top, Gui("NewsBody").screenBounds.y, 1);
+		Drag("NewsWindow", Gui("NewsWindow").screenBounds.center - new Vector2(0, 100));
+		Assert.True(Gui("NewsBody").screenBounds.y < top - 50);
 		Press("NewsBack");
 		Assert.Equal("IntroScreen", Location);
 	}

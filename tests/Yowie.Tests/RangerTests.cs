@@ -44,6 +44,7 @@ public class RangerTests : GameTest
 		Assert.Equal("That name and password don't match. Try again!", Gui("LoginPopupTitle").guiText);
 		Assert.Equal("Login", Location);
 		Press("LoginPopup");
+		Assert.False(Gui("LoginPopup").visible);
 		Type("Password", "secret");
 		Press("LoginButton");
 		WaitFor(() => Location == "WelcomeRanger");

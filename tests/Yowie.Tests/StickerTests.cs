@@ -70,10 +70,13 @@ public class StickerTests : GameTest
 		OpenTheStickerBook();
 		Press("DESERT_stickerButton00");
 		Assert.Equal("You need more crystals to rescue this animal.", Gui("PopupText").guiText);
-		PopupLayer.Instance.HidePopup();
+		Assert.Equal("OK", Gui("Middle").GetGUIObject("Label").guiText);
+		Press("Middle");
+		Assert.False(Gui("Panel").visible);
 		Press("DESERT_stickerButton01");
 		Assert.Equal("Reach a higher level to rescue this animal.", Gui("PopupText").guiText);
-		PopupLayer.Instance.HidePopup();
+		Press("Middle");
+		Assert.False(Gui("Panel").visible);
 		Ranger.Instance.UpdateCrystalsEarned(10, "test");
 		Press("DESERT_stickerButton00");
 		Assert.True(Gui("AnimalInfo").visible && Gui("AnimalInfoNewRescueTitle").visible);
@@ -87,6 +90,8 @@ public class StickerTests : GameTest
 		Type("StickerCodeInput", "nope");
 		Press("StickerCodeOk");
 		Assert.True(Gui("StickerCodeInvalid").visible);
+		Press("StickerCodeInvalidClose");
+		Assert.False(Gui("StickerCodeInvalid").visible);
 	}
 
 	[Fact]
@@ -115,10 +120,14 @@ public class StickerTests : GameTest
 		Type("CodeInput", "wrong");
 		Press("SubmitCode");
 		Assert.True(Gui("CodeInvalid").visible);
+		Press("CodeInvalidClose");
+		Assert.False(Gui("CodeInvalid").visible);
 		Type("CodeInput", "koala");
 		Press("SubmitCode");
 		Assert.Equal("Well done! A new animal is waiting in your sticker book.", Gui("PopupText").guiText);
-		PopupLayer.Instance.HidePopup();
+		Assert.True(Gui("Middle").visible && !Gui("Left").visible);
+		Press("Middle");
+		Assert.False(Gui("Panel").visible);
 		service.Rangers["1"] = new System.Collections.Generic.Dictionary<string, string> { ["id"] = "1", ["username"] = "fay", ["password"] = "pw", ["parentEmail"] = "", ["gender"] = "GIRL", ["yowie"] = "NAP", ["avatar"] = "", ["level"] = "1", ["xp"] = "0", ["crystals"] = "0", ["crystalsTotal"] = "0", ["quiz"] = "0", ["quizTotal"] = "0", ["stickersOwned"] = "", ["games"] = "{}", ["active"] = "1" };
 		Press("Play");
 		Assert.Equal("Login", Location);
@@ -174,5 +183,7 @@ public class StickerTests : GameTest
 		Assert.False(Ranger.Instance.hasLeveledUp);
 		Press("LevelUpPlay");
 		Assert.Equal("Stickerbook", Location);
+		Press("BookHut");
+		Assert.Equal("Hut", Location);
 	}
 }
