@@ -99,5 +99,13 @@ public class AudioFacade : MonoBehaviour
 
 	public void DipMusic(int track, float duration, float level)
 	{
+		StartCoroutine(Dip(duration, level));
+	}
+
+	IEnumerator Dip(float duration, float level)
+	{
+		_musicSource.volume = level;
+		yield return new WaitForSeconds(duration);
+		_musicSource.volume = 1f;
 	}
 }
