@@ -381,7 +381,7 @@ public static partial class Scene
 
 		ConfirmPopupScreen confirm = Screen<ConfirmPopupScreen>("ConfirmPopupScreen", loader);
 		GUIEd_Screen confirmScreen = confirm.GetComponent<GUIEd_Screen>();
-		confirmScreen.overlay = confirmScreen.modal = true;
+		confirmScreen.modal = true;
 		confirm.popupMessage = Gui("ConfirmMessage", confirm, 25, 25, 50, 30);
 		confirm.buttonLeft = Button("ConfirmLogout", confirm, 25, 60, 20, 10, confirm, "OnLogout");
 		confirm.buttonRight = Gui("ConfirmStay", confirm, 55, 60, 20, 10);

@@ -177,8 +177,6 @@ public class WebServiceStandIn
 				JsonObject games = JsonNode.Parse(r["games"]).AsObject();
 				games[F("gameId")] = Math.Max(Num(F("level")), games.TryGetPropertyValue(F("gameId"), out JsonNode best) ? (int)best : 0);
 				r["games"] = games.ToJsonString();
-				Add(r, "crystals", F("crystals"));
-				Add(r, "xp", F("xp"));
 				break;
 			case "getStickersOwned":
 				return "stickersOwned=" + r["stickersOwned"];

@@ -70,6 +70,14 @@ public class AvatarTests : GameTest
 		Press("AvatarNext");
 		Assert.Equal("EnterDetails", Location);
 		Assert.Equal(!male, YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo().getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY));
+		WaitFor(() => Ranger.Instance.Username != "");
+		Frames(2);
+		Press("DetailsBack");
+		Press("Boy");
+		Frames();
+		Press("AvatarNext");
+		Assert.Equal("EnterDetails", Location);
+		Assert.Equal(!male, YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo().getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Highwire.Ed.Json;
@@ -55,6 +56,33 @@ public abstract class GameTest
 		Press("Parents");
 		Assert.Equal("Parents", Facades<FlowFacade>.Instance.CurrentLocation);
 		Frames(2);
+	}
+
+	protected static void SignIn(string name)
+	{
+		if (!service.Rangers.Values.Any(r => r["username"] == name))
+		{
+			string id = "" + (service.Rangers.Count + 1);
+			service.Rangers[id] = new Dictionary<string, string> { ["id"] = id, ["username"] = name, ["password"] = "pw", ["parentEmail"] = "", ["gender"] = "GIRL", ["yowie"] = "NAP", ["avatar"] = "", ["level"] = "1", ["xp"] = "0", ["crystals"] = "0", ["crystalsTotal"] = "0", ["quiz"] = "0", ["quizTotal"] = "0", ["stickersOwned"] = "", ["games"] = "{}", ["active"] = "1" };
+		}
+		if (Location != "Login")
+		{
+			Press("NavHub");
+		}
+		Frames();
+		Type("Username", name);
+		Type("Password", "pw");
+		Press("LoginButton");
+		WaitFor(() => Location == "WelcomeRanger");
+		Frames(2);
+	}
+
+	protected static void LogOut()
+	{
+		Press("NavHub");
+		Assert.Equal("ConfirmLogout", Location);
+		Press("ConfirmLogout");
+		WaitFor(() => Location == "Login");
 	}
 
 	protected static void Type(string field, string text)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Highwire.FlowSystem;
 using UnityEngine;
 using Xunit;
@@ -93,6 +94,51 @@ public class HubTests : GameTest
 		YOWAPP_AvatarFacade.Instance.FromString(saved);
 		Frames(100);
 		Assert.Equal(standing, GameObject.FindObjectsOfType<Crystal>().Length);
+	}
+
+	void WalkToTheHut(params Vector3[] steps)
+	{
+		foreach (Vector3 step in steps)
+		{
+			ClickAt(step);
+			WaitFor(() => Vector3.Distance(player.transform.position, step) < 0.5f);
+		}
+		ClickAt(new Vector3(-8, 20, 12));
+		WaitFor(() => Location == "Hut");
+	}
+
+	[Fact]
+	public void ARangersLookAndCollectedCrystalsComeBackAtSignInAndANewMemberAfterALogOutStartsAfresh()
+	{
+		WalkToTheHut(new Vector3(-8, 20, 4));
+		SignIn("ann");
+		Press("WelcomePlay");
+		Press("HutAvatar");
+		Frames();
+		Press("TopNext");
+		Press("AvatarHut");
+		WaitFor(() => Location == "Hub");
+		Frames(2);
+		player = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+		Assert.Equal(4, GameObject.FindObjectsOfType<Crystal>().Length);
+		WalkToTheHut();
+		Assert.Equal(1, Ranger.Instance.crystals);
+		LogOut();
+		SignIn("ann");
+		Press("WelcomePlay");
+		Press("HutExit");
+		Frames(2);
+		Assert.Equal(3, GameObject.FindObjectsOfType<Crystal>().Length);
+		Assert.Equal(1, YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo().getIntProperty(YOWAPP_AvatarInfo.TOP_INDEX_KEY));
+		player = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
+		WalkToTheHut();
+		LogOut();
+		Press("NewMemberButton");
+		Press("Yowie_NAP");
+		Press("YowieSave");
+		Press("Girl");
+		Assert.Equal(0, ChangingRoomManager.Instance.playerAvatarCopy.getIntProperty(YOWAPP_AvatarInfo.TOP_INDEX_KEY));
+		Assert.Equal(4, GameObject.FindObjectsOfType<Crystal>().Length);
 	}
 
 	[Fact]

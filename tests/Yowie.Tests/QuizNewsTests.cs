@@ -86,6 +86,30 @@ public class QuizNewsTests : GameTest
 	}
 
 	[Fact]
+	public void EachRangerHasTheirOwnQuizAfterARestartAndASignOut()
+	{
+		SignIn("ann");
+		Press("WelcomePlay");
+		Press("HutQuiz");
+		AnswerTheQuiz(false);
+		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+		Scene.Build();
+		Frames(2);
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
+		SignIn("bob");
+		Press("WelcomePlay");
+		Press("HutQuiz");
+		Assert.Equal("Quiz", Location);
+		AnswerTheQuiz(false);
+		Press("ResultsOk");
+		LogOut();
+		SignIn("bob");
+		Press("WelcomePlay");
+		Press("HutQuiz");
+		Assert.Equal("QuizClosed", Location);
+	}
+
+	[Fact]
 	public void TheNewsPageShowsItsTextScrollsAndGoesBack()
 	{
 		Facades<FlowFacade>.Instance.FollowGlobalLink("News");

@@ -105,6 +105,8 @@ public class RangerTests : GameTest
 		Assert.Equal("5", service.Rangers[id]["crystals"]);
 		Web.saveGame(null, null, Ranger.Instance, "FruitFlinger", 4, 2, 10);
 		WaitFor(() => service.Rangers[id]["games"].Contains("\"FruitFlinger\":4"));
+		Assert.Equal("150", service.Rangers[id]["xp"]);
+		Assert.Equal("5", service.Rangers[id]["crystals"]);
 
 		service.Stop();
 		Ranger.Instance.UpdateCrystalsEarned(1, "quiz");

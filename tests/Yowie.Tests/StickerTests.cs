@@ -162,6 +162,20 @@ public class StickerTests : GameTest
 	}
 
 	[Fact]
+	public void LoggingOutFromTheBookLeavesTheNextWelcomePageAnswering()
+	{
+		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible && Stickers._pLoaded);
+		SignIn("ann");
+		Press("WelcomePlay");
+		Press("HutStickers");
+		Assert.Equal("Stickerbook", Location);
+		LogOut();
+		SignIn("ann");
+		Press("WelcomePlay");
+		Assert.Equal("Hut", Location);
+	}
+
+	[Fact]
 	public void TheLevelUpScreenShowsTheNewLevelAndItsRewardAndPlayGoesOn()
 	{
 		OpenTheStickerBook();

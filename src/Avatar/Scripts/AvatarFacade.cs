@@ -89,7 +89,10 @@ namespace YOWAPP_AvatarLoading
 
 		public void setCurrentPlayersAvatarInfo(AvatarInfo avatar)
 		{
-			_currentUsersAvatar.clone(avatar);
+			if (avatar != _currentUsersAvatar)
+			{
+				_currentUsersAvatar.clone(avatar);
+			}
 			markedForSave = true;
 		}
 	}

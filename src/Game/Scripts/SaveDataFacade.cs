@@ -81,19 +81,20 @@ public class PersistentBehaviour : MonoBehaviour, IPersistent
 public class SaveDataFacade : MonoBehaviour
 {
 	public Action<IPersistent, string> onSave;
-	private HashSet<PersistentBehaviour> _loaded = new HashSet<PersistentBehaviour>();
+	private Dictionary<PersistentBehaviour, string> _loaded = new Dictionary<PersistentBehaviour, string>();
+	private Dictionary<PersistentBehaviour, string> _blank = new Dictionary<PersistentBehaviour, string>();
 
 	private static string Key(PersistentBehaviour persistent)
 	{
 		return (persistent.isGlobal || Ranger.Instance == null ? "" : Ranger.Instance.id + "_") + persistent.persistenceKey;
 	}
 
-	private static string Store(PersistentBehaviour persistent)
+	private static string Store(PersistentBehaviour persistent, string key)
 	{
 		string data = ((IPersistent)persistent).saveData;
 		if (persistent.doUsePlayerPrefs && data != null)
 		{
-			PlayerPrefs.SetString(Key(persistent), data);
+			PlayerPrefs.SetString(key, data);
 		}
 		return data;
 	}
@@ -102,14 +103,30 @@ public class SaveDataFacade : MonoBehaviour
 	{
 		foreach (PersistentBehaviour persistent in FindObjectsOfType<PersistentBehaviour>())
 		{
-			if (_loaded.Add(persistent) && persistent.doUsePlayerPrefs && PlayerPrefs.HasKey(Key(persistent)))
+			string key = Key(persistent);
+			string loadedKey = _loaded.GetValueOrDefault(persistent);
+			if (loadedKey != key && persistent.doUsePlayerPrefs)
 			{
-				persistent.FromString(PlayerPrefs.GetString(Key(persistent)));
+				if (loadedKey == null)
+				{
+					_blank[persistent] = ((IPersistent)persistent).saveData;
+				}
+				else
+				{
+					// Another ranger: the last one's data are kept under their key, and this one's start blank.
+					Store(persistent, loadedKey);
+					persistent.FromString(_blank[persistent]);
+				}
+				_loaded[persistent] = key;
+				if (PlayerPrefs.HasKey(key))
+				{
+					persistent.FromString(PlayerPrefs.GetString(key));
+				}
 			}
 			if (persistent.markedForSave)
 			{
 				persistent.markedForSave = false;
-				string data = Store(persistent);
+				string data = Store(persistent, key);
 				if (onSave != null)
 				{
 					onSave(persistent, data);
@@ -123,9 +140,9 @@ public class SaveDataFacade : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		foreach (PersistentBehaviour persistent in _loaded)
+		foreach (KeyValuePair<PersistentBehaviour, string> loaded in _loaded)
 		{
-			Store(persistent);
+			Store(loaded.Key, loaded.Value);
 		}
 	}
 

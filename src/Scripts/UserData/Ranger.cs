@@ -135,6 +135,8 @@ public class Ranger : PersistentBehaviour
 		hasAccount = hasLeveledUp = false;
 		_games.Clear();
 		markedForSave = true;
+		YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo().setPropertiesToDefaults();
+		HubCrystalManager.Load("S" + System.DateTime.Now.AddDays(-1).Ticks);
 		if (WebServiceFacade.Instance != null)
 		{
 			WebServiceFacade.Instance.signout();
@@ -184,6 +186,10 @@ public class Ranger : PersistentBehaviour
 		crystalsTotal += amount;
 		markedForSave = true;
 		WebServiceFacade.Instance.saveCrystals(null, null, this, amount, notes);
+		if (notes == "Hub")
+		{
+			Invoke("UpdateAvatar", 0f);
+		}
 	}
 
 	public void SpendCrystals(int amount, string notes)
