@@ -103,6 +103,7 @@ public static partial class Scene
 		{
 			catapult.fruitPrefabs[i] = PlayerLoop.Prefab("Fruit" + (i + 1));
 			catapult.fruitPrefabs[i].AddComponent<FruitFlingerProjectile>();
+			catapult.fruitPrefabs[i].AddComponent<SphereCollider>();
 		}
 		catapult.sceneCamera = Point("FruitFlingerCamera", level, 0, 5, -10).gameObject.AddComponent<Camera>();
 		catapult.sceneCamera.gameObject.AddComponent<FruitFlingerCamera>();

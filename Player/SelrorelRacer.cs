@@ -92,7 +92,9 @@ public static partial class Scene
 	static GameObject Floater(string name)
 	{
 		GameObject prefab = PlayerLoop.Prefab(name);
-		prefab.AddComponent<SphereCollider>().radius = 1;
+		SphereCollider collider = prefab.AddComponent<SphereCollider>();
+		collider.radius = 1;
+		collider.isTrigger = true;
 		return prefab;
 	}
 
@@ -129,6 +131,7 @@ public static partial class Scene
 
 		GameObject boat = Node("Boat", level);
 		boat.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
+		boat.AddComponent<Rigidbody>().isKinematic = true;
 		Transform model = Node("BoatModel", boat.transform).transform;
 		model.gameObject.AddComponent<BoatRocker>();
 		Node("Bubbles", model).AddComponent<ParticleEmitter>().gameObject.AddComponent<BubbleEmitterController>();

@@ -239,9 +239,16 @@ namespace UnityEngine
 
 	public class Collider : Behaviour
 	{
+		public bool isTrigger;
+
 		internal virtual float Hit(Ray ray)
 		{
 			return -1f;
+		}
+
+		internal virtual Vector3 Closest(Vector3 point)
+		{
+			return transform.position;
 		}
 	}
 
@@ -249,10 +256,20 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 
+		internal float scaledRadius
+		{
+			get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)); }
+		}
+
+		internal override Vector3 Closest(Vector3 point)
+		{
+			Vector3 d = point - transform.position;
+			return d.magnitude <= scaledRadius ? point : transform.position + d.normalized * scaledRadius;
+		}
+
 		internal override float Hit(Ray ray)
 		{
-			Vector3 s = transform.lossyScale;
-			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+			float r = scaledRadius;
 			Vector3 oc = ray.origin - transform.position;
 			float b = Vector3.Dot(oc, ray.direction), d = b * b - (oc.sqrMagnitude - r * r);
 			if (d < 0) return -1f;
@@ -264,6 +281,12 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 size = Vector3.one;
+
+		internal override Vector3 Closest(Vector3 point)
+		{
+			Vector3 p = transform.InverseTransformPoint(point);
+			return transform.TransformPoint(new Vector3(Mathf.Clamp(p.x, -size.x / 2f, size.x / 2f), Mathf.Clamp(p.y, -size.y / 2f, size.y / 2f), Mathf.Clamp(p.z, -size.z / 2f, size.z / 2f)));
+		}
 
 		internal override float Hit(Ray ray)
 		{
@@ -318,6 +341,7 @@ namespace UnityEngine
 	public class Rigidbody : Component, Simulated
 	{
 		public Vector3 velocity, angularVelocity;
+		public bool isKinematic;
 
 		public Vector3 position
 		{
@@ -333,6 +357,7 @@ namespace UnityEngine
 
 		void Simulated.Step(float dt)
 		{
+			if (isKinematic) return;
 			velocity += Physics.gravity * dt;
 			transform.position += velocity * dt;
 		}

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop (UnityEngine): the host (the Player example, a test) sets the
-// input and calls PlayerLoop.RunFrame(); each frame runs Start, FixedUpdate (rigidbodies, agents), Update,
-// coroutines and invokes, OnGUI, end-of-frame coroutines, then the destroys of the frame. A prefab the host
-// builds with PlayerLoop.Prefab stays out of the scene, as an asset does.
+// input and calls PlayerLoop.RunFrame(); each frame runs Start, FixedUpdate (rigidbodies, agents, then
+// OnTriggerEnter/OnCollisionEnter where a sphere collider starts to overlap another and one has a rigidbody),
+// Update, coroutines and invokes, OnGUI, end-of-frame coroutines, then the destroys of the frame. A prefab the
+// host builds with PlayerLoop.Prefab stays out of the scene, as an asset does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ namespace UnityEngine
 		internal static List<Coroutine> routines = new List<Coroutine>();
 		internal static List<KeyValuePair<float, Action>> invokes = new List<KeyValuePair<float, Action>>();
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
 		internal static MethodInfo Method(Type type, string name)
 		{
@@ -32,13 +34,13 @@ namespace UnityEngine
 			return methods[key] = m;
 		}
 
-		internal static void Call(Component c, string name)
+		internal static void Call(Component c, string name, object arg = null)
 		{
 			MethodInfo m = Method(c.GetType(), name);
-			if (m == null || m.GetParameters().Length > 0) return;
+			if (m == null || m.GetParameters().Length > (arg == null ? 0 : 1)) return;
 			try
 			{
-				var routine = m.Invoke(c, null) as IEnumerator;
+				var routine = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }) as IEnumerator;
 				if (routine != null && c is MonoBehaviour) ((MonoBehaviour)c).StartCoroutine(routine);
 			}
 			catch (TargetInvocationException e)
@@ -65,6 +67,7 @@ namespace UnityEngine
 			{
 				foreach (Component c in g.components.ToArray()) (c as Simulated)?.Step(Time.deltaTime);
 			}
+			Contacts();
 			foreach (MonoBehaviour b in Live().ToArray()) if (b.isActiveAndEnabled) Call(b, "Update");
 			foreach (var invoke in invokes.Where(i => i.Key <= Time.time).ToArray())
 			{
@@ -88,6 +91,41 @@ namespace UnityEngine
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) RunFrame();
+		}
+
+		static void Contacts()
+		{
+			Collider[] all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
+			var now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < all.Length; i++)
+			{
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider a = all[i], b = all[j];
+					Rigidbody ra = a.GetComponent<Rigidbody>(), rb = b.GetComponent<Rigidbody>();
+					if (!ra && !rb || !Overlap(a, b)) continue;
+					now.Add((a, b));
+					if (touching.Contains((a, b))) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					Vector3 v = (ra ? ra.velocity : Vector3.zero) - (rb ? rb.velocity : Vector3.zero);
+					Raise(a, trigger ? (object)b : new Collision { transform = b.transform, relativeVelocity = v });
+					Raise(b, trigger ? (object)a : new Collision { transform = a.transform, relativeVelocity = -v });
+				}
+			}
+			touching = now;
+		}
+
+		static bool Overlap(Collider a, Collider b)
+		{
+			SphereCollider s = a as SphereCollider ?? b as SphereCollider;
+			if (!s) return false;
+			Vector3 centre = s.transform.position;
+			return Vector3.Distance((s == a ? b : a).Closest(centre), centre) < s.scaledRadius;
+		}
+
+		static void Raise(Collider to, object arg)
+		{
+			foreach (MonoBehaviour b in to.gameObject.components.OfType<MonoBehaviour>().ToArray()) Call(b, arg is Collider ? "OnTriggerEnter" : "OnCollisionEnter", arg);
 		}
 
 		static void Resume(bool endOfFrame)

@@ -14,6 +14,7 @@ public class FruitFlingerTests : GameTest
 		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Hub");
 		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
+		Random.InitState(1);
 		Press("Game_FruitFlinger");
 		WaitFor(() => Location == "FruitFlingerInstructions" && Gui("FFPlay").isReallyInteractive);
 		Press("FFPlay");
@@ -23,42 +24,62 @@ public class FruitFlingerTests : GameTest
 		Frames(2);
 	}
 
-	static void Pointer(Vector2 at, bool down)
-	{
-		Input.mousePosition = new Vector3(at.x, at.y, 0);
-		Input.SetMouseButton(0, down);
-		Frames();
-	}
+	// Where the catapult aims, in screen points that the drags add up to: each basket spot, the time target's
+	// spot, and away (flat ahead, short of the baskets)
+	Vector2 aim = new Vector2(Screen.width / 2, Screen.height / 2);
+	static readonly Vector2 left = new Vector2(240, 232), middle = new Vector2(512, 270), right = new Vector2(784, 232), timeTarget = new Vector2(1016, 240), away = new Vector2(512, 0);
 
-	GameObject Fire(int dragDown = 100)
+	// Presses on the catapult once it is ready, drags until it aims where the loaded fruit is to go, holds while it
+	// turns and the fruit before lands, and lets go
+	GameObject Fire(System.Func<GameObject, Vector2> aimFor)
 	{
-		Frames(40);
+		Frames(26);
 		Vector2 from = new Vector2(Screen.width / 2, Screen.height / 2);
 		Pointer(from, true);
-		for (int i = 1; i <= 5; i++) Pointer(from - new Vector2(0, dragDown * i / 5f), true);
-		Frames(60);
-		Pointer(from - new Vector2(0, dragDown), false);
+		Vector2 to = aimFor(FruitFlingerCatapultManager.Instance.loadedFruit.gameObject);
+		for (int i = 1; i <= 5; i++) Pointer(from + (to - aim) * (i / 5f), true);
+		Frames(30);
+		WaitFor(() => game.activeTrashProjectiles.Count == 0);
+		Pointer(from + to - aim, false);
+		aim = to;
 		Assert.Single(game.activeTrashProjectiles);
 		return game.activeTrashProjectiles[0];
 	}
 
-	static FruitFlingerBasket[] Baskets
+	// Aims at a basket that takes the fruit, or (wanted false) one that does not; a fruit that no basket takes goes away
+	static Vector2 Into(GameObject fruit, bool wanted)
 	{
-		get { return Object.FindObjectsOfType<FruitFlingerBasket>(); }
+		FruitFlingerBasket basket = Object.FindObjectsOfType<FruitFlingerBasket>().FirstOrDefault(b => fruit.name.Contains(b.validTrashName) == wanted);
+		if (basket == null)
+		{
+			return away;
+		}
+		float x = basket.transform.position.x;
+		return x < -1 ? left : x > 1 ? right : middle;
 	}
 
-	static void Land(GameObject fruit, FruitFlingerBasket basket)
+	// Fires fruit one after another into baskets that take them (or, wanted false, into ones that do not) until
+	// count have gone in
+	void Land(int count, bool wanted = true)
 	{
-		fruit.GetComponent<Rigidbody>().velocity = Vector3.zero;
-		fruit.transform.position = basket.goalPoint.position - new Vector3(0, 0.2f, 0);
-		Frames();
+		for (int landed = 0; landed < count; )
+		{
+			if (!Fire(f => Into(f, wanted)).name.Contains("Fruit4") || !wanted) landed++;
+		}
+		WaitFor(() => game.activeTrashProjectiles.Count == 0);
+	}
+
+	// The time left plus the time played: only what the game adds or takes away changes it
+	float Clock
+	{
+		get { return game.getTimeRemaining() + Time.time; }
 	}
 
 	[Fact]
 	public void DraggingBackAimsAndReleasingFiresAFruitThatFliesUnderGravity()
 	{
 		Transform tilt = FruitFlingerCatapultManager.Instance.catapultVerticalPivot.transform;
-		GameObject fruit = Fire(200);
+		GameObject fruit = Fire(f => new Vector2(Screen.width / 2, Screen.height / 2 + 200));
 		Assert.InRange(tilt.localEulerAngles.x, 270f, 330f);
 		Rigidbody body = fruit.GetComponent<Rigidbody>();
 		Vector3 start = fruit.transform.position;
@@ -72,31 +93,20 @@ public class FruitFlingerTests : GameTest
 	[Fact]
 	public void TheRightBasketScoresTheWrongOneCostsTimeAndAHitTargetAddsTime()
 	{
-		GameObject fruit = Fire();
-		while (fruit.name.Contains("Fruit4"))
-		{
-			fruit.GetComponent<FruitFlingerProjectile>().dispose();
-			fruit = Fire();
-		}
-		Land(fruit, Baskets.First(b => fruit.name.Contains(b.validTrashName)));
+		Land(1);
 		Assert.Equal(1, game.targetsKnockedDown);
 		Assert.InRange(game.bonusCharge, 1.9f, 2f);
-		Assert.Empty(game.activeTrashProjectiles);
 
-		fruit = Fire();
-		float time = game.getTimeRemaining();
-		Land(fruit, Baskets.First(b => !fruit.name.Contains(b.validTrashName)));
-		Assert.InRange(game.getTimeRemaining(), time - 15.1f, time - 14.9f);
+		float clock = Clock;
+		Land(1, false);
+		Assert.InRange(Clock - clock, -15.1f, -14.9f);
 		Assert.Equal(1, game.targetsKnockedDown);
 
-		fruit = Fire();
 		FruitFlingerTarget target = Object.FindObjectsOfType<FruitFlingerTarget>().Single();
-		time = game.getTimeRemaining();
-		float charge = game.bonusCharge;
-		target.OnCollisionEnter(new Collision { transform = fruit.transform });
-		Assert.InRange(game.getTimeRemaining(), time + 9.9f, time + 10.1f);
-		Assert.False(target.gameObject.activeSelf);
-		Assert.InRange(game.bonusCharge - charge, 1.9f, 2f);
+		clock = Clock;
+		Fire(f => timeTarget);
+		WaitFor(() => !target.gameObject.activeSelf);
+		Assert.InRange(Clock - clock, 9.9f, 10.1f);
 	}
 
 	[Fact]
@@ -105,14 +115,13 @@ public class FruitFlingerTests : GameTest
 		Frames(60);
 		Assert.Equal("88", Gui("FFTime").guiText);
 		Assert.Equal("1", Gui("FFLevel").guiText);
-		game.trashWentInBasket();
-		Frames(30);
+		Land(1);
+		Frames(5);
 		Assert.True(Gui("FFBonus0").visible && !Gui("FFBonus1").visible);
-		game.trashWentInBasket();
-		game.trashWentInBasket();
+		Land(2);
 		Frames();
 		Assert.True(Gui("FFBonus4").visible);
-		game.trashWentInBasket();
+		Land(1);
 		Assert.False(game.isPlayingGame);
 		WaitFor(() => Location == "FruitFlingerEndOfLevel");
 		Assert.Equal("2", Gui("FFLevelReached").guiText);
@@ -149,7 +158,7 @@ public class FruitFlingerTests : GameTest
 		Ranger.Instance.Username = "fay";
 		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
 		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
-		for (int i = 0; i < 6; i++) game.wrongTrashWentInBasket();
+		Land(6, false);
 		Frames();
 		Assert.False(game.isPlayingGame);
 		WaitFor(() => Location == "FruitFlingerGameOver");

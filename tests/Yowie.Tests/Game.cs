@@ -23,6 +23,7 @@ public abstract class GameTest
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) UnityEngine.Object.DestroyImmediate(t.gameObject);
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "yowie-tests-" + Path.GetRandomFileName());
 		Application.loadedLevelName = "";
+		Input.SetMouseButton(0, false);
 		Console.SetOut(log);
 		Scene.Build();
 	}
@@ -64,7 +65,7 @@ public abstract class GameTest
 		Frames();
 	}
 
-	static void Pointer(Vector2 at, bool down)
+	protected static void Pointer(Vector2 at, bool down)
 	{
 		Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0);
 		Input.SetMouseButton(0, down);

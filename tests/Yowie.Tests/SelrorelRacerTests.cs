@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GameTypes;
 using Highwire.FlowSystem;
 using PelbeZa;
 using UnityEngine;
@@ -18,7 +19,7 @@ public class SelrorelRacerTests : GameTest
 		Press("Game_SelrorelRacer");
 		WaitFor(() => Location == "SelrorelRacerInstructions" && Gui("SRPlay").isReallyInteractive);
 		Assert.StartsWith("Race the boat", Gui("SRHelp").guiText);
-		Random.InitState(12);
+		Random.InitState(6);
 		Press("SRPlay");
 		Assert.Equal("SelrorelRacerHUD", Location);
 		game = SelrorelRacerGameManager.Instance;
@@ -36,16 +37,32 @@ public class SelrorelRacerTests : GameTest
 		return track.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Where(g => name == null ? g.transform.parent == track : g.name == name).ToArray();
 	}
 
-	GameObject Sail(params string[] names)
+	static float Across
 	{
-		WaitFor(() => Boat > 0 && names.Any(n => Laid(n).Length > 0));
-		return names.SelectMany(n => Laid(n)).First();
+		get { return SelrorelRacerGameManager.Instance.transform.position.x; }
 	}
 
-	void Touch(GameObject thing)
+	static GameObject Sail(params string[] names)
 	{
-		game.gameObject.SendMessage("OnTriggerEnter", thing.GetComponent<Collider>());
-		Frames();
+		WaitFor(() => Boat > 0 && names.Any(n => Laid(n).Any(g => g.transform.position.z > Boat + 5)));
+		return names.SelectMany(n => Laid(n)).First(g => g.transform.position.z > Boat + 5);
+	}
+
+	static void Hold(float side)
+	{
+		Pointer(new Vector2(side < Across ? 0 : Screen.width, Screen.height / 2), true);
+	}
+
+	// Holds the pointer to the thing's side when it is just ahead, until the boat takes it, then back to mid-river
+	// while the race goes on
+	void SteerOnto(GameObject thing)
+	{
+		WaitFor(() => thing.transform.position.z < Boat + 3);
+		Hold(thing.transform.position.x);
+		WaitFor(() => !thing.activeInHierarchy);
+		Hold(0);
+		WaitFor(() => Mathf.Abs(Across) < 0.1f || !game.isPlayingGame);
+		Pointer(new Vector2(0, Screen.height / 2), false);
 	}
 
 	[Fact]
@@ -57,6 +74,7 @@ public class SelrorelRacerTests : GameTest
 		Assert.InRange(pivot.eulerAngles.y, 45f, 65f);
 		Assert.Equal(0f, Boat);
 		Assert.Equal(5, Laid().Length);
+		Assert.Equal(TrackType.RIVER, kinds.First(k => k.trackPrefab.name == Laid()[0].name).startType);
 		Assert.All(Laid(), p => Assert.True(kinds.First(k => k.trackPrefab.name == p.name).isSafePeice));
 		WaitFor(() => Boat > 0);
 		Assert.Equal(0f, pivot.eulerAngles.y);
@@ -77,23 +95,27 @@ public class SelrorelRacerTests : GameTest
 	[Fact]
 	public void PickupsCountALifeBuoyAndAHazardChangeTheLivesAndTheLettersLightUp()
 	{
-		Touch(Sail("Coin"));
+		// the river from the sixth piece on brings a hazard, then a life buoy, then five letters in the first level
+		Random.InitState(5);
+		SteerOnto(Sail("Coin"));
 		Assert.Equal("1", Gui("SRCoins").guiText);
-		Touch(Sail("Rock", "Log"));
+		SteerOnto(Sail("Rock", "Log"));
 		Assert.Equal(2, game.numLives);
 		Assert.True(Gui("SRLife1").visible && !Gui("SRLife2").visible);
-		Touch(Sail("LifeBuoy"));
+		SteerOnto(Sail("LifeBuoy"));
 		Assert.True(Gui("SRLife2").visible);
 		for (int i = 1; i <= 4; i++)
 		{
-			Touch(Sail("Letter"));
+			SteerOnto(Sail("Letter"));
 			Assert.True(Gui("SRLetter" + (i - 1)).visible && !Gui("SRLetter" + i).visible);
 		}
-		Touch(Sail("Letter"));
+		SteerOnto(Sail("Letter"));
 		Assert.True(Gui("SRLetter4").visible && SelrorelRacerHUD.Instance.isDoingRainbow);
 		float start = Boat;
-		Frames(50);
-		Assert.InRange(Boat - start, 2 * game.speed - 1, 2 * game.speed + 1);
+		Hold(-game.riverWidth);
+		Frames(40);
+		Assert.InRange(Boat - start, 1.6f * game.speed - 1, 1.6f * game.speed + 1);
+		Assert.Equal(-game.riverWidth / 2, Across);
 	}
 
 	[Fact]
@@ -120,7 +142,7 @@ public class SelrorelRacerTests : GameTest
 		Ranger.Instance.Username = "sel";
 		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
 		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
-		for (int i = 0; i < 3; i++) Touch(Sail("Rock", "Log"));
+		for (int i = 0; i < 3; i++) SteerOnto(Sail("Rock", "Log"));
 		Assert.False(game.isPlayingGame);
 		Assert.Equal("SelrorelRacerGameOver", Location);
 		int crystals = GameDefines.GlobalDefines.getCrystalsForLevel(0), xp = GameDefines.GlobalDefines.getXPForLevel(0);
@@ -131,7 +153,7 @@ public class SelrorelRacerTests : GameTest
 		Press("SRPlayAgain");
 		Assert.Equal("SelrorelRacerHUD", Location);
 		Assert.True(game.isPlayingGame && game.numLives == 3 && game.level == 1);
-		for (int i = 0; i < 3; i++) Touch(Sail("Rock", "Log"));
+		for (int i = 0; i < 3; i++) SteerOnto(Sail("Rock", "Log"));
 		Press("SRQuitGame");
 		WaitFor(() => Location == "Hub");
 	}
@@ -163,7 +185,7 @@ public class SelrorelRacerTests : GameTest
 	[Fact]
 	public void TheSpawnChancesAreStoredClearedWhenTheRaceStopsAndRestoredForTheNextStart()
 	{
-		for (int i = 0; i < 3; i++) Touch(Sail("Rock", "Log"));
+		for (int i = 0; i < 3; i++) SteerOnto(Sail("Rock", "Log"));
 		SelrorelGameSettings settings = game.settings;
 		Assert.True(settings.pickupSpawnChance == 0 && settings.lifeSpawnChance == 0 && settings.afterBurnerSpawnChance == 0 && settings.hazardSpawnChance == 0);
 		Press("SRPlayAgain");

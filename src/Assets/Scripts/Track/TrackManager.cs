@@ -45,7 +45,7 @@ public class TrackManager : MonoBehaviour
 		}
 		laidPeices.Clear();
 		peicesLaid = 0;
-		nextType = TrackType.ANY;
+		nextType = TrackType.RIVER;
 		currentPeice = 0;
 		trackProgressDecimal = 0;
 		roughIn = roughInPeices;

@@ -3,8 +3,9 @@ using PelbeZa;
 using GameTypes;
 
 /// <summary>
-/// The boat race, on the boat: sails it along the track once the intro camera has swung round, counts the
-/// pickups it takes, takes a life on a hazard, ends the level at its track's end and the game when the lives run out.
+/// The boat race, on the boat: sails it along the track once the intro camera has swung round, steered across the
+/// river by the pointer held to one side, counts the pickups it takes, takes a life on a hazard, ends the level at
+/// its track's end and the game when the lives run out.
 /// </summary>
 public class SelrorelRacerGameManager : MonoBehaviour
 {
@@ -18,6 +19,9 @@ public class SelrorelRacerGameManager : MonoBehaviour
 	public SelrorelGameSettings settings = new SelrorelGameSettings();
 	public SelrorelRacerCameraManager cameraManager;
 	public float speed = 10;
+	// Sideways speed while the pointer is held to one side, within the river's width
+	public float steerSpeed = 6;
+	public float riverWidth = 8;
 	// Track pieces from the start line to the end of the first level
 	public int levelPeices = 10;
 
@@ -101,6 +105,13 @@ public class SelrorelRacerGameManager : MonoBehaviour
 			return;
 		}
 		transform.position += Vector3.forward * speed * (afterburnerTimer > 0 ? 2 : 1) * Time.deltaTime;
+		if (Input.GetMouseButton(0))
+		{
+			Vector3 position = transform.position + Vector3.right * Mathf.Sign(Input.mousePosition.x - Screen.width / 2f) * steerSpeed * Time.deltaTime;
+			float centre = TrackManager.Instance.transform.position.x;
+			position.x = Mathf.Clamp(position.x, centre - riverWidth / 2, centre + riverWidth / 2);
+			transform.position = position;
+		}
 		if (afterburnerTimer > 0)
 		{
 			afterburnerTimer -= Time.deltaTime;
