@@ -65,6 +65,7 @@ public static partial class Scene
 	{
 		GameObject basket = PlayerLoop.Prefab(name);
 		FruitFlingerBasket script = basket.AddComponent<FruitFlingerBasket>();
+		basket.AddComponent<BoxCollider>();
 		script.goalPoint = Node("Goal", basket.transform).transform;
 		script.goalPoint.localPosition = new Vector3(0, 0.5f, 0);
 		script.goalRadius = 1;
