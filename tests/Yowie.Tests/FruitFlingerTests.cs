@@ -168,6 +168,12 @@ public class FruitFlingerTests : GameTest
 		Assert.Equal("+" + xp, Gui("FFXP").guiText);
 		WaitFor(() => service.Received.Any(r => r.GetValueOrDefault("command") == "saveGame"));
 		WaitFor(() => service.Rangers["1"]["games"].Contains("\"FruitFlinger\":1"));
+		WaitFor(() => service.Received.Any(r => r.GetValueOrDefault("command") == "saveXP"));
+		lock (service.Rangers)
+		{
+			Assert.Equal("" + xp, service.Rangers["1"]["xp"]);
+			Assert.Equal("" + crystals, service.Rangers["1"]["crystals"]);
+		}
 		Frames(5);
 		Assert.True(Gui("FFXPBar").width > 0);
 		Press("FFPlayAgain");
