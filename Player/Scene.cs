@@ -242,7 +242,22 @@ public static partial class Scene
 	{
 		if (loadedLevel != null)
 		{
-			Object.DestroyImmediate(loadedLevel);
+			// What was made at the scene's root since the level (the scene's objects come in the order they were made) goes with it.
+			bool spawned = false;
+			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			{
+				spawned |= t == loadedLevel.transform;
+				if (spawned && t.parent == null)
+				{
+					Object.DestroyImmediate(t.gameObject);
+				}
+			}
+		}
+		// The hub's avatar sleeps while a game's level is loaded.
+		GameObject avatar = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarInfo().activeInstance;
+		if (avatar != null)
+		{
+			avatar.SetActive(name == LoadingScreen.HUB_SCENE_NAME);
 		}
 		loadedLevel = new GameObject(name);
 		return loadedLevel;

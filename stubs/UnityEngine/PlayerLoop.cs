@@ -85,6 +85,11 @@ namespace UnityEngine
 			return new GameObject(name) { inScene = false };
 		}
 
+		public static void Restart()
+		{
+			Time.time = 0;
+		}
+
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++) RunFrame();
@@ -166,7 +171,7 @@ namespace UnityEngine
 	{
 		public const float step = 0.02f;
 		static Stopwatch clock = Stopwatch.StartNew();
-		public static float time { get; private set; }
+		public static float time { get; internal set; }
 		public static float deltaTime { get; private set; }
 		public static float timeScale = 1f;
 

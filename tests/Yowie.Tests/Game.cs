@@ -23,6 +23,7 @@ public abstract class GameTest
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) UnityEngine.Object.DestroyImmediate(t.gameObject);
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "yowie-tests-" + Path.GetRandomFileName());
 		Application.loadedLevelName = "";
+		PlayerLoop.Restart();
 		Console.SetOut(log);
 		Scene.Build();
 	}

@@ -33,7 +33,8 @@ public class SnappySnacksTests : GameTest
 	}
 
 	/// <summary>
-	/// Each frame, points at the nearest creature that matches, or away from a near one to avoid, so that the fish swims there, until done.
+	/// Each frame, points where the fish swims to reach the nearest creature that matches, or away from a near one to avoid, until done;
+	/// the pointer keeps to the middle of the screen, clear of the border that holds the fish in view, which sways with the camera.
 	/// </summary>
 	static bool Chase(Func<SnappySnacksFish, bool> which, Func<SnappySnacksFish, bool> avoid, Func<bool> done, int frames = 3000)
 	{
@@ -42,7 +43,9 @@ public class SnappySnacksTests : GameTest
 			SnappySnacksFish[] sea = UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>().Where(f => f != SSPlayerController.Instance).OrderBy(Apart).ToArray();
 			SnappySnacksFish target = sea.FirstOrDefault(which), danger = sea.FirstOrDefault(avoid);
 			Vector3 aim = danger != null && Apart(danger) < 0.5f ? 2 * Player.position - danger.transform.position : target != null ? target.transform.position : Player.position;
-			Input.mousePosition = SnappyCamera.Instance.camera.WorldToScreenPoint(aim);
+			aim.z = SnappyCamera.Instance.transform.position.z + SnappyCamera.Instance.cameraDistance;
+			Vector3 at = SnappyCamera.Instance.camera.WorldToScreenPoint(aim);
+			Input.mousePosition = new Vector3(Mathf.Clamp(at.x, Screen.width * 0.3f, Screen.width * 0.7f), Mathf.Clamp(at.y, Screen.height * 0.3f, Screen.height * 0.7f), 0);
 			Frames();
 		}
 		return done();
@@ -159,9 +162,11 @@ public class SnappySnacksTests : GameTest
 	[Fact]
 	public void LosingTheLastLifeShowsFailedAwardsAndSavesAndPlayAgainStartsOver()
 	{
+		Press("SSPause");
 		Ranger.Instance.Username = "fin";
 		Facades<WebServiceFacade>.Instance.register(null, null, Ranger.Instance, "pw", "");
 		WaitFor(() => Facades<WebServiceFacade>.Instance.IsSignedIn);
+		Press("SSContinue");
 		Assert.True(Chase(Bigger, f => Smaller(f) || f is SnappySnacksCrystal, () => Gui("SSFailed").visible));
 		Assert.Equal(0, game.lives);
 		int crystals = GameDefines.GlobalDefines.getCrystalsForLevel(0), xp = GameDefines.GlobalDefines.getXPForLevel(0);
@@ -182,8 +187,13 @@ public class SnappySnacksTests : GameTest
 		Assert.True(Gui("SSLife2").visible && Gui("SSHud").visible);
 		Assert.Equal("1", Gui("SSLevel").guiText);
 		Rect bar = Gui("SSSizeBar").screenBounds;
-		Assert.Equal(bar.x + bar.width * 0.25f, Gui("SSArrow1").screenBounds.center.x, 1);
-		Assert.Equal(bar.x + bar.width * 0.5f, Gui("SSArrow2").screenBounds.center.x, 1);
+		float full = Gui("SSHud").screenBounds.width * 0.3f;
+		Assert.Equal(0, bar.width);
+		Assert.Equal(bar.x + full * 0.25f, Gui("SSArrow1").screenBounds.center.x, 1);
+		Assert.Equal(bar.x + full * 0.5f, Gui("SSArrow2").screenBounds.center.x, 1);
+		Assert.True(Chase(Smaller, Harmful, () => game.foodPoints > 0));
+		Assert.Equal(full * game.foodPoints / game.totalFoodPointsForCompletion, Gui("SSSizeBar").screenBounds.width, 1);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExteriorPlayerControls>());
 		Press("SSMute");
 		Assert.True(AudioFacade.Instance.muted && Gui("SSAudioOff").visible && !Gui("SSAudioOn").visible);
 		Press("SSMute");
@@ -201,7 +211,18 @@ public class SnappySnacksTests : GameTest
 		Press("SSHelpContinue");
 		Assert.Equal(1, Time.timeScale);
 		Press("SSPause");
+		int quit = log.ToString().Length;
 		Press("SSPauseQuit");
 		WaitFor(() => Location == "Hub");
+		Frames(10);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>());
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExteriorPlayerControls>());
+		Assert.DoesNotContain("Error", log.ToString().Substring(quit));
+		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
+		Press("Game_SnappySnacks");
+		WaitFor(() => Location == "SnappySnacksHUD" && Gui("SSPlay").isReallyInteractive);
+		Press("SSPlay");
+		WaitFor(() => UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Length == 6);
+		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Count(f => f.rank < 1));
 	}
 }

@@ -238,7 +238,7 @@ public class SnappySnacksHUD : ScreenBase
 	
 	public void sizeProgressChanged(float sizeBarRaio)
 	{
-		if(sizeIncreaseBar == null) return;
+		if(sizeIncreaseBar == null || sizeBarWidth == -1f) return;
 		
 		lastRatio = sizeBarRaio;
 		sizeIncreaseBar.pixelWidth = sizeBarRaio*sizeBarWidth;
