@@ -25,6 +25,7 @@ public abstract class GameTest
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "yowie-tests-" + Path.GetRandomFileName());
 		Application.loadedLevelName = "";
 		Input.SetMouseButton(0, false);
+		PlayerLoop.Restart();
 		Console.SetOut(log);
 		Scene.Build();
 	}
