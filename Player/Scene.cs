@@ -153,6 +153,7 @@ public static partial class Scene
 	{
 		GameObject avatar = PlayerLoop.Prefab(name);
 		avatar.AddComponent<NavMeshAgent>();
+		avatar.AddComponent<Animator>();
 		ExteriorPlayerControls controls = avatar.AddComponent<ExteriorPlayerControls>();
 		controls.leftFoot = Node("LeftFoot", avatar.transform).transform;
 		controls.rightFoot = Node("RightFoot", avatar.transform).transform;

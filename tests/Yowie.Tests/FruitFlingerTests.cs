@@ -112,6 +112,8 @@ public class FruitFlingerTests : GameTest
 	[Fact]
 	public void TheHudShowsTheClockLevelAndBonusAndTheLevelCompletes()
 	{
+		// Fruit that the baskets take, one after another, so that the bonus fills before it drains
+		Random.InitState(2);
 		Frames(60);
 		Assert.Equal("88", Gui("FFTime").guiText);
 		Assert.Equal("1", Gui("FFLevel").guiText);

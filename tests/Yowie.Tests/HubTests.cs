@@ -155,6 +155,7 @@ public class HubTests : GameTest
 		Input.mousePosition = new Vector3(quiz.x, Screen.height - quiz.y, 0);
 		Frames(2);
 		Assert.True(glow.enabled);
+		Assert.Contains(true, player.GetComponentInChildren<Animator>().bools.Values);
 		Press("HutStickers");
 		Assert.Equal("Stickerbook", Location);
 	}

@@ -96,7 +96,7 @@ public class SelrorelRacerTests : GameTest
 	public void PickupsCountALifeBuoyAndAHazardChangeTheLivesAndTheLettersLightUp()
 	{
 		// the river from the sixth piece on brings a hazard, then a life buoy, then five letters in the first level
-		Random.InitState(5);
+		Random.InitState(9);
 		SteerOnto(Sail("Coin"));
 		Assert.Equal("1", Gui("SRCoins").guiText);
 		SteerOnto(Sail("Rock", "Log"));

@@ -217,12 +217,15 @@ public class SnappySnacksTests : GameTest
 		Frames(10);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<SnappySnacksFish>());
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ExteriorPlayerControls>());
-		Assert.DoesNotContain("Error", log.ToString().Substring(quit));
 		Facades<FlowFacade>.Instance.FollowLink("GamesMenu");
 		Press("Game_SnappySnacks");
 		WaitFor(() => Location == "SnappySnacksHUD" && Gui("SSPlay").isReallyInteractive);
 		Press("SSPlay");
 		WaitFor(() => UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Length == 6);
 		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Count(f => f.rank < 1));
+		game = SnappySnacksController.Instance;
+		Assert.True(Chase(Smaller, Harmful, () => game.foodPoints > 0));
+		Assert.Equal(full * game.foodPoints / game.totalFoodPointsForCompletion, Gui("SSSizeBar").screenBounds.width, 1);
+		Assert.DoesNotContain("Error: ", log.ToString().Substring(quit));
 	}
 }

@@ -47,7 +47,8 @@ public class GUIEd_TextData
 /// <summary>
 /// One element of a GUI screen: a text, an image or a button. Its bounds are worked out from its offsets and
 /// size (in pixels or in percent of its parent), its transform's position and its parent's bounds; y runs down
-/// from the top of the screen.
+/// from the top of the screen. A width set in pixels holds until the object is
+/// refreshed (a screen refreshes its objects as it opens).
 /// </summary>
 public class GUIEd_Object : MonoBehaviour
 {
@@ -67,6 +68,7 @@ public class GUIEd_Object : MonoBehaviour
 	public Color gizmoColor = Color.white;
 	private string _textid;
 	private GUIEd_TextData _textData = new GUIEd_TextData();
+	private float _pixelWidth = -1f;
 
 	public bool visible
 	{
@@ -146,7 +148,7 @@ public class GUIEd_Object : MonoBehaviour
 		{
 			Rect p = parent == null ? new Rect(0f, 0f, Screen.width, Screen.height) : parent.screenBounds;
 			float h = heightunit == MeasurementUnit.Percent ? height / 100f * p.height : height;
-			float w = lockaspect == GUIAnchor.LockAspect.Width ? width * h : widthunit == MeasurementUnit.Percent ? width / 100f * p.width : width;
+			float w = _pixelWidth >= 0f ? _pixelWidth : lockaspect == GUIAnchor.LockAspect.Width ? width * h : widthunit == MeasurementUnit.Percent ? width / 100f * p.width : width;
 			float x = xoffsetunit == MeasurementUnit.Percent ? xoffset / 100f * p.width : xoffset;
 			float y = yoffsetunit == MeasurementUnit.Percent ? yoffset / 100f * p.height : yoffset;
 			x += anchorModeH == AnchorMode.Center ? p.x + (p.width - w) / 2f : p.x;
@@ -158,7 +160,7 @@ public class GUIEd_Object : MonoBehaviour
 	public float pixelWidth
 	{
 		get { return screenBounds.width; }
-		set { widthunit = MeasurementUnit.Pixels; width = value; }
+		set { _pixelWidth = value; }
 	}
 
 	public float pixelHeight
@@ -244,6 +246,7 @@ public class GUIEd_Object : MonoBehaviour
 
 	public void Refresh()
 	{
+		_pixelWidth = -1f;
 	}
 
 	public void Refresh(bool force)

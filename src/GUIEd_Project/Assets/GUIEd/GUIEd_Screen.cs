@@ -42,6 +42,7 @@ public class GUIEd_Screen : MonoBehaviour
 
 	public void Refresh()
 	{
+		ForAllGUIObjects(o => { o.Refresh(); return true; }, true);
 		if (onRefresh != null)
 		{
 			onRefresh();

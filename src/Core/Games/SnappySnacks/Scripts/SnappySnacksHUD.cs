@@ -238,7 +238,7 @@ public class SnappySnacksHUD : ScreenBase
 	
 	public void sizeProgressChanged(float sizeBarRaio)
 	{
-		if(sizeIncreaseBar == null || sizeBarWidth == -1f) return;
+		if(sizeIncreaseBar == null) return;
 		
 		lastRatio = sizeBarRaio;
 		sizeIncreaseBar.pixelWidth = sizeBarRaio*sizeBarWidth;
