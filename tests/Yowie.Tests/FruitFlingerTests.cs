@@ -30,8 +30,8 @@ public class FruitFlingerTests : GameTest
 	static readonly Vector2 left = new Vector2(240, 232), middle = new Vector2(512, 270), right = new Vector2(784, 232), timeTarget = new Vector2(1016, 240), away = new Vector2(512, 0);
 
 	// Presses on the catapult once it is ready, drags until it aims where the loaded fruit is to go, holds while it
-	// turns and the fruit before lands, and lets go
-	GameObject Fire(System.Func<GameObject, Vector2> aimFor)
+	// turns and the fruit before lands (unless alone is false), and lets go
+	GameObject Fire(System.Func<GameObject, Vector2> aimFor, bool alone = true)
 	{
 		Frames(26);
 		Vector2 from = new Vector2(Screen.width / 2, Screen.height / 2);
@@ -39,11 +39,11 @@ public class FruitFlingerTests : GameTest
 		Vector2 to = aimFor(FruitFlingerCatapultManager.Instance.loadedFruit.gameObject);
 		for (int i = 1; i <= 5; i++) Pointer(from + (to - aim) * (i / 5f), true);
 		Frames(30);
-		WaitFor(() => game.activeTrashProjectiles.Count == 0);
+		WaitFor(() => !alone || game.activeTrashProjectiles.Count == 0);
 		Pointer(from + to - aim, false);
 		aim = to;
-		Assert.Single(game.activeTrashProjectiles);
-		return game.activeTrashProjectiles[0];
+		Assert.Equal(alone ? 1 : 2, game.activeTrashProjectiles.Count);
+		return game.activeTrashProjectiles.Last();
 	}
 
 	// Aims at a basket that takes the fruit, or (wanted false) one that does not; a fruit that no basket takes goes away
@@ -87,6 +87,14 @@ public class FruitFlingerTests : GameTest
 		Assert.True(rising > 0 && body.velocity.z > 0);
 		Frames(30);
 		Assert.True(fruit.transform.position.z > start.z + 5 && body.velocity.y < rising - 4);
+
+		WaitFor(() => game.activeTrashProjectiles.Count == 0);
+
+		// A basket takes a fruit while one fired before it is still in flight high above
+		GameObject high = Fire(f => new Vector2(Screen.width / 2, Screen.height / 2 + 300));
+		Fire(f => Into(f, true), false);
+		WaitFor(() => game.activeTrashProjectiles.Count < 2);
+		Assert.True(high != null && game.targetsKnockedDown == 1);
 		WaitFor(() => game.activeTrashProjectiles.Count == 0);
 	}
 

@@ -32,7 +32,7 @@ public class FruitFlingerBasket : MonoBehaviour
 		{
 			if (!isInAreaCheck(FruitFlingerGameManager.Instance.activeTrashProjectiles[i].transform.position))
 			{
-				return;
+				continue;
 			}
 			
 			GameObject trashProjectile = FruitFlingerGameManager.Instance.activeTrashProjectiles[i];

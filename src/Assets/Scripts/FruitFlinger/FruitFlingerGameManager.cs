@@ -594,7 +594,7 @@ public class FruitFlingerGameManager : MonoBehaviour
 		
 		//initiate bonus
 		isBonusing = true;
-		bonusTimer += BONUS_DURATION;
+		bonusTimer = BONUS_DURATION;
 		
 		if(AudioFacade.Instance != null)
 			AudioFacade.Instance.PlaySound("powerup");

@@ -14,6 +14,11 @@ public class BubbleEmitterController : MonoBehaviour
 		numEmitters++;
 	}
 	
+	void OnDestroy()
+	{
+		numEmitters--;
+	}
+	
 	void Start()
 	{
 		emissionDuration = Random.Range(2.0f, 4.0f);

@@ -75,7 +75,7 @@ public class FruitFlingerGameOver : ScreenBase
 
 				xpBar.width += XP_BAR_FILL_RATE;
 
-				if (xpBar.width >= 0.96f)
+				if (xpBar.width >= 0.96f && fillCount > 0)
 				{
 						xpBar.width = 0f;
 						fillCount--;

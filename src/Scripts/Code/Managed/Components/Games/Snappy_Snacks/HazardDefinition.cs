@@ -26,6 +26,7 @@ public class HazardDefinition : PrefabHolder
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out checkTime);		
 		
 		//decimalChance
+		temp = string.Empty;
 		Utils.tryParseJson<string>(DECIMAL_CHANCE_KEY, ref temp, data);
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalChance);		
 	}	

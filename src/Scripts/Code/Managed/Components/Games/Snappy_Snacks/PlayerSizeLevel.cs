@@ -28,6 +28,7 @@ public class PlayerSizeLevel : PrefabHolder
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalScoreForSizeIncrease);		
 		
 		//cameraViewRatio
+		temp = string.Empty;
 		Utils.tryParseJson<string>(CAM_RATIO_KEY, ref temp, data);
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out cameraViewRatio);		
 
@@ -35,6 +36,7 @@ public class PlayerSizeLevel : PrefabHolder
 		float normCentreX;
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out normCentreX);
 
+		temp = string.Empty;
 		Utils.tryParseJson<string>("normScale", ref temp, data);
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out normScale);
 

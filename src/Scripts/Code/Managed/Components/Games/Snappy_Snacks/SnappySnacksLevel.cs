@@ -32,14 +32,17 @@ public class SnappySnacksLevel
 		int.TryParse(temp, NumberStyles.Integer, CultureInfo.InvariantCulture, out levelNumber);		
 		
 		//totalFoodNeeded
+		temp = string.Empty;
 		Utils.tryParseJson<string>(TOTAL_FOOD_KEY, ref temp, levelData);
 		int.TryParse(temp, NumberStyles.Integer, CultureInfo.InvariantCulture, out totalFoodNeeded);		
 
 		//fishPopulation
+		temp = string.Empty;
 		Utils.tryParseJson<string>(FISH_POP_KEY, ref temp, levelData);
 		int.TryParse(temp, NumberStyles.Integer, CultureInfo.InvariantCulture, out fishPopulation);		
 		
 		//smallFishToBigRatio
+		temp = string.Empty;
 		Utils.tryParseJson<string>(BIG_SMALL_RATIO_KEY, ref temp, levelData);
 		float.TryParse(temp, NumberStyles.Float, CultureInfo.InvariantCulture, out smallFishToBigRatio);		
 		
