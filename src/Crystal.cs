@@ -39,6 +39,9 @@ public class Crystal : MonoBehaviour
 		if (state != CrystalState.BOUNCING)
 			return;
 
+		transform.position += directionalVelocity * Time.deltaTime;
+		directionalVelocity = Vector3.Lerp(directionalVelocity, Vector3.zero, Time.deltaTime);
+
 		if (directionalVelocity.magnitude < DIRECTIONAL_VELOCITY_THRESHOLD)
 			state = CrystalState.AT_REST;
 	}

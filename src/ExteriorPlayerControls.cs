@@ -174,6 +174,7 @@ public class ExteriorPlayerControls : MonoBehaviour
 			}
 		}
 
+		_isControlsLayerClicked = false;
 		return Vector3.zero;
 	}
 

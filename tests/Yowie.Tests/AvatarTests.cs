@@ -71,6 +71,10 @@ public class AvatarTests : GameTest
 		Drag("LeftWheel", wheel + new Vector2(0, Screen.height * 0.3f));
 		Frames(60);
 		Assert.NotEqual(skin, Copy.getColourProperty(YOWAPP_AvatarInfo.SKIN_COLOUR_KEY));
+		int tone = System.Array.IndexOf(SkinTones.colours, Copy.getColourProperty(YOWAPP_AvatarInfo.SKIN_COLOUR_KEY));
+		Press("LeftWheel");
+		Frames(60);
+		Assert.Equal(SkinTones.colours[(tone + SkinTones.colours.Length - 1) % SkinTones.colours.Length], Copy.getColourProperty(YOWAPP_AvatarInfo.SKIN_COLOUR_KEY));
 		bool male = Copy.getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY);
 		Press(male ? "Girl" : "Boy");
 		Assert.Equal(!male, Copy.getBoolProperty(YOWAPP_AvatarInfo.GENDER_KEY));

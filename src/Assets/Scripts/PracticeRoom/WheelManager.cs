@@ -57,7 +57,7 @@ public class WheelManager : MonoBehaviour
 										set 
 										{	
 											_state = WheelMovementState.A_TO_B;
-											_targetColourIndex = Mathf.Clamp(value, 0,colourArray.Length);
+											_targetColourIndex = Mathf.Clamp(value, 0,colourArray.Length - 1);
 										}
 										
 										}

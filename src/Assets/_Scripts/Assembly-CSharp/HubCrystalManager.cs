@@ -86,7 +86,7 @@ public class HubCrystalManager : MonoBehaviour
     {
         lastSpawnTimeStamp = DateTime.Now.Ticks;
 
-        int crystalCountToAdd = UnityEngine.Random.Range(MIN_CRYSTALS_TO_SPAWN, MAX_CRYSTALS_TO_SPAWN);
+        int crystalCountToAdd = UnityEngine.Random.Range(MIN_CRYSTALS_TO_SPAWN, MAX_CRYSTALS_TO_SPAWN + 1);
         BetterList<int> potentialIndexes = new BetterList<int>();
         locationsContainingCrystals.Release();
 
@@ -209,10 +209,11 @@ public class HubCrystalManager : MonoBehaviour
 
         long lastSavedTime = 0;
         long.TryParse(splitDatastring[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out lastSavedTime);
-        if (lastSavedTime != 0 && Instance != null)
+        if (lastSavedTime != 0)
         {
             lastSpawnTimeStamp = lastSavedTime;
-            Instance.checkForNewSpawn();
+            if (Instance != null)
+                Instance.checkForNewSpawn();
         }
         
     }

@@ -325,7 +325,7 @@ public class AvatarScreen : ScreenBase
 		if(ChangingRoomManager.Instance.leftWheel._state != WheelMovementState.LOCKED)
 		{
 			AudioFacade.Instance.PlaySound("gui_wheel_select");                 
-			ChangingRoomManager.Instance.leftWheel.startLockedMovement();
+			ChangingRoomManager.Instance.leftWheel.targetIndex = ChangingRoomManager.Instance.leftWheel.currentIndex + indexChange;
 		}
 		
 		clickCooldown = CLICK_COOLDOWN;
@@ -343,7 +343,7 @@ public class AvatarScreen : ScreenBase
 		if(ChangingRoomManager.Instance.rightWheel._state != WheelMovementState.LOCKED)
 		{
 			AudioFacade.Instance.PlaySound("gui_wheel_select");   
-			ChangingRoomManager.Instance.rightWheel.startLockedMovement();
+			ChangingRoomManager.Instance.rightWheel.targetIndex = ChangingRoomManager.Instance.rightWheel.currentIndex + indexChange;
 		}
 		
 		clickCooldown = CLICK_COOLDOWN;

@@ -129,7 +129,10 @@ public class ChooseYowieScreen : ScreenBase
 		_skipButtonLeft.visible = true;
 		_skipButtonCenter.visible = false;
 		
-		HubCameraManager.Instance.focusOnYowie(yowie);
+		if(HubCameraManager.Instance != null)
+		{
+			HubCameraManager.Instance.focusOnYowie(yowie);
+		}
     }
 	
 	private void onSavePressed()

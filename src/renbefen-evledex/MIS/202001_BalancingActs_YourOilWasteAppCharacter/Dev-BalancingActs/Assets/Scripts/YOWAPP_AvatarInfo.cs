@@ -367,7 +367,7 @@ public class YOWAPP_AvatarInfo : AvatarInfo
                 {
                     for(int j = 0; j < smr.materials.Length; ++j)
                     {
-                        if(smr.materials[j] != null && smr.materials[j].name.ToLower().IndexOf("hair") != -1)
+                        if(smr.materials[j] != null && smr.materials[j].name.ToLower().IndexOf("trouser") != -1)
                         {
                             newMaterial = smr.materials[j];
                             break;
@@ -486,7 +486,7 @@ public class YOWAPP_AvatarInfo : AvatarInfo
         property.integer = 0;
         
         property = getProperty(LEG_COLOUR_KEY);
-        property.colour = isMale ? ClothingColours.tShirtsAndHoodies[0] : ClothingColours.jeans[0];
+        property.colour = isMale ? ClothingColours.jeans[0] : ClothingColours.tShirtsAndHoodies[0];
         
         property = getProperty(LEG_INDEX_KEY);
         property.integer = 0;
