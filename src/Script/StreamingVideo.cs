@@ -300,7 +300,7 @@ public class StreamingVideo : MonoBehaviour
                 this.startTime = Time.realtimeSinceStartup;
                 this.isWaitingToFinish = true;
 
-                Handheld.PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFit);
+                Handheld.PlayFullScreenMovie(path, Color.black, _fsMode, FullScreenMovieScalingMode.AspectFit);
             },
             (DownloadRequest download) =>
             {

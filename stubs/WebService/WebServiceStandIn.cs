@@ -80,7 +80,7 @@ public class WebServiceStandIn
 		string key = form.GetValueOrDefault("eK", DefaultKey);
 		if (form.Remove("eParam", out string eParam))
 		{
-			foreach (KeyValuePair<string, string> field in Parse(Encoding.UTF8.GetString(Xor(Convert.FromBase64String(eParam), key)), s => s))
+			foreach (KeyValuePair<string, string> field in Parse(Encoding.UTF8.GetString(Xor(Convert.FromBase64String(eParam), key)), WebUtility.UrlDecode))
 			{
 				form[field.Key] = field.Value;
 			}

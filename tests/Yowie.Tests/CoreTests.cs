@@ -20,6 +20,7 @@ public class CoreTests : GameTest
 	[Fact]
 	public void TheStartRunsTheQueueThenFollowsTheFirstLinks()
 	{
+		new GameObject("Backdrop").transform.parent = Object.FindObjectsOfType<GUILoader>()[0].transform;
 		Frames(2);
 		Assert.Equal("LoadingScreen", Location);
 		WaitFor(() => Location == "IntroScreen");

@@ -170,7 +170,7 @@ public class RangerTests : GameTest
 		Assert.Equal("Your password needs at least 5 letters.", Gui("MessageText").guiText);
 		Press("MessageButton");
 		Frames(2);
-		Type("NewPassword1", "secret");
+		Type("NewPassword1", "se&cr=et");
 		Type("ParentEmail", "mum@example.com");
 		Type("ConfirmEmail", "dad@example.com");
 		Press("DetailsSave");
@@ -183,11 +183,12 @@ public class RangerTests : GameTest
 		Press("DetailsSave");
 		WaitFor(() => Location == "WelcomeRanger");
 		Assert.Equal(Ranger.Instance.Username, service.Rangers["1"]["username"]);
+		Assert.Equal("se&cr=et", service.Rangers["1"]["password"]);
 		Assert.Contains("Ranger", Ranger.Instance.Username);
 		Ranger.Instance.SignOut();
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Login");
 		Frames();
-		Type("Password", "secret");
+		Type("Password", "se&cr=et");
 		Press("LoginButton");
 		WaitFor(() => Location == "WelcomeRanger" && Web.IsSignedIn);
 	}

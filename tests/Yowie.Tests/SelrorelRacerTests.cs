@@ -19,7 +19,7 @@ public class SelrorelRacerTests : GameTest
 		Press("Game_SelrorelRacer");
 		WaitFor(() => Location == "SelrorelRacerInstructions" && Gui("SRPlay").isReallyInteractive);
 		Assert.StartsWith("Race the boat", Gui("SRHelp").guiText);
-		Random.InitState(6);
+		Random.InitState(2);
 		Press("SRPlay");
 		Assert.Equal("SelrorelRacerHUD", Location);
 		game = SelrorelRacerGameManager.Instance;

@@ -191,6 +191,7 @@ public class SnappySnacksTests : GameTest
 		Assert.Equal(0, bar.width);
 		Assert.Equal(bar.x + full * 0.25f, Gui("SSArrow1").screenBounds.center.x, 1);
 		Assert.Equal(bar.x + full * 0.5f, Gui("SSArrow2").screenBounds.center.x, 1);
+		Gui("SSArrow1").anchorModeH = AnchorMode.Center;
 		Assert.True(Chase(Smaller, Harmful, () => game.foodPoints > 0));
 		Assert.Equal(full * game.foodPoints / game.totalFoodPointsForCompletion, Gui("SSSizeBar").screenBounds.width, 1);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExteriorPlayerControls>());
@@ -223,6 +224,7 @@ public class SnappySnacksTests : GameTest
 		Press("SSPlay");
 		WaitFor(() => UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Length == 6);
 		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<SSEnemyController>().Count(f => f.rank < 1));
+		Assert.Equal(bar.x + full * 0.25f, Gui("SSArrow1").screenBounds.center.x, 1);
 		game = SnappySnacksController.Instance;
 		Assert.True(Chase(Smaller, Harmful, () => game.foodPoints > 0));
 		Assert.Equal(full * game.foodPoints / game.totalFoodPointsForCompletion, Gui("SSSizeBar").screenBounds.width, 1);

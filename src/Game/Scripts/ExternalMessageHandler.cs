@@ -46,6 +46,7 @@ public class ExternalMessageHandler : MonoBehaviour
 			WWW www = new WWW((string)JsonLoader.data("config")["webService"]);
 			yield return www;
 			_pIsOnline = www.error == null;
+			www.Dispose();
 		}
 		onResult(_pIsOnline);
 	}

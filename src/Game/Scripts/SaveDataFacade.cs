@@ -101,6 +101,14 @@ public class SaveDataFacade : MonoBehaviour
 
 	void Update()
 	{
+		foreach (PersistentBehaviour gone in new List<PersistentBehaviour>(_loaded.Keys))
+		{
+			if (gone == null)
+			{
+				_loaded.Remove(gone);
+				_blank.Remove(gone);
+			}
+		}
 		foreach (PersistentBehaviour persistent in FindObjectsOfType<PersistentBehaviour>())
 		{
 			string key = Key(persistent);

@@ -676,7 +676,7 @@ public class WebServiceFacade : MonoBehaviour, IQueuedOperation
       Debug.LogWarning ("WEB SERVICE FACADE: Starting Encryption " + request.requestStrings ["command"]);
 			string dataToEncrypt = string.Empty;
       foreach(KeyValuePair<string, string> kvp in request.requestStrings) {
-				dataToEncrypt += "&" + kvp.Key + "=" + kvp.Value;
+				dataToEncrypt += "&" + kvp.Key + "=" + Uri.EscapeDataString(kvp.Value ?? string.Empty);
       }
 			dataToEncrypt += "&e=1";
       bool started = Facades<SaveDataFacade>.Instance.Encrypt(MirevexEncryption.XOR, dataToEncrypt, request.SaveDataKey, delegate(string encrypted) {
@@ -687,8 +687,14 @@ public class WebServiceFacade : MonoBehaviour, IQueuedOperation
 				StartCoroutine (databaseRequest (dbURL, formData));
       }, Encryption.ExecutionMode.Asynchronous, "WebServiceFacade");
       
-      if (!started	 && DO_DEBUG) {
-        Debug.LogError ("WEB SERVICE FACADE: Encryption did not start!");
+      if (!started) {
+        if (DO_DEBUG) {
+          Debug.LogError ("WEB SERVICE FACADE: Encryption did not start!");
+        }
+        if (request.onFailFunction != null)
+          request.onFailFunction (request);
+        _isRequestInProgress = false;
+        enqueueNextRequest ();
       }
     } else {
       foreach(KeyValuePair<string, string> kvp in request.requestStrings) {
@@ -791,7 +797,7 @@ public class WebServiceFacade : MonoBehaviour, IQueuedOperation
     {
       if(allResponses[i].Length == 0 || allResponses[i].IndexOf('=') == -1)
         continue;
-      string[] pair = allResponses[i].Split('=');
+      string[] pair = allResponses[i].Split(new char[] { '=' }, 2);
       if (DO_DEBUG) {
         Debug.Log("WEB SERVICE FACADE: Returned key [" + pair[0] + "], returned value [" + pair[1] + "]");
       }

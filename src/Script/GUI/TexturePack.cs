@@ -85,6 +85,8 @@ public class TexturePack : MonoBehaviour
             if (split.Length != 2)
             {
                 Debug.LogError("Texture Pack Parse Error: " + texture.name);
+                count--;
+                continue;
             }
 
             string msg = split[0].Trim();
@@ -92,7 +94,8 @@ public class TexturePack : MonoBehaviour
 
             string[] uvRectSplit = uvRect.Split(new char[] { ' ' });
             float u, v, w, h;
-            if (!float.TryParse(uvRectSplit[0], out u) ||
+            if (uvRectSplit.Length < 4 ||
+                !float.TryParse(uvRectSplit[0], out u) ||
                 !float.TryParse(uvRectSplit[1], out v) ||
                 !float.TryParse(uvRectSplit[2], out w) ||
                 !float.TryParse(uvRectSplit[3], out h))
@@ -133,7 +136,7 @@ public class TexturePack : MonoBehaviour
         {
             Init();
         }
-        if (name == null)
+        if (name == null || _rects == null)
         {
             return false;
         }
@@ -146,7 +149,7 @@ public class TexturePack : MonoBehaviour
         {
             Init();
         }
-        if (name == null)
+        if (name == null || _rects == null || !_rects.ContainsKey(name))
         {
             return null;
         }
@@ -253,6 +256,10 @@ public class TexturePackManager
         obj.CheckForImageData(true);
 
         TexturePack.TextureInfo info = pack.GetRect(name);
+        if (info == null)
+        {
+            return false;
+        }
         if (info.rect.width < info.rect.height)
         {
             obj.lockaspect = GUIAnchor.LockAspect.Horizontal;

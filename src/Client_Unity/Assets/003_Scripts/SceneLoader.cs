@@ -11,6 +11,7 @@ namespace YOWAPP_AssetLoaders
 		public bool assetbundle;
 		public GameObject signalReceiver;
 		private bool _loading;
+		private bool _loaded;
 
 		public bool AttemptLoadLevel()
 		{
@@ -30,14 +31,19 @@ namespace YOWAPP_AssetLoaders
 
 		void Update()
 		{
-			if (_loading)
+			if (_loaded)
 			{
-				_loading = false;
-				Application.LoadLevel(levelName);
+				_loaded = false;
 				if (signalReceiver != null)
 				{
 					signalReceiver.SendMessage("OnSignal");
 				}
+			}
+			if (_loading)
+			{
+				_loading = false;
+				Application.LoadLevel(levelName);
+				_loaded = true;
 			}
 		}
 	}

@@ -92,6 +92,10 @@ public class GUIEd_Input : MonoBehaviour
 		{
 			onStateChange(newState);
 		}
+		if (onDone != null)
+		{
+			onDone();
+		}
 	}
 
 	public void ResetState()

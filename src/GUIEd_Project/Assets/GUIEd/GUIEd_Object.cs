@@ -172,7 +172,7 @@ public class GUIEd_Object : MonoBehaviour
 	public float pixelOffsetX
 	{
 		get { return screenBounds.x; }
-		set { xoffsetunit = MeasurementUnit.Pixels; xoffset = value - (parent == null ? 0f : parent.screenBounds.x); }
+		set { xoffsetunit = MeasurementUnit.Pixels; xoffset = 0f; xoffset = value - screenBounds.x; }
 	}
 
 	/// <summary>

@@ -54,8 +54,19 @@ public class ScrollingScreenBase : ScreenBase
         }
     }
    
+    void OnEnable()
+    {
+        if(scrollableGUIObjectRef != null)
+        {
+            _baseScrollableGUIObjPos = scrollableGUIObjectRef.transform.position;
+        }
+    }
+
     void OnDisable()
     {
-        scrollableGUIObjectRef.SetScroll(_baseScrollableGUIObjPos);        
+        if(scrollableGUIObjectRef != null)
+        {
+            scrollableGUIObjectRef.SetScroll(_baseScrollableGUIObjPos);        
+        }
     }   
 }

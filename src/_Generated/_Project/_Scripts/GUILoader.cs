@@ -29,17 +29,23 @@ public class GUILoader : MonoBehaviour, IQueuedOperation
 			{
 				layout = Facades<GUILayoutFacade>.Instance.layout;
 			}
-			if(layout != null && layout.gameObject == gameObject)
+			if(layout == null || layout.gameObject == gameObject)
 			{
+				_operationStage = OperationStage.COMPLETE;
 				return;
 			}
-			while(transform.childCount > 0)
+			int kept = 0;
+			while(transform.childCount > kept)
 			{
-				var child = transform.GetChild(0).gameObject;
+				var child = transform.GetChild(kept).gameObject;
 				var screen = child.GetComponent<GUIEd_Screen>();
 				if(screen != null)
 				{
 					screen.transform.parent = layout.transform;
+				}
+				else
+				{
+					kept++;
 				}
 			}
 			

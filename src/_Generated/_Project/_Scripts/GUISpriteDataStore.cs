@@ -105,6 +105,7 @@ public class GUIFontSpriteData
 		_lineNumber		= lineNum;
 		_pageNumber		= pageNum;
 		_channelNumber	= channelNum;
+		_yOffset		= yOffset;
 		_uvCoOrds		= uvCoOrds;
 		_quadCoOrds		= quadCoOrds;
 		_charId			= charId;

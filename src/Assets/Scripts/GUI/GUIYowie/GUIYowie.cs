@@ -214,6 +214,7 @@ public class GUIYowie : MonoBehaviour, ILocationHandler
 	}
 	void OnDisable()
 	{
+		_HideMessage();
 		_DestroySelfClient();
 		if (_instance == this)
 		{

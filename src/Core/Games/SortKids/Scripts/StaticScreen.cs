@@ -81,7 +81,7 @@ public class StaticScreen : ScreenBase
 			var lineheight = StaticContent.textData._pLineHeight;
 			
 			var sBodyText = Facades<LocalisationFacade>.Instance.GetString(Facades<FlowFacade>.Instance.CurrentLocation + "/ContentText");
-			ScreenBase.setTextOnObject(StaticContent, sBodyText + "v126");
+			ScreenBase.setTextOnObject(StaticContent, sBodyText);
 			ScreenBase.setLocalTextOnObject(StaticTitle, Facades<FlowFacade>.Instance.CurrentLocation + "/Title");
 			ScreenBase.setLocalTextOnObject(StaticButton, Facades<FlowFacade>.Instance.CurrentLocation + "/buttonBack");
 			

@@ -84,6 +84,8 @@ public class IntroScreen : ScreenBase
 
 	void OnScreenActivated(JsonData locationData, String link, JsonData linkData)
 	{
+		((DLCFacade_YOWAPP)DLCFacade.Instance)._onAllDLCLoadingComplete -= OnLoadingComplete;
+		((DLCFacade_YOWAPP)DLCFacade.Instance)._onFatalError -= OnLoadingError;
 		((DLCFacade_YOWAPP)DLCFacade.Instance)._onAllDLCLoadingComplete += OnLoadingComplete;
 		((DLCFacade_YOWAPP)DLCFacade.Instance)._onFatalError += OnLoadingError;
 
