@@ -87,6 +87,14 @@ public class RangerTests : GameTest
 		Press("DeactivateSend");
 		WaitFor(() => Gui("DeactivateIntro").guiText == "The account is closed.");
 		Assert.Equal("0", service.Rangers[id]["active"]);
+
+		ExternalMessageHandler.Instance.inputUsername = "ben";
+		Facades<FlowFacade>.Instance.FollowGlobalLink("ResetPassword");
+		Frames(2);
+		Assert.Equal("Hi ben, choose a new password.", Gui("ResetIntro").guiText);
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Deactivate");
+		Frames(2);
+		Assert.Equal("Do you want to close the account of ben?", Gui("DeactivateIntro").guiText);
 	}
 
 	[Fact]
@@ -180,9 +188,17 @@ public class RangerTests : GameTest
 		Press("MessageButton");
 		Frames(2);
 		Type("ConfirmEmail", "mum@example.com");
+		string taken = Ranger.Instance.Username;
+		service.Rangers["1"] = new Dictionary<string, string> { ["username"] = taken };
+		Press("DetailsSave");
+		WaitFor(() => Gui("Message").visible && Gui("MessageText").guiText == "That name can't be saved. Press New name and try again!");
+		Press("MessageButton");
+		Frames(2);
+		Press("NewName");
+		WaitFor(() => Ranger.Instance.Username != taken);
 		Press("DetailsSave");
 		WaitFor(() => Location == "WelcomeRanger");
-		Assert.Equal(Ranger.Instance.Username, service.Rangers["1"]["username"]);
+		Assert.Equal(Ranger.Instance.Username, service.Rangers["2"]["username"]);
 		Assert.Contains("Ranger", Ranger.Instance.Username);
 		Ranger.Instance.SignOut();
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Login");

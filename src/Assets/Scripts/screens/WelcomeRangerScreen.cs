@@ -64,10 +64,7 @@ public class WelcomeRangerScreen : ScreenBase
     {
 		// Handle the avatar's portrait orthonormal render (if available) & how the hub's camera should be focused on the display (if relevant).
 		string rangerStatus = (string)locationData.TryGet("rangerStatus");
-        if(rangerStatus == STATUS_PROFILE)
-        {
-            displayWelcome = false;
-        }
+        displayWelcome = rangerStatus != STATUS_PROFILE;
 
         // Set the hub's camera correctly
         if (HubCameraManager.Instance != null) {

@@ -63,7 +63,7 @@ public class EnterDetailsScreen : ScreenBase
 
 		private bool _waitingForDownload = true;
 
-		private Regex emailRegex = new Regex("^\\s*(([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,5}){1,25})+([;.](([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,5}){1,25})+)*\\s*$");
+		private Regex emailRegex = new Regex("^\\s*(([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,125}))+([;.](([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,125}))+)*\\s*$");
 		
 		//The GUI Yowie client used to show messages on this screen.
 		private int _guiYowieClientId = 0;
@@ -202,12 +202,14 @@ public class EnterDetailsScreen : ScreenBase
 		{
 				resetUsername(suggestion);
 				_isGenerating = false;
+				_isUsernameValid = true;
 		}
 
 		void onGenerateFail()
 		{
 				Debug.LogError("GENERATE USERNAME: fail");
 				onGenerateValid("Failed To Generate Name");
+				_isUsernameValid = false;
 		}
 
 		void resetUsername(string username)
@@ -247,7 +249,11 @@ public class EnterDetailsScreen : ScreenBase
 
 		void onRegisterFail()
 		{
-				Debug.Log("GENERATE USERNAME: fail");
+				Debug.Log("REGISTER: fail");
+				if(GUIYowie.Instance != null)
+				{
+						GUIYowie.Instance.ShowMessage(_guiYowieClientId, Facades<LocalisationFacade>.Instance.GetString(LOCAL_ERROR_PREFIX + LOCAL_ERROR_USERNAME), true);
+				}
 		}
 
 		void OnSigninValid(string userId)
@@ -258,6 +264,10 @@ public class EnterDetailsScreen : ScreenBase
 		string GetErrorMessage()
 		{
 
+				if (!_isUsernameValid)
+				{
+						return LOCAL_ERROR_USERNAME;
+				}
 				if (passwordText.Length < 5)
 				{
 						return LOCAL_ERROR_PASSWORD;
@@ -334,7 +344,7 @@ public class EnterDetailsScreen : ScreenBase
 
 		public void OnGUI()
 		{
-				if (popupMessage.visible || loadSpinner.visible)
+				if (popupMessage.visible || loadSpinner.visible || (GUIYowie.Instance != null && GUIYowie.Instance.IsAnyMessageShown))
 				{
 						return;
 				}

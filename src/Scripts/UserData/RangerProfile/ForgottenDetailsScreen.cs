@@ -28,7 +28,7 @@ public class ForgottenDetailsScreen : ScreenBase
 
 		private bool _isDropdownVisible;
 
-		private Regex emailRegex = new Regex("^\\s*(([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,5}){1,25})+([;.](([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,5}){1,25})+)*\\s*$");
+		private Regex emailRegex = new Regex("^\\s*(([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,125}))+([;.](([a-zA-Z0-9_\\-\\.]+)@([a-zA-Z0-9_\\-\\.]+)\\.([a-zA-Z]{2,125}))+)*\\s*$");
 
 		private void Awake()
 		{
@@ -116,7 +116,7 @@ public class ForgottenDetailsScreen : ScreenBase
                             displayFormValidation(_isEmailValid);
                         }
 				}
-				if (requestScreenbounds != null)
+				else if (requestScreenbounds != null)
 				{
 						inputText = GUI.TextField((Rect) requestScreenbounds, inputText, inputTextFieldStyle);
 				}

@@ -54,6 +54,7 @@ public class ResetPasswordScreen : ScreenBase
 		LitJson.JsonData linkData)
 	{
 		username = ExternalMessageHandler.Instance.inputUsername;
+		_waitingForDownload = true;
 		DisplayLoadedContent(false);
 	}
 	

@@ -30,6 +30,7 @@ public class DeactivateScreen : ScreenBase
 	{
 		// Grab the values from the screen manager.
 		username = ExternalMessageHandler.Instance.inputUsername;
+		_waitingForDownload = true;
 		
 		DisplayLoadedContent(false);
 	}
