@@ -81,14 +81,14 @@ public class QuizFacade : PersistentBehaviour
         string correctAnswer = questions[0].answer;
         if (questionNumber == -1)
         {
-            questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS - 1);    
+            questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS);    
         }
     }
     
     
     public void reset()
     {
-        questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS - 1);
+        questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS);
         hasComeback = false;
 		timestamp = "0";
 		seenQuestions = string.Empty;
@@ -238,7 +238,7 @@ public class QuizFacade : PersistentBehaviour
 		}
 		
         string[] splitSeenQuestions = new string[0];
-        if (seenQuestions != null && seenQuestions.Contains(","))
+        if (!string.IsNullOrEmpty(seenQuestions))
         {
             splitSeenQuestions = seenQuestions.Split(',');
         }
@@ -263,11 +263,12 @@ public class QuizFacade : PersistentBehaviour
         } // if
         else
         {
+            seenQuestionsIndeces = new int[] { questionNumber };
             seenQuestions = questionNumber.ToString();
         } // else   
 
         BetterList<int> pickableQuestions = new BetterList<int>();
-        for (int i = 1; i <= NUM_QUESTIONS; i++)
+        for (int i = 0; i < NUM_QUESTIONS; i++)
         {
             bool pickable = true;
             for (int j = 0; j < seenQuestionsIndeces.Length; j++)
@@ -283,15 +284,15 @@ public class QuizFacade : PersistentBehaviour
                 pickableQuestions.Add(i);   
             }
         } // for i
-        if (pickableQuestions.Count <= 1)
+        if (pickableQuestions.Count < 1)
         {
             Debug.LogWarning("QuizFacade: There are no valid questions to move on to. This should never happen! Resetting...");
-            questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS - 1); 
+            questionNumber = UnityEngine.Random.Range(0, NUM_QUESTIONS); 
             seenQuestions = questionNumber.ToString(); 
         } 
         else
         {
-            questionNumber = pickableQuestions[UnityEngine.Random.Range(0, pickableQuestions.Count - 1)];
+            questionNumber = pickableQuestions[UnityEngine.Random.Range(0, pickableQuestions.Count)];
         } // else
     } // updateQuestionsArray
     

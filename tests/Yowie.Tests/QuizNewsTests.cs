@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Highwire.FlowSystem;
 using UnityEngine;
@@ -11,11 +13,13 @@ public class QuizNewsTests : GameTest
 		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 	}
 
-	static void AnswerTheQuiz(bool right)
+	static List<string> AnswerTheQuiz(bool right)
 	{
+		List<string> asked = new List<string>();
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
 		for (int question = 0; question < 5; question++)
 		{
+			asked.Add(Gui("QuizQuestion").guiText);
 			QuestionVO current = QuizFacade.Instance.questions[QuizFacade.Instance.getQuestionNumber()];
 			string answer = current.options[int.Parse(current.answer) - 1];
 			for (int i = 1; i <= 3; i++)
@@ -30,6 +34,7 @@ public class QuizNewsTests : GameTest
 			Assert.True(Gui("QuizAnswer").visible);
 			Press("QuizOk");
 		}
+		return asked;
 	}
 
 	[Fact]
@@ -43,7 +48,9 @@ public class QuizNewsTests : GameTest
 		WaitFor(() => Gui("QuizImage").texture != null);
 		Press("QuizOk");
 		Assert.True(Gui("QuizPopup").visible);
-		AnswerTheQuiz(false);
+		Random.InitState(4);
+		List<string> asked = AnswerTheQuiz(false);
+		for (int i = 1; i < 5; i++) Assert.NotEqual(asked[i - 1], asked[i]);
 		Assert.Equal("QuizResults", Location);
 		Facades<FlowFacade>.Instance.FollowGlobalLink("Quiz");
 		Assert.Equal("QuizClosed", Location);
@@ -71,6 +78,28 @@ public class QuizNewsTests : GameTest
 		WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
 		AnswerTheQuiz(true);
 		Assert.Equal("10", Gui("ResultsReward").guiText);
+	}
+
+	[Fact]
+	public void ADaysQuestionsAreAllDifferentWhenTheQuizHasFive()
+	{
+		string dlc = Path.Combine(Application.persistentDataPath, "Resources", "DLC");
+		Directory.CreateDirectory(dlc);
+		foreach (string file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "Resources", "DLC"))) File.Copy(file, Path.Combine(dlc, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(dlc, "quiz.json"), "{\"quiz\":[" + string.Join(",", Enumerable.Range(1, 5).Select(i => "{\"answer\":\"1\",\"answer1\":\"Yes\",\"answer2\":\"No\",\"answer3\":\"Maybe\",\"body\":\"Question " + i + "\",\"title\":\"\",\"imageURL\":\"\"}")) + "]}");
+		Application.dataPath = Application.persistentDataPath;
+		try
+		{
+			foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+			Scene.Build();
+			WaitFor(() => Location == "IntroScreen" && Gui("IntroContent").visible);
+			Random.InitState(2);
+			Assert.Equal(5, AnswerTheQuiz(false).Distinct().Count());
+		}
+		finally
+		{
+			Application.dataPath = System.AppContext.BaseDirectory;
+		}
 	}
 
 	[Fact]
@@ -134,11 +163,20 @@ public class QuizNewsTests : GameTest
 		Assert.Equal("Wildlife Park", Gui("ListContent_p1_0").GetGUIObject("PartnerTitle").guiText);
 		Assert.Equal("Young rangers caring for the bush.", Gui("ListContent_p2_2").GetGUIObject("PartnerBody").guiText);
 		WaitFor(() => Gui("ListContent_p2_0").GetGUIObject("Logo").texture != null);
+		Assert.NotNull(Gui("ListContent_p2_2").GetGUIObject("Logo").texture);
 		float top = Gui("ListContent_p1_0").screenBounds.y;
 		Press("PartnersDown");
 		Frames(10);
 		Assert.True(Gui("ListContent_p1_0").screenBounds.y > top);
 		Press("PartnersBack");
 		Assert.Equal("IntroScreen", Location);
+
+		foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DestroyImmediate(t.gameObject);
+		Scene.Build();
+		WaitFor(() => Location == "IntroScreen");
+		Facades<FlowFacade>.Instance.FollowGlobalLink("Partners");
+		Assert.True(Gui("PartnersSpinner").visible && !PartnersFacade.Instance._pLoaded);
+		WaitFor(() => !Gui("PartnersSpinner").visible);
+		Assert.Equal("Wildlife Park", Gui("ListContent_p1_0").GetGUIObject("PartnerTitle").guiText);
 	}
 }

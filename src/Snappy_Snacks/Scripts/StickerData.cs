@@ -111,6 +111,7 @@ public class StickerData
 		if (!DateTime.TryParse( (string)data["dateLive"], out liveDate))
 			liveDate = new DateTime();
 		
+		environments.Clear();
 		foreach (string e in ((string)data["environment"]).Split(',')) 
 		{
 			if (e.Length > 0)

@@ -197,7 +197,7 @@ public class StickerbookScreen : ScreenBase
 
             _waitingForDownload = true;
             loadSpinner.visible = true;
-            scene.setTitleText(Facades<LocalisationFacade>.Instance.GetString("StickerbookScreen.PleaseWait"));
+            scene.setTitleText(Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_WAIT));
         }
 
         // Listen for isObjectInteractive modifications.
@@ -271,7 +271,7 @@ public class StickerbookScreen : ScreenBase
     {
         if (!_isInit)
         {
-            Init();
+            StartCoroutine(Init());
         }
 
         // Run our actions that should be executed when this screen is ready to be actively shown, like setting coordinate systems.
@@ -365,7 +365,7 @@ public class StickerbookScreen : ScreenBase
 
     public void SetNotEnoughLevelVisible(bool value)
     {
-        if (!IsPopupDisplaying())
+        if (!value || !IsPopupDisplaying())
         {
             setPopUpVisible(value, LOCAL_KEY_PREFIX + LOCAL_KEY_INVALID_LEVEL);
         }

@@ -94,9 +94,12 @@ public class QuizScreen : ScreenBase
 	private void OnRefresh()
 	{
 		maxLoadingBarWidth = imageDownloadingProgressBarBackground.pixelWidth * 0.95f;
-		maxImageBounds.y = imageHalfObject.pixelHeight;
-		maxImageBounds.height = imageHalfObject.pixelHeight;
-		maxImageBounds.width = imageHalfObject.pixelWidth;
+		if (image == null)
+		{
+			maxImageBounds.y = imageHalfObject.pixelHeight;
+			maxImageBounds.height = imageHalfObject.pixelHeight;
+			maxImageBounds.width = imageHalfObject.pixelWidth;
+		}
 		
 		//scale the image to fit the bounds, keeping its aspect ratio.
 		if (image == null)
@@ -213,6 +216,7 @@ public class QuizScreen : ScreenBase
 		if (useImage)
 		{
 			imageDownloadingProgressBarBackground.visible = true;
+			imageDownloadingProgressBar.visible = true;
 			imageDownloadingProgressBar.pixelWidth = 0;
 			imageDownloadingProgressBar.PollImageProperties();
 			imageHalfObject.visible = true;
@@ -514,6 +518,7 @@ public class QuizScreen : ScreenBase
 				Debug.LogWarning("QuizScreen: Image downloading failed!");				
 			}
 
+			imageDownloader.Dispose();
 			imageDownloader = null;
 		}
 	}
@@ -573,8 +578,11 @@ public class QuizScreen : ScreenBase
 		else
 		{
 
+			Destroy(image);
 			image = null;
 			changeGUIObjectTexture(imageHalfObject, "white");
+			imageHalfObject.pixelWidth = maxImageBounds.width;
+			imageHalfObject.pixelHeight = maxImageBounds.height;
 			
 			if (imageDownloader!=null)
 			{

@@ -152,6 +152,12 @@ public class PartnersScreen : ScreenBase
 	
 	void Update()
 	{		
+		if(waitingForDownload && Facades<PartnersFacade>.Instance._pLoaded)
+		{
+			waitingForDownload = false;
+			LoadSpinner.visible = false;
+			SetUpContent();
+		}
 		if(!waitingForDownload)
 		{
 			updateDownloader();
@@ -174,7 +180,10 @@ public class PartnersScreen : ScreenBase
 
 					partner.image.name = partner.imageDownloader.url.Substring(partner.imageDownloader.url.LastIndexOf("/") + 1);
 
-					DisplayImage(this._listContentCreated[partner.id].GetComponent<ContentDisplay>().imageURL, partner);
+					for (int cycles = 0; cycles < 3; cycles++)
+					{
+						DisplayImage(contentDisplayAnchor.GetGUIObject("ListContent_" + partner.id + "_" + cycles).GetComponent<ContentDisplay>().imageURL, partner);
+					}
 					
 				}
 				else
