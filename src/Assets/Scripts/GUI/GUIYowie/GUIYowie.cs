@@ -728,7 +728,7 @@ public class GUIYowie : MonoBehaviour, ILocationHandler
 	
 	private void _ChooseMessageClient()
 	{
-		int newMessageClientId = 0;
+		int newMessageClientId = INVALID_CLIENT_ID;
 		if (_clientMap != null && _clientMap.Count > 0)
 		{
 			ClientData newMessageClient = null;

@@ -58,7 +58,7 @@ public class IntroScreen : ScreenBase
 
     float _timeLoading = 0.0f;
 
-    private int _guiYowieClientId = 0;
+    private int _guiYowieClientId = GUIYowie.INVALID_CLIENT_ID;
 
     #region --- UNITY METHODS ---
     // ===========================================================
@@ -217,7 +217,7 @@ public class IntroScreen : ScreenBase
 					GUIYowie.Instance.CreateRandomYowie();					
 				}
 
-				if ( _guiYowieClientId == 0 )
+				if ( _guiYowieClientId == GUIYowie.INVALID_CLIENT_ID )
 				{
 					_guiYowieClientId = GUIYowie.Instance.CreateClient();
 				}

@@ -85,7 +85,7 @@ public class LevelUpScreen : ScreenBase
 
     void DisplayRangerBadge(int level)
     {
-        for (int i = 0; i <= 13; i++)
+        for (int i = 0; i <= GameDefines.GlobalDefines.MAX_LEVEL; i++)
         {
             badges[i].visible = (level == i);
         }
