@@ -215,7 +215,7 @@ public class TexturePackManager
         texture.name = name;
         pack.texture = texture;
         pack.mapString = map;
-        pack.originalSize = new Vector2((float)texture.width, (float)texture.height);
+        pack.originalSize = new Vector2(texture.width, texture.height);
         pack.Init();
         _packs.Add(pack);
     }
