@@ -169,8 +169,7 @@ public class GUIYowie : MonoBehaviour, ILocationHandler
 	public GUIEd_Object MessageButtonGui			{ get { return _screenLayer != null? _screenLayer._messageButtonGui : null; } }
 	
 	private bool _pIsAllowedToActivate				{ get {
-		bool ok = (Application.loadedLevelName != "Combined_Hub_Scenes" && Application.loadedLevelName != "Main" && Application.loadedLevelName != "Loading" || LightmapSettings.lightProbes != null && LightmapSettings.lightProbes.count > 0);
-		return ok;
+		return (Application.loadedLevelName != "Combined_Hub_Scenes" && Application.loadedLevelName != "Main" && Application.loadedLevelName != "Loading" || LightmapSettings.lightProbes != null && LightmapSettings.lightProbes.count > 0);
 	}}
 	private Easing.EaseType _pYowieEaseType			{ get { return _isWantYowieOnScreen? _yowieEaseOnType : _yowieEaseOffType; } }
 	private float _pYowieEaseDuration				{ get { return _isWantYowieOnScreen? _yowieEaseOnDuration : _yowieEaseOffDuration; } }

@@ -227,8 +227,7 @@ public class PopupLayer : ScreenBase
 
 			Button button = buttons[buttonIndex];
 			button.link = (null != linkPath) ? (string)linkPath : null;
-			string text = (string)localPath;
-			setLocalTextOnObject(button.label, LOCAL_KEY_PREFIX + text);
+			setLocalTextOnObject(button.label, LOCAL_KEY_PREFIX + (string)localPath);
 		}
 	}
 
