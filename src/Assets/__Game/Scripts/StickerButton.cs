@@ -134,7 +134,7 @@ public class StickerButton : MonoBehaviour {
 		} 
 		
 		// If we have too many already, we'll remove the first from view before adding a new one.
-		if (StickerFacade.Instance.getNumStickersInEnviroment(environment) >= 10)
+		if (StickerFacade.Instance.getNumStickersInEnviroment(environment) >= StickerFacade.MAX_STICKERS_PER_ENVIROMENT)
 		{
 			StickerFacade.Instance.removeFisrtStickerOfEnviroment(environment);
 			return;
