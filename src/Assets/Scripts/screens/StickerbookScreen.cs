@@ -462,7 +462,7 @@ public class StickerbookScreen : ScreenBase
 
         MenuBar.Instance.isMenuActive = false;
 
-        string statusText = Facades<LocalisationFacade>.Instance.GetString("StickerbookScreen/Risk" + stickerData.risk);
+        string statusText = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_RISK + stickerData.risk);
         animalInfoName.guiText = stickerData.name;
         animalInfoLatin.guiText = stickerData.latinName;
         animalInfoEats.guiText = stickerData.food;
