@@ -155,7 +155,6 @@ public class QuizFacade : PersistentBehaviour
 			Debug.LogWarning("QuizFacade.getCorrectAnswer : data not yet loaded");
 			return -1;
 		}
-        int questionNumber = this.questionNumber;
         string answerText = questions[questionNumber].answer;
         int answer = 0;
         int.TryParse(answerText, NumberStyles.Integer, CultureInfo.InvariantCulture, out answer);

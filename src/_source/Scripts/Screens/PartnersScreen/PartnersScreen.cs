@@ -80,8 +80,7 @@ public class PartnersScreen : ScreenBase
 		{
 			scrollableGUIObjectRef.Reset();
 
-			int gox = this._listContentCreated.Count;
-			Debug.Log (gox +" were created");
+			Debug.Log (this._listContentCreated.Count +" were created");
 
 			float yOffset = 0;
 
