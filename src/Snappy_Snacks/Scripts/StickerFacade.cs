@@ -185,7 +185,7 @@ public class StickerFacade : PersistentBehaviour, IQueuedOperation
 		}
 		
 		Debug.LogWarning("-------------AddSticker: " + stickerData.id + ", " + markForSave);
-		Sticker sticker = ((Component)StickerbookScreen.Instance.stickerContainer.AddChild(StickerbookScreen.Instance.stickerPrefab, "sticker" + _nextStickerId.ToString("D2"))).GetComponent<Sticker>();		
+		Sticker sticker = StickerbookScreen.Instance.stickerContainer.AddChild(StickerbookScreen.Instance.stickerPrefab, "sticker" + _nextStickerId.ToString("D2")).GetComponent<Sticker>();		
 		sticker.Init(environment, stickerData, normPosition, rotation, isFlippedVertical, isFlippedHorizontal);
 		stickersPlaced.Add(sticker);
 		_nextStickerId++;
