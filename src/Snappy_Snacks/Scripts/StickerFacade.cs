@@ -374,7 +374,7 @@ public class StickerFacade : PersistentBehaviour, IQueuedOperation
 	    
 	    Debug.Log("StickerFacade: Sticker data loaded [" + data.ToJson() + "]");
 	    
-		bool wasSenable = StickerbookScreen.Instance.gameObject.activeSelf;
+		bool wasActive = StickerbookScreen.Instance.gameObject.activeSelf;
 
 		for (int i = 0; i < data["stickersOwned"].Count; ++i)
 			SetStickerOwned(((string)data["stickersOwned"][i]["stickerID"]), false);
@@ -386,7 +386,7 @@ public class StickerFacade : PersistentBehaviour, IQueuedOperation
 				new Vector2(float.Parse(sticker["x"].ToString()), float.Parse(sticker["y"].ToString())), float.Parse(sticker["r"].ToString()), (sticker["flipV"].ToString() == "1"), (sticker["flipH"].ToString() == "1"), false);
 		}
 
-		StickerbookScreen.Instance.gameObject.SetActive(wasSenable);
+		StickerbookScreen.Instance.gameObject.SetActive(wasActive);
 	}
 
 	public override bool doUsePlayerPrefs { get { return false; } }
