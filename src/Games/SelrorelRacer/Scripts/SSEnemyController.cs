@@ -51,7 +51,7 @@ public class SSEnemyController : SnappySnacksFish {
 		
 		base.Update();
 		
-		bool isPlayerNotMoving = SnappySnacksController.Instance.currentPlayerMovementBounds.Contains(transform.position);
+		bool isInPlayArea = SnappySnacksController.Instance.currentPlayerMovementBounds.Contains(transform.position);
 		
 		Vector3 oldHeading = currentHeading;
 		switch(moveState)
@@ -61,7 +61,7 @@ public class SSEnemyController : SnappySnacksFish {
 				velocity = Vector3.Lerp(oldHeading, currentHeading, Mathf.Clamp01(Time.deltaTime * TURNING_SPEED * (didHitSideLastUpdate ? 10 : 1))) * currentSpeed * Time.deltaTime;
 				failTimer -= Time.deltaTime;
 				
-				if((isPlayerNotMoving && failTimer <= 0) || Vector3.Distance(transform.position, targetLocation) < 0.6f)
+				if((isInPlayArea && failTimer <= 0) || Vector3.Distance(transform.position, targetLocation) < 0.6f)
 				{
 					moveState = SSEnemyMoveState.DRIFITNG;
 					driftTimer = 1.5f + (DRIFT_TIME * Random.value * 0.5f);				
@@ -100,7 +100,7 @@ public class SSEnemyController : SnappySnacksFish {
 		
 		didHitSideLastUpdate = false;
 		
-		Vector3 newPosition = (transform.position + (velocity * (isPlayerNotMoving?1:4)));
+		Vector3 newPosition = (transform.position + (velocity * (isInPlayArea?1:4)));
 		newPosition.z = SnappySnacksController.Instance.transform.position.z;
 		
 		if(moveState != SSEnemyMoveState.EXITING_PLAY_AREA)
