@@ -116,7 +116,7 @@ public class SelrorelRacerGameOver : ScreenBase
 		if(currentLevelXp <1) currentLevelXp = 1;
 
 		bar.width = 0;
-		doAnimateXP = (Ranger.Instance.level < 13);
+		doAnimateXP = (Ranger.Instance.level < GlobalDefines.MAX_LEVEL);
 		barwidth = (levelsize == 0)?0:(float)currentLevelXp / levelsize;
 	}
 	
