@@ -28,7 +28,7 @@ public class SelrorelRacerGameOver : ScreenBase
 	
 	#endregion
 	
-	#region INHERITANCE & improved LOGIC
+	#region INHERITANCE & LOGIC
 	
 	private void Awake()
 	{

@@ -53,7 +53,7 @@ public class SelrorelRacerHUD : ScreenBase
 
 	#endregion
 	
-	#region INHERITANCE & improved LOGIC
+	#region INHERITANCE & LOGIC
 	
 	private void Awake()
 	{
