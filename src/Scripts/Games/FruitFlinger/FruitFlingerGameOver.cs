@@ -107,7 +107,7 @@ public class FruitFlingerGameOver : ScreenBase
 
 				bar.width = 0;
 
-				doAnimateXP = Ranger.Instance.level < 13;
+				doAnimateXP = Ranger.Instance.level < GlobalDefines.MAX_LEVEL;
 
 				barwidth = xpSpan == 0 ? 0 : (float) xpDiff / (float) xpSpan;
 		}
