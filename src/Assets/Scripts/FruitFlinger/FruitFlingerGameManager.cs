@@ -342,26 +342,26 @@ public class FruitFlingerGameManager : MonoBehaviour
 	
 	private int currentBasketSpawnPointOccupancy()
 	{
-		int available = 0;
+		int occupied = 0;
 		for (int i = 0; i < basketSpawnPointOccupancy.Length; i++) 
 		{
 			if(basketSpawnPointOccupancy[i] == null)
 				continue;
-			available++;
+			occupied++;
 		}
-		return available;
+		return occupied;
 	}
 	
 	private int currentTimeTargetSpawnPointOccupancy()
 	{
-		int available = 0;
+		int occupied = 0;
 		for (int i = 0; i < timeTargetSpawnPointOccupancy.Length; i++) 
 		{
 			if(timeTargetSpawnPointOccupancy[i] == null)
 				continue;
-			available++;
+			occupied++;
 		}
-		return available;
+		return occupied;
 	}
 	
 	public void endGame()
