@@ -82,9 +82,9 @@ public class ResetPasswordScreen : ScreenBase
 		_waitingForDownload = false;
 		DisplayLoadedContent(true);		
 
-		string uitroep = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_INTRO);
-		uitroep = uitroep.Replace("[username]",string.Empty+username);
-		setTextOnObject(introText, uitroep);
+		string message = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_INTRO);
+		message = message.Replace("[username]",string.Empty+username);
+		setTextOnObject(introText, message);
 			
 		passwordInput.Refresh(false);
         passwordScreenbounds = passwordInput.screenBounds;
@@ -102,9 +102,9 @@ public class ResetPasswordScreen : ScreenBase
 
     private void OnRequestValid(string username)
     {
-        string uitroep = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_VALID);
-        uitroep = uitroep.Replace("[username]",string.Empty+username);        
-        setTextOnObject(popupTitle, uitroep);
+        string message = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_VALID);
+        message = message.Replace("[username]",string.Empty+username);        
+        setTextOnObject(popupTitle, message);
         popupMessage.visible = true;
         Debug.Log("RESET PASSWORD: valid");
     }
