@@ -188,7 +188,7 @@ public class WelcomeRangerScreen : ScreenBase
     private void DisplayRangerBadge(int level)
     {
         // Loop through each badge and turn on appropriate badge for level
-        for(int i=0; i<=13; i++)
+        for(int i=0; i<=GameDefines.GlobalDefines.MAX_LEVEL; i++)
         {
             badges[i].visible = (level == i);
         }
