@@ -110,8 +110,7 @@ public class EnterDetailsScreen : ScreenBase
         if (YOWAPP_AvatarFacade.Instance.doesCurretPlayersAvatarHaveAnActiveInstance)
 		{
                 WelcomeRangerScreen.WAS_FOCUSED_ON_AVATAR_PRIOR_FLAG = true;
-				GameObject currentPlayersAvatarGameObject = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject();
-				HubCameraManager.Instance.focusCameraOn(currentPlayersAvatarGameObject.transform, true, 0.75f);
+				HubCameraManager.Instance.focusCameraOn(YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject().transform, true, 0.75f);
         }
         else if (avatarPortraitArea != null)
         {
