@@ -118,7 +118,7 @@ public class WelcomeRangerScreen : ScreenBase
             setTextOnObject(rangerYowieText, Ranger.Instance.Yowie.ToString());
 
             string levelText = Facades<LocalisationFacade>.Instance.GetString(LOCAL_KEY_PREFIX + LOCAL_KEY_LEVEL);
-            string rangerLevelDescriptionID = Facades<LocalisationFacade>.Instance.GetString(RANGER_KEY_PREFIX + "Level" + Ranger.Instance.level);
+            string rangerLevelDescription = Facades<LocalisationFacade>.Instance.GetString(RANGER_KEY_PREFIX + "Level" + Ranger.Instance.level);
             levelText = levelText.Replace("[level]", "" + Ranger.Instance.level);
 
             if(levelBar != null)
@@ -134,7 +134,7 @@ public class WelcomeRangerScreen : ScreenBase
                 levelBar.width = levelXp == 0 ? 0 : (float)xp / (float)levelXp;
             }
 
-            setTextOnObject (rangerLevelText, rangerLevelDescriptionID);
+            setTextOnObject (rangerLevelText, rangerLevelDescription);
             setTextOnObject (this.levelText, levelText);
 
             DisplayRangerBadge(Ranger.Instance.level);
