@@ -69,10 +69,10 @@ public class CoreTests : GameTest
 	{
 		string encrypted = null, decrypted = null;
 		SaveDataFacade save = Facades<SaveDataFacade>.Instance;
-		save.Encrypt(MirevexEncryption.XOR, "&command=login&e=1", "webservice", s => encrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
+		save.Encrypt(EncryptionType.XOR, "&command=login&e=1", "webservice", s => encrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
 		Frames();
 		Assert.NotEqual("&command=login&e=1", encrypted);
-		save.Decrypt(MirevexEncryption.XOR, encrypted, "webservice", s => decrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
+		save.Decrypt(EncryptionType.XOR, encrypted, "webservice", s => decrypted = s, Encryption.ExecutionMode.Asynchronous, "test");
 		Frames();
 		Assert.Equal("&command=login&e=1", decrypted);
 	}

@@ -5,7 +5,7 @@ using System.Text;
 using LitJson;
 using UnityEngine;
 
-public enum MirevexEncryption
+public enum EncryptionType
 {
 	XOR
 }
@@ -154,13 +154,13 @@ public class SaveDataFacade : MonoBehaviour
 		}
 	}
 
-	public bool Encrypt(MirevexEncryption encryption, string text, string key, Action<string> onComplete, Encryption.ExecutionMode mode, string caller)
+	public bool Encrypt(EncryptionType encryption, string text, string key, Action<string> onComplete, Encryption.ExecutionMode mode, string caller)
 	{
 		StartCoroutine(Complete(Convert.ToBase64String(XOR(Encoding.UTF8.GetBytes(text), key)), onComplete));
 		return true;
 	}
 
-	public bool Decrypt(MirevexEncryption encryption, string text, string key, Action<string> onComplete, Encryption.ExecutionMode mode, string caller)
+	public bool Decrypt(EncryptionType encryption, string text, string key, Action<string> onComplete, Encryption.ExecutionMode mode, string caller)
 	{
 		byte[] bytes;
 		try

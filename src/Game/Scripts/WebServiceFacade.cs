@@ -679,7 +679,7 @@ public class WebServiceFacade : MonoBehaviour, IQueuedOperation
 				dataToEncrypt += "&" + kvp.Key + "=" + Uri.EscapeDataString(kvp.Value ?? string.Empty);
       }
 			dataToEncrypt += "&e=1";
-      bool started = Facades<SaveDataFacade>.Instance.Encrypt(MirevexEncryption.XOR, dataToEncrypt, request.SaveDataKey, delegate(string encrypted) {
+      bool started = Facades<SaveDataFacade>.Instance.Encrypt(EncryptionType.XOR, dataToEncrypt, request.SaveDataKey, delegate(string encrypted) {
 				formData.AddField("eParam", encrypted);
 				if (request.saveDataType != null) {
 					formData.AddField("eK", request.saveDataType);
@@ -758,7 +758,7 @@ public class WebServiceFacade : MonoBehaviour, IQueuedOperation
         Debug.Log ("WEB SERVICE FACADE: Raw response [" + www.text + "] encrypt [" + requestInProgress.isResponseGoingToBeEncrypted + "]");
       }
       if (requestInProgress.isResponseGoingToBeEncrypted) {
-        Facades<SaveDataFacade>.Instance.Decrypt(MirevexEncryption.XOR, www.text, requestInProgress.SaveDataKey, onResponseDecrypted, Encryption.ExecutionMode.Asynchronous, "WebServiceFacade");
+        Facades<SaveDataFacade>.Instance.Decrypt(EncryptionType.XOR, www.text, requestInProgress.SaveDataKey, onResponseDecrypted, Encryption.ExecutionMode.Asynchronous, "WebServiceFacade");
       } else {
         onResponseDecrypted(www.text);
       }
