@@ -26,7 +26,7 @@ public class DevMenu : ScreenBase
 
 				public void Layout(int buttonGap)
 				{
-						gui.transform.localPosition = new Vector3(0f, ((float) gui.screenBounds.height + buttonGap) * -(float) frameIndex, 0f);
+						gui.transform.localPosition = new Vector3(0f, (gui.screenBounds.height + buttonGap) * -(float) frameIndex, 0f);
 				}
 		}
 
