@@ -22,15 +22,15 @@ public class AvatarPortrait
 		{
 			AvatarPortrait.getPrefab();
 		}
-		Vector3 onePosition = new Vector3(1000f, 1000f, 1000f);
-		Quaternion oneRotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
-		AvatarPortrait.camAndPositionInstance = (GameObject)UnityEngine.Object.Instantiate(AvatarPortrait.camAndPosition, onePosition, oneRotation);
+		Vector3 portraitPosition = new Vector3(1000f, 1000f, 1000f);
+		Quaternion portraitRotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
+		AvatarPortrait.camAndPositionInstance = (GameObject)UnityEngine.Object.Instantiate(AvatarPortrait.camAndPosition, portraitPosition, portraitRotation);
 		AvatarPortrait.portraitCam = AvatarPortrait.camAndPositionInstance.GetComponentInChildren<Camera>();
 		AvatarPortrait.underlight = AvatarPortrait.camAndPositionInstance.GetComponentInChildren<Light>();
 
 		screenRect.y = (float)Screen.height - (screenRect.y + screenRect.height);
 		AvatarPortrait.portraitCam.pixelRect = screenRect;
-		GameObject avatarGO = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject(onePosition, oneRotation);
+		GameObject avatarGO = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject(portraitPosition, portraitRotation);
 	}
 	public static void clearPortrait()
 	{
