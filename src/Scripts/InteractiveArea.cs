@@ -40,11 +40,11 @@ public class InteractiveArea : MonoBehaviour
 
         if(isUserWalkingToArea)
         {
-            NavMeshAgent smoothFollow = currentAvatarGameObject.GetComponent<NavMeshAgent>();
+            NavMeshAgent agent = currentAvatarGameObject.GetComponent<NavMeshAgent>();
 
             if (areaObervationPosition != null)
             {
-                smoothFollow.destination = areaObervationPosition.position;
+                agent.destination = areaObervationPosition.position;
             }
             else
             {
@@ -53,7 +53,7 @@ public class InteractiveArea : MonoBehaviour
                 heading.Normalize();
 
                 Vector3 distanceObservationPosition = transform.position - heading * interactivityDistance * 0.6666f;
-                smoothFollow.destination = distanceObservationPosition;
+                agent.destination = distanceObservationPosition;
             }
         }
         else
