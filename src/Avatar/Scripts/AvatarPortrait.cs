@@ -28,7 +28,7 @@ public class AvatarPortrait
 		AvatarPortrait.portraitCam = AvatarPortrait.camAndPositionInstance.GetComponentInChildren<Camera>();
 		AvatarPortrait.underlight = AvatarPortrait.camAndPositionInstance.GetComponentInChildren<Light>();
 
-		screenRect.y = (float)Screen.height - (screenRect.y + screenRect.height);
+		screenRect.y = Screen.height - (screenRect.y + screenRect.height);
 		AvatarPortrait.portraitCam.pixelRect = screenRect;
 		GameObject avatarGO = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject(portraitPosition, portraitRotation);
 	}

@@ -423,7 +423,7 @@ public class WheelManager : MonoBehaviour
 		
 		//retrieve the locked degrees
 		
-		float diffDegrees = Mathf.Clamp(inputTracker.currentDiff.y/(float)Screen.height, -1f,1f)*DECIMAL_DRAG_TO_DEGREES;
+		float diffDegrees = Mathf.Clamp(inputTracker.currentDiff.y/Screen.height, -1f,1f)*DECIMAL_DRAG_TO_DEGREES;
 		
 		
 		
