@@ -169,9 +169,7 @@ public class AvatarInfo
 		}
 		writer.WriteArrayEnd();
         
-		string writtenJSON = Extensions.EndJson();
-        
-		return writtenJSON;
+		return Extensions.EndJson();
 	}
 
 	virtual public void loadFromJSONData(JsonData data)

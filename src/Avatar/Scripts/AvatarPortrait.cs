@@ -30,7 +30,7 @@ public class AvatarPortrait
 
 		screenRect.y = Screen.height - (screenRect.y + screenRect.height);
 		AvatarPortrait.portraitCam.pixelRect = screenRect;
-		GameObject avatarGO = YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject(portraitPosition, portraitRotation);
+		YOWAPP_AvatarFacade.Instance.getCurrentPlayersAvatarGameObject(portraitPosition, portraitRotation);
 	}
 	public static void clearPortrait()
 	{

@@ -236,8 +236,7 @@ public class HubCameraManager : MonoBehaviour
 
             focusCameraOn(yowieInstances[counter].transform, true, TRANSITION_TIME);
 
-            Animator anim = yowieInstances[counter].GetComponentInChildren<Animator>();
-            StartCoroutine(StartYowieOnSelectAnim(anim));
+            StartCoroutine(StartYowieOnSelectAnim(yowieInstances[counter].GetComponentInChildren<Animator>()));
             return;
         }
 
@@ -275,8 +274,7 @@ public class HubCameraManager : MonoBehaviour
 
                 ToPos = target.position + forward * 4 + Vector3.up * 1;
                 
-                float yRot = target.eulerAngles.y - YOWIE_CAMERA_CLOSE_UP_ANGLE;
-                ToRot = Quaternion.Euler(new Vector3(0, yRot, 0));
+                ToRot = Quaternion.Euler(new Vector3(0, target.eulerAngles.y - YOWIE_CAMERA_CLOSE_UP_ANGLE, 0));
                 break;
             case CameraLocation.HUT_INTERIOR:
             case CameraLocation.HUT_INTERIOR_CHANGING_ROOM:
