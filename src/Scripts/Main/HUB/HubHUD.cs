@@ -20,7 +20,6 @@ public class HubHUD : ScreenBase
 	public GUIEd_Object popUpChoice2Button;
 	public GUIEd_Object popUpChoice2Text;
 	
-	private static Dictionary<string, int> eu;
 	private const string LEVEL_KEY = "Level";
 	private const string SCORE_KEY = "Lives";
 	private const string POP_BODY_PAUSE_KEY = "Paused";
