@@ -12,7 +12,7 @@ public class YOWAPP_AvatarFacade : AvatarFacade
 	public GameObject femaleBasePrefab;
 
 
-	public static new YOWAPP_AvatarFacade Instance // override so we return the LANDERA type (it's a singleton)
+	public static new YOWAPP_AvatarFacade Instance // override so we return the YOWAPP type (it's a singleton)
 	{
 		get
 		{
