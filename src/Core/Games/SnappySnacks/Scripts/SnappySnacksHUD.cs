@@ -276,14 +276,14 @@ public class SnappySnacksHUD : ScreenBase
 		if (bar != null)
 		{
 			var xpRangeForLevel = GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level) - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
-			var fillCount = Ranger.Instance.xp - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
-			if (fillCount < 1)
-				fillCount = 1;
+			var currentLevelXp = Ranger.Instance.xp - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
+			if (currentLevelXp < 1)
+				currentLevelXp = 1;
 	
 			bar.width = 0;
 			
 			doAnimateXP = Ranger.Instance.level < 13;
-			barwidth = xpRangeForLevel == 0? 0f : (float) fillCount / (float) xpRangeForLevel;
+			barwidth = xpRangeForLevel == 0? 0f : (float) currentLevelXp / (float) xpRangeForLevel;
 		}
 	}
 	
