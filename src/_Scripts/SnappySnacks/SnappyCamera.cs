@@ -42,7 +42,7 @@ public class SnappyCamera : MonoBehaviour {
 
   Vector3 sway {
     get {
-      return Vector3.forward * Mathf.Sin(Time.time * Mathf.PI * 2 * 1f * 1f / SWAY_PERIOD) * Mathf.Sin(Time.time * Mathf.PI * 2 * 2.222f * 1f / SWAY_PERIOD) * Mathf.Sin(Time.time * Mathf.PI * 2 * 1.413f * 1f / SWAY_PERIOD) * 0.5f;
+      return Vector3.forward * Mathf.Sin(Time.time * Mathf.PI * 2 * 1f * 1f / SWAY_PERIOD) * Mathf.Sin(Time.time * Mathf.PI * 2 * 2.222f * 1f / SWAY_PERIOD) * Mathf.Sin(Time.time * Mathf.PI * 2 * 1.413f * 1f / SWAY_PERIOD) * SWAY_AMOUNT;
     }
   }
   Vector3 hitWobble {
