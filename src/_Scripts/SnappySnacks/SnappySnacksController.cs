@@ -161,7 +161,7 @@ public class SnappySnacksController : MonoBehaviour {
   
   public Vector3 getRandomPlayLocation(float clearanceDecimal) {
     return new Vector3(SnappyCamera.Instance.transform.position.x + 5f * currPlayerSizeLevel.normScale * Random.Range(-1f, 1f),
-      (playerMovementBounds.height) * Random.Range(-.25f, SPAWN_TIME));
+      (playerMovementBounds.height) * Random.Range(-.25f, .25f));
   }
 
   public void nextLevel() {
