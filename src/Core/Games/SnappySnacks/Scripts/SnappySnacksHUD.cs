@@ -293,9 +293,7 @@ public class SnappySnacksHUD : ScreenBase
 	public void showComplete()
 	{
 			
-			Vector3 showPos = new Vector3(0f, 0f, 0f);
-			
-			popUp_Complete.transform.position = showPos;
+			popUp_Complete.transform.position = new Vector3(0f, 0f, 0f);
 			
 			Ranger.Instance.UpdateGameData(GAME_ID, SnappySnacksController.Instance.levels[SnappySnacksController.Instance.endLevel + 1].levelNumber);
 			

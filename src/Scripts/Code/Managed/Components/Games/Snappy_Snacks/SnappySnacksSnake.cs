@@ -33,8 +33,7 @@ public class SnappySnacksSnake : SnappySnacksFish
 		
 		//Death of being out of play area
 		Rect pArea = SnappySnacksController.Instance.currentPlayerMovementBounds;
-		Vector2 p = new Vector2(pos.x, pos.y);
-		if(!pArea.Contains(p))
+		if(!pArea.Contains(new Vector2(pos.x, pos.y)))
 		{
 			deathTimer -= Time.deltaTime;
 		}
