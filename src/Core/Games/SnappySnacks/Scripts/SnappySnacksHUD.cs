@@ -276,14 +276,14 @@ public class SnappySnacksHUD : ScreenBase
 		if (bar != null)
 		{
 			var xpRangeForLevel = GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level) - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
-			var fillCount = Ranger.Instance.xp - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
-			if (fillCount < 1)
-				fillCount = 1;
+			var currentLevelXp = Ranger.Instance.xp - GameDefines.GlobalDefines.getLevelXP(Ranger.Instance.level - 1);
+			if (currentLevelXp < 1)
+				currentLevelXp = 1;
 	
 			bar.width = 0;
 			
 			doAnimateXP = Ranger.Instance.level < 13;
-			barwidth = xpRangeForLevel == 0? 0f : (float) fillCount / (float) xpRangeForLevel;
+			barwidth = xpRangeForLevel == 0? 0f : (float) currentLevelXp / (float) xpRangeForLevel;
 		}
 	}
 	
@@ -293,9 +293,7 @@ public class SnappySnacksHUD : ScreenBase
 	public void showComplete()
 	{
 			
-			Vector3 showPos = new Vector3(0f, 0f, 0f);
-			
-			popUp_Complete.transform.position = showPos;
+			popUp_Complete.transform.position = new Vector3(0f, 0f, 0f);
 			
 			Ranger.Instance.UpdateGameData(GAME_ID, SnappySnacksController.Instance.levels[SnappySnacksController.Instance.endLevel + 1].levelNumber);
 			
