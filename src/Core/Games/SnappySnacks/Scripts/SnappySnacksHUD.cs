@@ -282,7 +282,7 @@ public class SnappySnacksHUD : ScreenBase
 	
 			bar.width = 0;
 			
-			doAnimateXP = Ranger.Instance.level < 13;
+			doAnimateXP = Ranger.Instance.level < GameDefines.GlobalDefines.MAX_LEVEL;
 			barwidth = xpRangeForLevel == 0? 0f : (float) currentLevelXp / (float) xpRangeForLevel;
 		}
 	}
